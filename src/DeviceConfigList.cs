@@ -1,0 +1,7 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class DeviceConfigList : ScriptableObject
+{
+	public List<DeviceConfig> devices;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class OfferIncomeList : ScriptableObject {
+  public List<OfferIncome> offers;
+}

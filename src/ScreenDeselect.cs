@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ScreenDeselect : MonoBehaviour {
+	
+	public MainMenuPanel panel;
+	
+	void OnClick () {
+		panel.transitionOut();
+	}
+
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ScreenSelect : MonoBehaviour {
+	
+	public MainMenuPanel panel;
+	
+	void OnClick () {
+		panel.transitionIn();
+	}
+
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class Springboard : MonoBehaviour {
+    public string nextScene;
+	// Use this for initialization
+	void Start () {
+        Application.LoadLevel(nextScene);
+	}
+	
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class TutorialScript : ScriptableObject
+{
+	public List<TutorialStep> steps; // define in Unity UI
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UIButtonHidePauseDialog : MonoBehaviour
+{
+	void OnClick()
+	{
+		HudInterface.Instance.hideAllDialogs();
+	}
+}

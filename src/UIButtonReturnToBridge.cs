@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UIButtonReturnToBridge : MonoBehaviour
+{
+	void OnClick()
+	{
+		HudInterface.Instance.ExitGame();
+	}
+}

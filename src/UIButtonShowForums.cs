@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class UIButtonShowForums : MonoBehaviour
+{
+	
+	private void OnClick ()
+	{
+		PlugIns.Instance.showForums ();
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UIButtonStrikeTeam : MonoBehaviour
+{
+	void OnClick ()
+	{
+		HudInterface.Instance.showStrikeTeamSelect();
+	}
+}

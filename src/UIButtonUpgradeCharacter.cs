@@ -1,0 +1,74 @@
+using UnityEngine;
+
+public class UIButtonUpgradeCharacter : MonoBehaviour
+{
+	public TowerUpgradeMenu upgradeMenu;
+
+	void OnClick ()
+	{
+		GameObject gameObject = GameState.Instance.purchasePlayerUnit(upgradeMenu.focus.GetComponent<Character>().upgradeTemplate, upgradeMenu.focus.transform.parent);
+		
+		if (gameObject != null)
+		{
+			BuildSite b = upgradeMenu.focus.transform.parent.parent.GetComponent<BuildSite>();
+			
+			if (b != null)
+			{
+				b.onUnoccupy();
+				b.onOccupy(gameObject);
+			}
+			
+			// Copy over pertinent stuff from old unit
+			BaseTurret oldTurret = upgradeMenu.focus.GetComponent<BaseTurret>();
+			BaseTurret newTurret = gameObject.GetComponent<BaseTurret>();
+			
+			newTurret.targetLayerMask = oldTurret.targetLayerMask;
+			newTurret.yaw = oldTurret.yaw;
+			newTurret.pitch = oldTurret.pitch;
+			newTurret.yawTarget = oldTurret.yawTarget;
+			newTurret.pitchTarget = oldTurret.pitchTarget;
+			newTurret.manualMode = oldTurret.manualMode;
+			newTurret.wasJustCreated = false;
+			newTurret.boresightEnabled = oldTurret.boresightEnabled;
+			
+			if (newTurret.attach_pod != null && oldTurret.attach_pod != null)
+			{
+				if (oldTurret.attach_pod.childCount > 0)
+				{
+					int bailout = 0;
+					while (oldTurret.attach_pod.childCount > 0 && bailout++ < 3)
+					{
+						Transform laserPod = oldTurret.attach_pod.GetChild(0);
+					
+						if (laserPod.GetComponent<MissilePod>() != null)
+							laserPod.GetComponent<MissilePod>().AttachMeTo(newTurret);
+						
+						if (laserPod.GetComponent<RadarPod>() != null)
+						{
+							laserPod.GetComponent<RadarPod>().AttachMeTo(newTurret);
+							laserPod.GetComponent<RadarPod>().Apply();
+						}
+						
+						if (laserPod.GetComponent<LaserPod>() != null)
+							laserPod.GetComponent<LaserPod>().AttachMeTo(newTurret);
+					}
+				}
+			}
+			
+			if (oldTurret.attach_beacon != null && oldTurret.attach_beacon.childCount > 0 &&
+				newTurret.attach_beacon != null)
+			{
+				Transform beacon = oldTurret.attach_beacon.GetChild(0);
+				
+				beacon.parent = newTurret.attach_beacon;
+				beacon.localScale = Vector3.one;
+				beacon.localRotation = Quaternion.identity;
+				beacon.localPosition = Vector3.zero;			
+			}
+			
+			GameState.Instance.exitUnit(upgradeMenu.focus);
+		}
+		
+		HudInterface.Instance.hideUpgradeMenu();
+	}
+}
