@@ -1,0 +1,92 @@
+// Stand-in for the Unity engine's bridges to the outside: AndroidJavaClass (it finds the C# stand-in
+// of the named Java class, a static class of the same simple name among the loaded assemblies, and
+// calls its static methods), WWW (file:// addresses only, since there is no network) and
+// AssetBundle. Own code, written from the game's calls.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public class AndroidJavaObject : IDisposable
+    {
+        protected readonly Type standIn;
+
+        public AndroidJavaObject(string className, params object[] args)
+        {
+            string simple = className.Substring(className.LastIndexOf('.') + 1);
+            standIn = AppDomain.CurrentDomain.GetAssemblies()
+                .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+                .FirstOrDefault(t => t.Name == simple && t.Namespace == "AndroidJava");
+            if (standIn == null) throw new Exception("java.lang.ClassNotFoundException: " + className);
+        }
+
+        object Call(string methodName, object[] args)
+        {
+            if (args.Length == 1 && args[0] is string[]) args = ((string[])args[0]).Cast<object>().ToArray();
+            MethodInfo m = standIn.GetMethods(BindingFlags.Public | BindingFlags.Static)
+                .FirstOrDefault(x => x.Name == methodName && x.GetParameters().Length == args.Length);
+            if (m == null) throw new Exception("java.lang.NoSuchMethodError: " + methodName);
+            return m.Invoke(null, args);
+        }
+
+        public void CallStatic(string methodName, params object[] args) { Call(methodName, args); }
+        public T CallStatic<T>(string methodName, params object[] args) { return (T)Call(methodName, args); }
+        public void Dispose() { }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className) { }
+    }
+
+    public class WWW : IDisposable
+    {
+        public readonly string url;
+        public string error;
+        public byte[] bytes;
+        public bool isDone { get { return true; } }
+        public float progress { get { return 1f; } }
+
+        public WWW(string url)
+        {
+            this.url = url;
+            if (url != null && url.StartsWith("file://") && File.Exists(url.Substring(7))) bytes = File.ReadAllBytes(url.Substring(7));
+            else error = "Couldn't resolve host (no network)";
+        }
+
+        public string text { get { return bytes == null ? "" : System.Text.Encoding.UTF8.GetString(bytes); } }
+        public Texture2D texture
+        {
+            get
+            {
+                if (bytes == null) return null;
+                Texture2D t = new Texture2D(8, 8);
+                t.LoadImage(bytes);
+                return t;
+            }
+        }
+        public void Dispose() { }
+    }
+
+    public class AssetBundle : Object
+    {
+        public static AssetBundleCreateRequest CreateFromMemory(byte[] binary)
+        {
+            return new AssetBundleCreateRequest { assetBundle = new AssetBundle(), isDone = true };
+        }
+        public Object Load(string name) { return Resources.Load(name); }
+        public void Unload(bool unloadAllLoadedObjects) { }
+    }
+
+    public class AssetBundleCreateRequest : AsyncOperation
+    {
+        public AssetBundle assetBundle;
+    }
+}
+
+namespace UnityEngine.SocialPlatforms
+{
+    public interface ILeaderboard { }
+}
