@@ -1,9 +1,7 @@
-using Config = GameConfig;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using Extensions;
 
 public abstract class AIBaseDropship : MonoBehaviour, IPersistent
 {

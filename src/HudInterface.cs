@@ -11,8 +11,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using BoomLib;
-using PlayerProfile;
 
 public class HudInterface : MonoBehaviour
 {

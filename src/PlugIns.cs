@@ -304,7 +304,7 @@ public class PlugIns : IDisposable
 			string storeName="Android";
 			// The label stays "Android" only when CHINA_STORE is "google", in any letter case. Any
 			// other value switches it.
-			if(sku.CHINA_STORE.ToLower().CompareTo("google")!=0)
+			if(AppStoreInterface.STORE_NAME.ToLower().CompareTo("google")!=0)
 			{
 				storeName = "Kindle Fire";
 			}
@@ -319,7 +319,7 @@ public class PlugIns : IDisposable
 	bool storeIsAmazon()
 	{
 		// A case-insensitive exact match: "Amazon" or "AMAZON" counts, and "amazon-eu" does not.
-		return (sku.CHINA_STORE.ToLower().CompareTo("amazon")==0)  ;
+		return (AppStoreInterface.STORE_NAME.ToLower().CompareTo("amazon")==0)  ;
 	}
 	
 	public bool checkWifiConnected()

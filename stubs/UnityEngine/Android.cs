@@ -24,11 +24,12 @@ namespace UnityEngine
 
         object Call(string methodName, object[] args)
         {
-            if (args.Length == 1 && args[0] is string[]) args = ((string[])args[0]).Cast<object>().ToArray();
-            MethodInfo m = standIn.GetMethods(BindingFlags.Public | BindingFlags.Static)
-                .FirstOrDefault(x => x.Name == methodName && x.GetParameters().Length == args.Length);
+            MethodInfo[] methods = standIn.GetMethods(BindingFlags.Public | BindingFlags.Static).Where(x => x.Name == methodName).ToArray();
+            MethodInfo m = methods.FirstOrDefault(x => x.GetParameters().Length == args.Length && !x.IsDefined(typeof(ParamArrayAttribute)));
+            if (m != null) return m.Invoke(null, args);
+            m = methods.FirstOrDefault(x => x.GetParameters().Length == 1 && x.GetParameters()[0].IsDefined(typeof(ParamArrayAttribute)));
             if (m == null) throw new Exception("java.lang.NoSuchMethodError: " + methodName);
-            return m.Invoke(null, args);
+            return m.Invoke(null, new object[] { args.Cast<string>().ToArray() });
         }
 
         public void CallStatic(string methodName, params object[] args) { Call(methodName, args); }

@@ -140,10 +140,17 @@ namespace UnityEngine
         public void CrossFade(string name, float fadeLength, PlayMode mode) { Play(name, mode); }
         public void Blend(string name) { AnimationState s = State(name); if (s != null) { s.enabled = true; } }
         public void Blend(string name, float targetWeight) { AnimationState s = State(name); if (s != null) { s.enabled = true; s.weight = targetWeight; } }
-        public AnimationState PlayQueued(string name) { Play(name); return State(name); }
-        public AnimationState PlayQueued(string name, QueueMode queue) { Play(name); return State(name); }
-        public AnimationState CrossFadeQueued(string name) { Play(name); return State(name); }
-        public void Stop() { foreach (AnimationState s in states.Values) { s.enabled = false; s.time = 0f; } }
+        readonly Queue<string> queued = new Queue<string>();
+        public AnimationState PlayQueued(string name) { return PlayQueued(name, QueueMode.CompleteOthers); }
+        public AnimationState PlayQueued(string name, QueueMode queue)
+        {
+            if (queue == QueueMode.PlayNow || !isPlaying) Play(name); else queued.Enqueue(name);
+            return State(name);
+        }
+        public void Blend(string name, float targetWeight, float fadeLength) { Blend(name, targetWeight); }
+        public AnimationState CrossFadeQueued(string name, float fadeLength) { return PlayQueued(name); }
+        public AnimationState CrossFadeQueued(string name, float fadeLength, QueueMode queue) { return PlayQueued(name, queue); }
+        public void Stop() { queued.Clear(); foreach (AnimationState s in states.Values) { s.enabled = false; s.time = 0f; } }
         public void Stop(string name) { AnimationState s; if (states.TryGetValue(name, out s)) { s.enabled = false; s.time = 0f; } }
         public void Rewind() { foreach (AnimationState s in states.Values) s.time = 0f; }
         public void Rewind(string name) { AnimationState s = State(name); if (s != null) s.time = 0f; }
@@ -153,6 +160,7 @@ namespace UnityEngine
         {
             if (!autoStarted) { autoStarted = true; if (playAutomatically && clip != null && !isPlaying) Play(); }
             foreach (AnimationState s in new List<AnimationState>(states.Values)) s.Advance(dt);
+            if (!isPlaying && queued.Count > 0) Play(queued.Dequeue());
         }
     }
 }

@@ -18,13 +18,16 @@ namespace UnityEngine
         public int width = 1, height = 1;
     }
 
+    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4 }
+
     public class Texture2D : Texture
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
         public Texture2D() { }
         public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
         public byte[] EncodeToPNG() { return new byte[0]; }
-        public void ReadPixels(Rect source, int destX, int destY) { }
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
         public void Apply() { }
     }
 
@@ -126,7 +129,7 @@ namespace UnityEngine
     public class Projector : Behaviour
     {
         public Material material;
-        public float orthographicSize = 1f;
+        public float orthoGraphicSize = 1f;
         public float fieldOfView = 60f;
         public bool orthographic;
         public float nearClipPlane = 0.1f, farClipPlane = 100f;
