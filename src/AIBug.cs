@@ -94,7 +94,7 @@ public class AIBug : AIRaider, IPersistent
                 {
                     //find at least 1 live resource collectable
                     if ( hitColliders[ i ].GetComponent<ResourceCollectable>() != null &&
-                        hitColliders[ i ].GetComponent<ResourceCollectable>().collectableType == ResourceCollectable.CollectableType.RESOURCE )
+                        hitColliders[ i ].GetComponent<ResourceCollectable>().collectableType == ResourceCollectable.COLLECTABLE_TYPE.RESOURCES )
                     {
                         if ( Vector3.Distance( transform.position, hitColliders[ i ].transform.position ) < 8.0f )
                         {

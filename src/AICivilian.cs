@@ -868,7 +868,7 @@ public class AICivilian : MonoBehaviour, IPersistent
                     child.parent = null;
                     GameState.Instance.RedeemCollectable(child.gameObject);
                     collectable.ConsumeMe();
-                    if (collectable.collectableType == ResourceCollectable.COLLECTABLE_TYPE.GOLD)
+                    if (collectable.collectableType == ResourceCollectable.COLLECTABLE_TYPE.RESOURCES)
                     {
                         if (collectable.VALUE >= 50.0f)
                         {

@@ -41,7 +41,7 @@ public class AIDropship : AIBaseDropship, IPersistent
             waypoints[i] = spawnPath[i].position;
         }
         
-        AISoldier.Drop(trooperPrefabs[prefabCounter] as GameObject, 
+        AISoldier.Drop(trooperPrefabs[prefabCounter], 
                        (spawnPath[0].position), 
                        transform.rotation, waypoints);
     }

@@ -427,7 +427,7 @@ public class AIPilot : MonoBehaviour, IPersistent
             if (oldState != newState)
             {
                 playAnimType(AnimType.DEATH);
-                follower.Goto(null);
+                follower.Goto((Vector3[])null);
                 CompletionCallback = PathCompletionCallback.NONE;
             }
         }

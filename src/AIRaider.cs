@@ -18,7 +18,8 @@ public class AIRaider : MonoBehaviour, IPersistent
 		CAPTURED,
 		STUNNED,
 		RESURRECTING,
-		DEAD
+		DEAD,
+		IDLE
 	}
 	
 	public enum AnimType

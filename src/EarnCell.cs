@@ -49,7 +49,7 @@ public class EarnCell : MonoBehaviour {
 		
 		cell.key = earnIncomeOffer.key;
 		
-		if (cell.source == OfferIncome.PURCHASE_SOURCE.DEMO) {
+		if (cell.source == OfferIncome.PURCHASE_SOURCE.ACTION) {
 			cell.costLabel.text = string.Empty;
 			cell.purchaseButton.GetComponentInChildren<UILabel>().text = "INFO";
 			UIPanelTabButton button = cell.purchaseButton.gameObject.AddComponent<UIPanelTabButton>();

@@ -984,7 +984,7 @@ public class GameType : MonoBehaviour, IPersistent
         }
         
         // send loot bags and tough scalps to be dropped at the player position
-        if(definition.collectableType != ResourceCollectable.COLLECTABLE_TYPE.NORMAL)
+        if(definition.collectableType != ResourceCollectable.COLLECTABLE_TYPE.RESOURCES)
         {
             SpawnResourceWhereDropped(resourceValue, definition, position, rotation);
             return;
@@ -1020,7 +1020,7 @@ public class GameType : MonoBehaviour, IPersistent
     }
     public void SpawnResourceIntoBank(float resourceValue, ResourceCollectableDefinition definition, Vector3 position, Quaternion rotation)
     {
-        if(definition.collectableType == ResourceCollectable.COLLECTABLE_TYPE.NORMAL)
+        if(definition.collectableType == ResourceCollectable.COLLECTABLE_TYPE.RESOURCES)
         {
             GameState.Instance.creditPlayerResources(resourceValue);
         }

@@ -92,7 +92,7 @@ public class NVStore
       return thevalue;
     }
     
-    public int GetValueInt(string name, int defaultValue) {
+    public int GetValueInt(string name, int defaultValue = 0) {
       int thevalue = defaultValue;
       string temp;
       if (values.TryGetValue(name, out temp))
@@ -100,7 +100,7 @@ public class NVStore
       return thevalue;
     }
     
-    public float GetValueFloat(string name, float defaultValue) {
+    public float GetValueFloat(string name, float defaultValue = 0f) {
       float thevalue = defaultValue;
       string temp;
       if (values.TryGetValue(name, out temp))

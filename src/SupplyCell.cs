@@ -59,7 +59,7 @@ public class SupplyCell : MonoBehaviour {
 		cell.source = supplyOffer.source;
 		cell.key = supplyOffer.key;
 		
-		if(cell.source == OfferSupply.PURCHASE_SOURCE.CREDITS)
+		if(cell.source == OfferSupply.PURCHASE_SOURCE.VIRTUAL_CURRENCY)
 		{
 			// A cost of 500 is shown as "500 C".
 			cell.costLabel.text = string.Format("{0} {1}", supplyOffer.costViaVirtualCurrency, "C");

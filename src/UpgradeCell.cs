@@ -84,7 +84,7 @@ public class UpgradeCell : MonoBehaviour {
 		cell.key = upgradeOffer.key;
 		cell.level = level;
 
-		if(cell.source == Offer.PURCHASE_SOURCE.CREDITS)
+		if(cell.source == Offer.PURCHASE_SOURCE.VIRTUAL_CURRENCY)
 		{
 			// The cost depends on the level, e.g. 1200 is shown as "1200 C".
 			cell.trueCost = upgradeOffer.translatedCost(level);
