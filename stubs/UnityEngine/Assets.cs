@@ -59,7 +59,7 @@ namespace UnityEngine
         static object Create(Type type)
         {
             if (type == null) throw new InvalidOperationException("Unknown class in asset");
-            return Activator.CreateInstance(type, true);
+            return Cloner.New(type);
         }
 
         static GameObject Build(JsonElement e, Transform parent, List<Action> refs)
@@ -188,6 +188,14 @@ namespace UnityEngine
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         static readonly Assembly engine = typeof(Object).Assembly;
         static readonly HashSet<Type> bookkeeping = new HashSet<Type> { typeof(Object), typeof(Component), typeof(MonoBehaviour), typeof(GameObject), typeof(Transform) };
+
+        // Like Unity's serializer: the parameterless constructor where there is one, else an object with no constructor run.
+        internal static object New(Type type)
+        {
+            if (type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                return Activator.CreateInstance(type, true);
+            return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+        }
 
         internal static FieldInfo FindField(Type type, string name)
         {
@@ -327,7 +335,7 @@ namespace UnityEngine
                 foreach (object item in list) copy.Add(Deep(item, null, map, depth + 1));
                 return copy;
             }
-            object clone = Activator.CreateInstance(t, true);
+            object clone = New(t);
             for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
                 foreach (FieldInfo f in bt.GetFields(Fields))
                     if (!f.IsInitOnly && Serialized(f)) f.SetValue(clone, Deep(f.GetValue(value), f.FieldType, map, depth + 1));
