@@ -25,9 +25,12 @@ namespace UnityEngine
                 string file = Path.Combine(folder, path + ".json");
                 if (!File.Exists(file)) return null;
                 JsonDocumentOptions options = new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true };
+                List<Action> references = new List<Action>();
                 using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file), options))
-                    asset = AssetReader.Read(doc.RootElement, Path.GetFileName(path));
+                    asset = AssetReader.Read(doc.RootElement, Path.GetFileName(path), references);
+                // Cached before its references are resolved, so two assets may name each other.
                 loaded[path] = asset;
+                foreach (Action resolve in references) resolve();
             }
             return type.IsInstanceOfType(asset) ? asset : null;
         }
@@ -38,21 +41,17 @@ namespace UnityEngine
 
     static class AssetReader
     {
-        internal static Object Read(JsonElement root, string name)
+        internal static Object Read(JsonElement root, string name, List<Action> refs)
         {
             if (root.TryGetProperty("class", out JsonElement cls) && !root.TryGetProperty("components", out _))
             {
                 Object asset = (Object)Create(Scene.FindType(cls.GetString()));
                 asset.name = name;
-                List<Action> fixups = new List<Action>();
-                if (root.TryGetProperty("fields", out JsonElement fields)) SetFields(asset, fields, null, fixups);
-                foreach (Action fix in fixups) fix();
+                if (root.TryGetProperty("fields", out JsonElement fields)) SetFields(asset, fields, null, refs);
                 return asset;
             }
-            List<Action> refs = new List<Action>();
             GameObject go = Build(root, null, refs);
             go.name = name;
-            foreach (Action fix in refs) fix();
             return go;
         }
 
