@@ -37,6 +37,20 @@ public static class Program
     /// </summary>
     public static GameType.Results Play(string level, GameType.MODE mode, GameType.DURATION duration, GameType.DIFFICULTY difficulty, float seconds, Action<string> report)
     {
+        Start(level, mode, duration, difficulty);
+        GameState.Instance.WaveStarted += wave => report("Wave " + wave + " started at " + Time.time.ToString("F1") + "s");
+        GameState.Instance.WaveEnded += wave => report("Wave " + wave + " ended at " + Time.time.ToString("F1") + "s");
+        GameState.Instance.RaiderCreatedNotification += raider => report(raider.name + " comes in at " + raider.transform.position);
+        for (float t = 0; t < seconds && GameType.Instance.GameResults == null; t += 0.05f) Host.Step(0.05f);
+        return GameType.Instance.GameResults;
+    }
+
+    /// <summary>
+    /// What the player's choice on the map does: a new game of the level's game type for the mode
+    /// and duration, whose scene the host then builds.
+    /// </summary>
+    public static void Start(string level, GameType.MODE mode, GameType.DURATION duration, GameType.DIFFICULTY difficulty)
+    {
         Host.SceneLoader = scene => { if (scene != "mainmenu") LevelScene.Build(level); };
         GameType gameType = GameType.Instance;
         Host.Step(0.02f);
@@ -45,11 +59,5 @@ public static class Program
         GameTypeDefinition definition = description.gameTypes.gameTypeDefinitions.Find(d => d.mode == mode && d.duration == duration);
         GameType.SetupNewGame(level, definition, difficulty, null);
         Host.Step(0.02f);
-
-        GameState.Instance.WaveStarted += wave => report("Wave " + wave + " started at " + Time.time.ToString("F1") + "s");
-        GameState.Instance.WaveEnded += wave => report("Wave " + wave + " ended at " + Time.time.ToString("F1") + "s");
-        GameState.Instance.RaiderCreatedNotification += raider => report(raider.name + " comes in at " + raider.transform.position);
-        for (float t = 0; t < seconds && gameType.GameResults == null; t += 0.05f) Host.Step(0.05f);
-        return gameType.GameResults;
     }
 }

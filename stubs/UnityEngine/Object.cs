@@ -220,6 +220,7 @@ namespace UnityEngine
 
         public static GameObject Find(string name)
         {
+            if (name == null) return null;
             if (name.Contains("/"))
             {
                 string[] parts = name.Trim('/').Split('/');

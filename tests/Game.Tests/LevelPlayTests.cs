@@ -65,3 +65,31 @@ public class LevelPlayTests
         Assert.Empty(Host.Errors);
     }
 }
+
+public class RaiderTests
+{
+    [Fact]
+    public void ARaiderDamagedToDeathDiesAndItsLootGoesToThePickupSpot()
+    {
+        Fresh.Device();
+        Program.Start("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY);
+        Host.Run(4f);
+        AIRaider raider = (AIRaider)Object.FindObjectOfType(typeof(AIRaider));
+        Vector3 spot = raider.transform.position;
+
+        Destructable body = raider.GetComponent<Destructable>();
+        Assert.False(body.Damage(5f, 0f, GameState.Instance.playerTeam, spot));
+        Assert.True(body.Damage(50f, 0f, GameState.Instance.playerTeam, spot));
+        Host.Step(0.05f);
+        Assert.Equal(AIRaider.AI_STATE.DEAD, raider.State);
+        Host.Run(6f);
+
+        Assert.True(raider == null);
+        ResourceCollectable loot = (ResourceCollectable)Object.FindObjectOfType(typeof(ResourceCollectable));
+        Assert.Equal(ResourceCollectable.COLLECTABLE_TYPE.RESOURCES, loot.collectableType);
+        Vector3 pickup = GameObject.Find("JarSpawner").transform.position;
+        Assert.Equal(pickup.x, loot.transform.position.x);
+        Assert.Equal(pickup.z, loot.transform.position.z);
+        Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors));
+    }
+}
