@@ -44,20 +44,16 @@ namespace UnityEngine
 
     public class WWW : IDisposable
     {
-        public readonly string url;
         public string error;
         public byte[] bytes;
         public bool isDone { get { return true; } }
-        public float progress { get { return 1f; } }
 
         public WWW(string url)
         {
-            this.url = url;
             if (url != null && url.StartsWith("file://") && File.Exists(url.Substring(7))) bytes = File.ReadAllBytes(url.Substring(7));
             else error = "Couldn't resolve host (no network)";
         }
 
-        public string text { get { return bytes == null ? "" : System.Text.Encoding.UTF8.GetString(bytes); } }
         public Texture2D texture
         {
             get
@@ -75,15 +71,12 @@ namespace UnityEngine
     {
         public static AssetBundleCreateRequest CreateFromMemory(byte[] binary)
         {
-            return new AssetBundleCreateRequest { assetBundle = new AssetBundle(), isDone = true };
+            return new AssetBundleCreateRequest { isDone = true };
         }
-        public Object Load(string name) { return Resources.Load(name); }
-        public void Unload(bool unloadAllLoadedObjects) { }
     }
 
     public class AssetBundleCreateRequest : AsyncOperation
     {
-        public AssetBundle assetBundle;
     }
 }
 

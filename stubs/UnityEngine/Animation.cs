@@ -10,7 +10,6 @@ namespace UnityEngine
     public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
     public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-    public enum AnimationBlendMode { Blend = 0, Additive = 1 }
 
     [Serializable]
     public class AnimationEvent
@@ -19,7 +18,6 @@ namespace UnityEngine
         public string functionName;
         public string stringParameter;
         public float floatParameter;
-        public int intParameter;
     }
 
     public class AnimationClip : Object
@@ -27,7 +25,6 @@ namespace UnityEngine
         public float length = 1f;
         public WrapMode wrapMode;
         public List<AnimationEvent> events = new List<AnimationEvent>();
-        public void AddEvent(AnimationEvent e) { events.Add(e); }
     }
 
     public class AnimationState
@@ -41,7 +38,6 @@ namespace UnityEngine
         public float weight;
         public int layer;
         public WrapMode wrapMode;
-        public AnimationBlendMode blendMode;
         public float length { get { return clip != null ? clip.length : 0f; } }
         public float normalizedTime
         {
@@ -49,7 +45,6 @@ namespace UnityEngine
             set { time = value * length; }
         }
         public float normalizedSpeed { get { return length > 0f ? speed / length : 0f; } set { speed = value * length; } }
-        public void AddMixingTransform(Transform mix) { }
 
         internal WrapMode Wrap { get { return wrapMode != WrapMode.Default ? wrapMode : owner.wrapMode != WrapMode.Default ? owner.wrapMode : clip != null ? clip.wrapMode : WrapMode.Default; } }
 
@@ -86,7 +81,6 @@ namespace UnityEngine
         public AnimationClip clip;
         public bool playAutomatically = true;
         public WrapMode wrapMode;
-        public bool animatePhysics;
         public List<AnimationClip> clips = new List<AnimationClip>();
         readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 
@@ -112,18 +106,10 @@ namespace UnityEngine
             return new List<AnimationState>(states.Values).GetEnumerator();
         }
 
-        public void AddClip(AnimationClip newClip, string newName)
-        {
-            newClip.name = newName;
-            clips.Add(newClip);
-        }
-        public AnimationClip GetClip(string name) { AnimationState s = State(name); return s != null ? s.clip : null; }
-
         public bool isPlaying { get { foreach (AnimationState s in states.Values) if (s.enabled) return true; return false; } }
         public bool IsPlaying(string name) { AnimationState s; return states.TryGetValue(name, out s) && s.enabled; }
 
         public bool Play() { return clip != null && Play(clip.name); }
-        public bool Play(PlayMode mode) { return Play(); }
         public bool Play(string name) { return Play(name, PlayMode.StopSameLayer); }
         public bool Play(string name, PlayMode mode)
         {
@@ -135,11 +121,8 @@ namespace UnityEngine
             s.weight = 1f;
             return true;
         }
-        public void CrossFade(string name) { Play(name); }
         public void CrossFade(string name, float fadeLength) { Play(name); }
         public void CrossFade(string name, float fadeLength, PlayMode mode) { Play(name, mode); }
-        public void Blend(string name) { AnimationState s = State(name); if (s != null) { s.enabled = true; } }
-        public void Blend(string name, float targetWeight) { AnimationState s = State(name); if (s != null) { s.enabled = true; s.weight = targetWeight; } }
         readonly Queue<string> queued = new Queue<string>();
         public AnimationState PlayQueued(string name) { return PlayQueued(name, QueueMode.CompleteOthers); }
         public AnimationState PlayQueued(string name, QueueMode queue)
@@ -147,14 +130,15 @@ namespace UnityEngine
             if (queue == QueueMode.PlayNow || !isPlaying) Play(name); else queued.Enqueue(name);
             return State(name);
         }
-        public void Blend(string name, float targetWeight, float fadeLength) { Blend(name, targetWeight); }
+        public void Blend(string name, float targetWeight, float fadeLength)
+        {
+            AnimationState s = State(name);
+            if (s != null) { s.enabled = true; s.weight = targetWeight; }
+        }
         public AnimationState CrossFadeQueued(string name, float fadeLength) { return PlayQueued(name); }
         public AnimationState CrossFadeQueued(string name, float fadeLength, QueueMode queue) { return PlayQueued(name, queue); }
         public void Stop() { queued.Clear(); foreach (AnimationState s in states.Values) { s.enabled = false; s.time = 0f; } }
         public void Stop(string name) { AnimationState s; if (states.TryGetValue(name, out s)) { s.enabled = false; s.time = 0f; } }
-        public void Rewind() { foreach (AnimationState s in states.Values) s.time = 0f; }
-        public void Rewind(string name) { AnimationState s = State(name); if (s != null) s.time = 0f; }
-        public void Sample() { }
 
         internal void Advance(float dt)
         {

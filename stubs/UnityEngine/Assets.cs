@@ -35,7 +35,6 @@ namespace UnityEngine
             return type.IsInstanceOfType(asset) ? asset : null;
         }
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-        public static void UnloadUnusedAssets() { }
         internal static void Unload() { loaded.Clear(); }
     }
 

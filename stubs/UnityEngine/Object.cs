@@ -80,8 +80,6 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
     }
 
     public sealed class GameObject : Object
@@ -115,7 +113,6 @@ namespace UnityEngine
             get { return selfActive; }
             set { SetActive(value); }
         }
-        public bool activeSelf { get { return selfActive; } }
         public bool activeInHierarchy
         {
             get
@@ -133,12 +130,6 @@ namespace UnityEngine
             selfActive = value;
             Scene.ActiveChanged(this, was);
         }
-        public void SetActiveRecursively(bool value)
-        {
-            foreach (Transform t in transform.SelfAndDescendants().Reverse<Transform>()) t.gameObject.SetActive(value);
-        }
-
-        public bool CompareTag(string t) { return tag == t; }
 
         internal Component AttachComponent(Component c, bool wake)
         {
@@ -168,8 +159,6 @@ namespace UnityEngine
         }
         public T GetComponent<T>() where T : Component { return GetComponent(typeof(T)) as T; }
         public Component GetComponent(string type) { Type t = Scene.FindType(type); return t == null ? null : GetComponent(t); }
-        public Component[] GetComponents(Type type) { return transform.Collect(type, false, true, true); }
-        public T[] GetComponents<T>() where T : Component { return (T[])GetComponents(typeof(T)); }
         public Component GetComponentInChildren(Type type)
         {
             Component[] all = transform.Collect(type, true, false, false);
@@ -188,7 +177,6 @@ namespace UnityEngine
         public Camera camera { get { return GetComponent<Camera>(); } }
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
         public Light light { get { return GetComponent<Light>(); } }
-        public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
@@ -199,14 +187,6 @@ namespace UnityEngine
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-        {
-            bool received = false;
-            for (Transform t = transform; t != null; t = t.parent) received |= Messages.Send(t.gameObject, methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
         public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
         public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
@@ -236,7 +216,6 @@ namespace UnityEngine
                 if (go && go.name == name && go.activeInHierarchy) return go;
             return null;
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag)
         {
             GameObject[] all = FindGameObjectsWithTag(tag);
@@ -255,13 +234,10 @@ namespace UnityEngine
         public Transform transform { get { return owner.transform; } }
         public override string name { get { return owner != null ? owner.name : base.name; } set { if (owner != null) owner.name = value; else base.name = value; } }
         public string tag { get { return owner.tag; } set { owner.tag = value; } }
-        public bool CompareTag(string t) { return owner.tag == t; }
 
         public Component GetComponent(Type type) { return owner.GetComponent(type); }
         public T GetComponent<T>() where T : Component { return owner.GetComponent<T>(); }
         public Component GetComponent(string type) { return owner.GetComponent(type); }
-        public Component[] GetComponents(Type type) { return owner.GetComponents(type); }
-        public T[] GetComponents<T>() where T : Component { return owner.GetComponents<T>(); }
         public Component GetComponentInChildren(Type type) { return owner.GetComponentInChildren(type); }
         public T GetComponentInChildren<T>() where T : Component { return owner.GetComponentInChildren<T>(); }
         public Component[] GetComponentsInChildren(Type type) { return owner.GetComponentsInChildren(type); }
@@ -276,14 +252,11 @@ namespace UnityEngine
         public Camera camera { get { return owner.camera; } }
         public Rigidbody rigidbody { get { return owner.rigidbody; } }
         public Light light { get { return owner.light; } }
-        public ParticleSystem particleSystem { get { return owner.particleSystem; } }
 
         public void SendMessage(string methodName) { owner.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
         public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { owner.SendMessageUpwards(methodName, value, options); }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { owner.SendMessageUpwards(methodName, options); }
         public void BroadcastMessage(string methodName) { owner.BroadcastMessage(methodName); }
         public void BroadcastMessage(string methodName, object value) { owner.BroadcastMessage(methodName, value); }
         public void BroadcastMessage(string methodName, SendMessageOptions options) { owner.BroadcastMessage(methodName, options); }
@@ -308,9 +281,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal readonly List<KeyValuePair<string, float>> invokes = new List<KeyValuePair<string, float>>();
         internal bool awoken, started;
-        public bool useGUILayout = true;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Coroutine.Begin(this, routine); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -321,17 +292,6 @@ namespace UnityEngine
             c.methodName = methodName;
             return c;
         }
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine c in coroutines) if (c.methodName == methodName) c.done = true;
-        }
-        public void StopAllCoroutines() { foreach (Coroutine c in coroutines) c.done = true; }
 
-        public void Invoke(string methodName, float time) { invokes.Add(new KeyValuePair<string, float>(methodName, Time.time + time)); }
-        public void CancelInvoke() { invokes.Clear(); }
-        public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.Key == methodName); }
-        public bool IsInvoking(string methodName) { return invokes.Exists(i => i.Key == methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

@@ -12,7 +12,6 @@ namespace UnityEngine
         public int value { get { return mask; } set { mask = value; } }
         public static implicit operator int(LayerMask m) { return m.mask; }
         public static implicit operator LayerMask(int m) { return new LayerMask { mask = m }; }
-        public static int NameToLayer(string name) { return -1; }
     }
 
     public struct RaycastHit
@@ -27,17 +26,13 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public bool isKinematic;
-        public bool useGravity = true;
         public Vector3 velocity;
-        public float mass = 1f;
     }
 
     public abstract class Collider : Component
     {
         bool isEnabled = true;
         public bool enabled { get { return isEnabled; } set { isEnabled = value; } }
-        public bool isTrigger;
         public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
 
         internal abstract bool RaycastLocal(Ray ray, out float distance, out Vector3 normal);
@@ -214,68 +209,16 @@ namespace UnityEngine
         }
     }
 
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
-
-    public class CharacterController : Collider
+    // A capsule standing upright, as Unity's is.
+    public class CharacterController : CapsuleCollider
     {
-        public float radius = 0.5f;
-        public float height = 2f;
-        public Vector3 center;
-        public float slopeLimit = 45f;
-        public float stepOffset = 0.3f;
-        public Vector3 velocity { get; private set; }
-        public bool isGrounded { get; private set; }
 
-        void Segment(out Vector3 a, out Vector3 b, out float r)
-        {
-            r = radius * Scale;
-            Vector3 axis = new Vector3(0f, Mathf.Max(0f, height * 0.5f - radius), 0f);
-            a = transform.TransformPoint(center + axis);
-            b = transform.TransformPoint(center - axis);
-        }
-        public override Bounds bounds
-        {
-            get
-            {
-                Vector3 a, b; float r;
-                Segment(out a, out b, out r);
-                Bounds box = new Bounds(a, Vector3.one * r * 2f);
-                box.Encapsulate(new Bounds(b, Vector3.one * r * 2f));
-                return box;
-            }
-        }
-        internal override bool RaycastLocal(Ray ray, out float distance, out Vector3 normal)
-        {
-            Vector3 a, b; float r;
-            Segment(out a, out b, out r);
-            return CapsuleCollider.RayCapsule(ray, a, b, r, out distance, out normal);
-        }
-        internal override Vector3 ClosestPoint(Vector3 point)
-        {
-            Vector3 a, b; float r;
-            Segment(out a, out b, out r);
-            return CapsuleCollider.CapsuleClosest(point, a, b, r);
-        }
-
-        public CollisionFlags Move(Vector3 motion)
-        {
-            transform.position += motion;
-            velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
-            isGrounded = true;
-            return CollisionFlags.Below;
-        }
-        public bool SimpleMove(Vector3 speed)
-        {
-            Move(new Vector3(speed.x, 0f, speed.z) * Time.deltaTime);
-            return true;
-        }
     }
 
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
         public const int AllLayers = ~0;
-        public const int IgnoreRaycastLayer = 1 << 2;
 
         static IEnumerable<Collider> Colliders(int layerMask)
         {

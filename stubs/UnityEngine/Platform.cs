@@ -6,20 +6,15 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { Android, IPhonePlayer, WindowsPlayer, OSXPlayer, LinuxPlayer }
 
     public static class Application
     {
         public static string persistentDataPath = System.IO.Path.GetTempPath();
         public static string loadedLevelName = "";
-        public static RuntimePlatform platform = RuntimePlatform.Android;
-        public static bool isEditor { get { return false; } }
-        public static readonly List<string> openedURLs = new List<string>();
-        public static bool quitRequested;
 
         public static void LoadLevel(string name) { Scene.pendingLevel = name; }
-        public static void OpenURL(string url) { openedURLs.Add(url); Debug.Log("OpenURL " + url); }
-        public static void Quit() { quitRequested = true; Debug.Log("Application.Quit"); }
+        public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
+        public static void Quit() { Debug.Log("Application.Quit"); }
     }
 
     public static class Screen
@@ -28,12 +23,6 @@ namespace UnityEngine
         public static int height = 800;
         public static float dpi = 160f;
         public static int sleepTimeout;
-    }
-
-    public static class SleepTimeout
-    {
-        public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public static class SystemInfo
@@ -58,9 +47,6 @@ namespace UnityEngine
     {
         public int fingerId;
         public Vector2 position;
-        public Vector2 deltaPosition;
-        public float deltaTime;
-        public int tapCount;
         public TouchPhase phase;
     }
 
@@ -72,10 +58,7 @@ namespace UnityEngine
         internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
         public static Touch[] touches { get { return touchList.ToArray(); } }
         public static int touchCount { get { return touchList.Count; } }
-        public static Touch GetTouch(int index) { return touchList[index]; }
         public static bool GetKey(KeyCode key) { return keys.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return keys.Contains(key); }
-        public static Vector3 mousePosition { get { return touchList.Count > 0 ? (Vector3)touchList[0].position : Vector3.zero; } }
 
         internal static void EndFrame()
         {
@@ -84,7 +67,6 @@ namespace UnityEngine
             {
                 Touch t = touchList[i];
                 t.phase = TouchPhase.Stationary;
-                t.deltaPosition = Vector2.zero;
                 touchList[i] = t;
             }
         }
@@ -112,17 +94,13 @@ namespace UnityEngine
         public static void Break() { Log("Debug.Break"); }
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 
     public static class Gizmos
     {
         public static Color color;
         public static void DrawCube(Vector3 center, Vector3 size) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
         public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
         public static void DrawLine(Vector3 from, Vector3 to) { }
     }
 
@@ -146,7 +124,4 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute { }
 }

@@ -17,8 +17,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
@@ -81,7 +79,6 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float timeScale = 1f;
         public static float realtimeSinceStartup { get; internal set; }
-        public static int frameCount { get; internal set; }
     }
 
     static class Messages
@@ -268,7 +265,6 @@ namespace UnityEngine
             Time.deltaTime = step * Time.timeScale;
             Time.time += Time.deltaTime;
             Time.realtimeSinceStartup += step;
-            Time.frameCount++;
 
             foreach (MonoBehaviour b in Behaviours())
             {
@@ -280,15 +276,6 @@ namespace UnityEngine
                 if (routine != null) Coroutine.Begin(b, routine);
             }
             foreach (MonoBehaviour b in Behaviours()) if (b.started && Live(b)) Message(b, "Update");
-            foreach (MonoBehaviour b in Behaviours())
-            {
-                foreach (KeyValuePair<string, float> call in b.invokes.ToArray())
-                {
-                    if (call.Value > Time.time || !Live(b)) continue;
-                    b.invokes.Remove(call);
-                    Messages.Invoke(b, call.Key, null);
-                }
-            }
             foreach (GameObject go in Objects.ToArray())
             {
                 if (!go.activeInHierarchy) continue;
@@ -367,7 +354,6 @@ namespace UnityEngine
             Time.time = 0f;
             Time.deltaTime = 0f;
             Time.timeScale = 1f;
-            Time.frameCount = 0;
             Input.touchList.Clear();
             Input.keys.Clear();
             Log.Clear();
