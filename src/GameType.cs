@@ -381,6 +381,7 @@ public class GameType : MonoBehaviour, IPersistent
                     newRoster.Add(identity);
                 }
             }
+            recruitRoster = newRoster;
             
             // directive constant
             NVStore.NGroup directiveGroup = fromGroup.GetGroup("gameDirective");

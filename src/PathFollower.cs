@@ -386,6 +386,7 @@ public class PathFollower : MonoBehaviour, IPersistent {
 
     public void Flee(Transform _target) {
         Pathfinding.FleePath p = new Pathfinding.FleePath(transform.position, _target.position, 50, MyFleeCompleteFunction);
+        AstarPath.StartPath(p);
     }
 
     public void MyFleeCompleteFunction(Pathfinding.Path p) {
