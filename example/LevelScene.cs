@@ -56,7 +56,8 @@ public static class LevelScene
         Spawnpoint spawnpoint = spawn.AddComponent<Spawnpoint>();
         spawnpoint.team = (Team)Resources.Load("RaiderTeam");
         spawnpoint.waveDefinitions = new System.Collections.Generic.List<Spawnpoint.WaveConfiguration> {
-            new Spawnpoint.WaveConfiguration { modes = (ModePairList)Resources.Load(sceneName + "Modes"), waves = (WaveCollection)Resources.Load(sceneName + "Waves") }
+            new Spawnpoint.WaveConfiguration { modes = (ModePairList)Resources.Load(sceneName + "Modes"), waves = (WaveCollection)Resources.Load(sceneName + "Waves") },
+            new Spawnpoint.WaveConfiguration { modes = (ModePairList)Resources.Load(sceneName + "SkullModes"), waves = (WaveCollection)Resources.Load(sceneName + "SkullWaves") }
         };
         spawn.SetActive(true);
 

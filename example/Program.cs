@@ -17,7 +17,16 @@ public static class Program
         Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "tower-raiders-example");
         Directory.CreateDirectory(Host.PersistentDataPath);
 
-        GameType.Results results = Play(level, mode, duration, difficulty, 600f, Console.WriteLine);
+        GameType.Results results;
+        try
+        {
+            results = Play(level, mode, duration, difficulty, 600f, Console.WriteLine);
+        }
+        catch (ArgumentException e)
+        {
+            Console.WriteLine(e.Message);
+            return 2;
+        }
         if (results == null)
         {
             Console.WriteLine("The level did not end.");
@@ -57,6 +66,7 @@ public static class Program
 
         LevelDescription description = PlayerProfile.ActiveCampaign.LevelDescriptions.Get(level);
         GameTypeDefinition definition = description.gameTypes.gameTypeDefinitions.Find(d => d.mode == mode && d.duration == duration);
+        if (definition == null) throw new ArgumentException(string.Format("{0} has no {1} {2} game", level, duration, mode));
         GameType.SetupNewGame(level, definition, difficulty, null);
         Host.Step(0.02f);
     }
