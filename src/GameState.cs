@@ -6,7 +6,6 @@
  * teams and weapon pods charging, and shows the end-game dialog once GameType has decided the game.
  */
 using UnityEngine;
-using System.Collections;
 using System.Collections.Generic;
 
 [RequireComponent(typeof(CharacterManager), typeof(AICivilianCoordinator))]
@@ -482,32 +481,28 @@ public class GameState : MonoBehaviour, IPersistent
 	public float PercentReadyMissilePod() { return pods[PodMount.MISSILE].PercentReady; }
 
 	public bool MountLaserPod(GameObject tower) {
-		BaseTurret turret = tower.GetComponent<BaseTurret>();
-		if (turret == null || turret.hasLaserPod() || !IsReadyLaserPod() || !PlayerProfile.Profile.Supplies.SpendSupplies(laserPodsKey, 1)) {
-			return false;
-		}
-		turret.AttachLaserPod();
-		pods[PodMount.LASER].Build();
-		return true;
+		return Mount(tower, PodMount.LASER, laserPodsKey, turret => turret.hasLaserPod(), turret => turret.AttachLaserPod());
 	}
 
 	public bool MountRadarPod(GameObject tower) {
-		BaseTurret turret = tower.GetComponent<BaseTurret>();
-		if (turret == null || turret.hasRadarPod() || !IsReadyRadarPod() || !PlayerProfile.Profile.Supplies.SpendSupplies(radarPodsKey, 1)) {
-			return false;
-		}
-		turret.AttachRadarPod();
-		pods[PodMount.RADAR].Build();
-		return true;
+		return Mount(tower, PodMount.RADAR, radarPodsKey, turret => turret.hasRadarPod(), turret => turret.AttachRadarPod());
 	}
 
 	public bool MountMissilePod(GameObject tower) {
+		return Mount(tower, PodMount.MISSILE, missilePodsKey, turret => turret.hasMissilePod(), turret => turret.AttachMissilePod());
+	}
+
+	/// <summary>
+	/// A pod goes on a tower that lacks one, while the pod kind is unlocked and charged, for one
+	/// pod from the player's supplies; the pod kind then recharges.
+	/// </summary>
+	private bool Mount(GameObject tower, int pod, string supplyKey, System.Predicate<BaseTurret> hasPod, System.Action<BaseTurret> attach) {
 		BaseTurret turret = tower.GetComponent<BaseTurret>();
-		if (turret == null || turret.hasMissilePod() || !IsReadyMissilePod() || !PlayerProfile.Profile.Supplies.SpendSupplies(missilePodsKey, 1)) {
+		if (turret == null || hasPod(turret) || !pods[pod].IsUnlocked() || !pods[pod].IsReady() || !PlayerProfile.Profile.Supplies.SpendSupplies(supplyKey, 1)) {
 			return false;
 		}
-		turret.AttachMissilePod();
-		pods[PodMount.MISSILE].Build();
+		attach(turret);
+		pods[pod].Build();
 		return true;
 	}
 	#endregion

@@ -308,7 +308,6 @@ public class PlayerProfile {
 		Offer offer = upgrades.GetOffer(key.ToLower());
 		virtualCurrencyBalance -= offer.translatedCost(level);
 		upgrades.UnlockLevel(key.ToLower(), level);
-		Flush();
 		if (VirtualCurrencyChanged != null) {
 			VirtualCurrencyChanged(virtualCurrencyBalance);
 		}

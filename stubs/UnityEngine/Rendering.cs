@@ -76,18 +76,11 @@ namespace UnityEngine
 
     public class Light : Behaviour
     {
-        public Color color = Color.white;
-        public float intensity = 1f;
-        public float range = 10f;
     }
 
     public class Projector : Behaviour
     {
-        public Material material;
         public float orthoGraphicSize = 1f;
-        public float fieldOfView = 60f;
-        public bool orthographic;
-        public float nearClipPlane = 0.1f, farClipPlane = 100f;
     }
 
     public class ParticleSystem : Component
