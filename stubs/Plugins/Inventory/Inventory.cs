@@ -25,16 +25,13 @@ public class InvGameItem
 
 	public Quality quality = Quality.Sturdy;
 	public int itemLevel = 1;
-	readonly int mBaseItemID;
 	readonly InvBaseItem mBaseItem;
 
 	public InvGameItem(int id, InvBaseItem baseItem)
 	{
-		mBaseItemID = id;
 		mBaseItem = baseItem;
 	}
 
-	public int baseItemID { get { return mBaseItemID; } }
 	public InvBaseItem baseItem { get { return mBaseItem; } }
 	public string name { get { return mBaseItem == null ? null : quality + " " + mBaseItem.name; } }
 }
@@ -43,7 +40,6 @@ public class InvDatabase : MonoBehaviour
 {
 	static readonly List<InvDatabase> mDatabases = new List<InvDatabase>();
 
-	public int databaseID = 0;
 	public List<InvBaseItem> items = new List<InvBaseItem>();
 
 	public static InvDatabase[] list { get { return mDatabases.ToArray(); } }

@@ -6,22 +6,18 @@ using UnityEngine;
 public class IgnoreTimeScale : MonoBehaviour
 {
 	float mLastTime;
-	float mDelta;
-
-	public float realTimeDelta { get { return mDelta; } }
 
 	protected virtual void OnEnable()
 	{
 		mLastTime = Time.realtimeSinceStartup;
-		mDelta = 0f;
 	}
 
 	protected float UpdateRealTimeDelta()
 	{
 		float now = Time.realtimeSinceStartup;
-		mDelta = Mathf.Max(0f, now - mLastTime);
+		float delta = Mathf.Max(0f, now - mLastTime);
 		mLastTime = now;
-		return mDelta;
+		return delta;
 	}
 }
 

@@ -32,7 +32,7 @@ public class AstarPath : MonoBehaviour
 		if (active == this) active = null;
 	}
 
-	public void Scan() { graph.Scan(center, width, depth, nodeSize, groundMask, obstacleMask, obstacleRadius); }
+	void Scan() { graph.Scan(center, width, depth, nodeSize, groundMask, obstacleMask, obstacleRadius); }
 
 	public NNInfo GetNearest(Vector3 position) { return new NNInfo(graph.GetNearest(position)); }
 

@@ -14,8 +14,8 @@ namespace Pathfinding
 		public Vector3[] vectorPath = new Vector3[0];
 		public List<Node> path = new List<Node>();
 		public OnPathDelegate callback;
-		public Vector3 startPoint;
-		public Vector3 endPoint;
+		internal Vector3 startPoint;
+		internal Vector3 endPoint;
 
 		public Path(Vector3 start, Vector3 end, OnPathDelegate callback)
 		{
@@ -88,13 +88,11 @@ namespace Pathfinding
 	/// <summary>A path to whichever of the targets is cheapest to reach.</summary>
 	public class MultiTargetPath : Path
 	{
-		public Vector3[] targetPoints;
-		public OnPathDelegate[] callbacks;
+		Vector3[] targetPoints;
 
 		public MultiTargetPath(Vector3 start, Vector3[] targets, OnPathDelegate[] callbacks, OnPathDelegate callback) : base(start, start, callback)
 		{
 			targetPoints = targets;
-			this.callbacks = callbacks;
 		}
 
 		protected override void Search(NavGraph graph, Node start)
@@ -116,8 +114,8 @@ namespace Pathfinding
 	/// <summary>A path of about searchLength units that ends as far from the avoided point as it can.</summary>
 	public class FleePath : Path
 	{
-		public Vector3 avoidPoint;
-		public int searchLength;
+		Vector3 avoidPoint;
+		int searchLength;
 
 		public FleePath(Vector3 start, Vector3 avoid, int length, OnPathDelegate callback) : base(start, start, callback)
 		{
