@@ -302,7 +302,7 @@ public class PlugIns : IDisposable
 		if(HeyzapLib.isSupported() && !storeIsAmazon() ) 
 		{
 			string storeName="Android";
-			// The label stays "Android" only when CHINA_STORE is "google", in any letter case. Any
+			// The label stays "Android" only when STORE_NAME is "google", in any letter case. Any
 			// other value switches it.
 			if(AppStoreInterface.STORE_NAME.ToLower().CompareTo("google")!=0)
 			{
