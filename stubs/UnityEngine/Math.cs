@@ -379,6 +379,7 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new System.Random(1);
+        internal static void Reset() { rng = new System.Random(1); }
         public static float value { get { return (float)rng.NextDouble(); } }
         public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }

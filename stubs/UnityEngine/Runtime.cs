@@ -351,6 +351,7 @@ namespace UnityEngine
         {
             Scene.Reset();
             Resources.Unload();
+            Random.Reset();
             Time.time = 0f;
             Time.deltaTime = 0f;
             Time.timeScale = 1f;
