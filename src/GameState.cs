@@ -73,6 +73,7 @@ public class GameState : MonoBehaviour, IPersistent
 	private int nextID = 0;
 	private bool gameOver = false;
 	private StrikeTeam[] strikeTeams;
+	private Spawnpoint[] spawnpoints;
 	private PodMount[] pods;
 	private HashSet<string> trophiesAtStart;
 	private readonly HashSet<GameObject> departed = new HashSet<GameObject>();
@@ -127,6 +128,7 @@ public class GameState : MonoBehaviour, IPersistent
 	/// </summary>
 	void Start() {
 		GameType gameType = GameType.Instance;
+		spawnpoints = FindObjectsOfType(typeof(Spawnpoint)) as Spawnpoint[];
 		gameType.Bind(this);
 		gameType.GameIsWon += OnGameOver;
 		gameType.GameIsLost += OnGameOver;
@@ -215,7 +217,7 @@ public class GameState : MonoBehaviour, IPersistent
 			waveToPlay = (wave - 1) % waveCount + 1;
 			difficulty *= 1f + hordeDifficultyStep * ((wave - 1) / waveCount);
 		}
-		foreach (Spawnpoint spawnpoint in FindObjectsOfType(typeof(Spawnpoint)) as Spawnpoint[]) {
+		foreach (Spawnpoint spawnpoint in spawnpoints) {
 			spawnpoint.playWave(waveToPlay, difficulty, currentSpeedFactor);
 		}
 		foreach (StrikeTeam team in strikeTeams) { team.NewWave(wave); }
@@ -229,7 +231,7 @@ public class GameState : MonoBehaviour, IPersistent
 	private int WaveCount() {
 		int count = 0;
 		GameType gameType = GameType.Instance;
-		foreach (Spawnpoint spawnpoint in FindObjectsOfType(typeof(Spawnpoint)) as Spawnpoint[]) {
+		foreach (Spawnpoint spawnpoint in spawnpoints) {
 			if (spawnpoint.waveDefinitions == null) { continue; }
 			foreach (Spawnpoint.WaveConfiguration cfg in spawnpoint.waveDefinitions) {
 				if (cfg.modes == null || cfg.waves == null) { continue; }
@@ -244,7 +246,7 @@ public class GameState : MonoBehaviour, IPersistent
 	}
 
 	private bool AnySpawnpointPlaying() {
-		foreach (Spawnpoint spawnpoint in FindObjectsOfType(typeof(Spawnpoint)) as Spawnpoint[]) {
+		foreach (Spawnpoint spawnpoint in spawnpoints) {
 			if (spawnpoint.IsPlaying) { return true; }
 		}
 		return false;
