@@ -55,10 +55,10 @@ public static class LevelScene
         spawn.SetActive(false);
         Spawnpoint spawnpoint = spawn.AddComponent<Spawnpoint>();
         spawnpoint.team = (Team)Resources.Load("RaiderTeam");
-        spawnpoint.waveDefinitions = new System.Collections.Generic.List<Spawnpoint.WaveConfiguration> {
-            new Spawnpoint.WaveConfiguration { modes = (ModePairList)Resources.Load(sceneName + "Modes"), waves = (WaveCollection)Resources.Load(sceneName + "Waves") },
-            new Spawnpoint.WaveConfiguration { modes = (ModePairList)Resources.Load(sceneName + "SkullModes"), waves = (WaveCollection)Resources.Load(sceneName + "SkullWaves") }
-        };
+        spawnpoint.waveDefinitions = new System.Collections.Generic.List<Spawnpoint.WaveConfiguration>();
+        foreach (string waves in new[] { "", "Skull" })
+            if (Resources.Load(sceneName + waves + "Modes") != null)
+                spawnpoint.waveDefinitions.Add(new Spawnpoint.WaveConfiguration { modes = (ModePairList)Resources.Load(sceneName + waves + "Modes"), waves = (WaveCollection)Resources.Load(sceneName + waves + "Waves") });
         spawn.SetActive(true);
 
         GameObject jarSpot = Place("JarSpawner", new Vector3(5, 0, 5));

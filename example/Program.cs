@@ -1,21 +1,32 @@
-// Starts the game the way the player does: a new game of a level from the campaign, through
-// GameType.SetupNewGame, then runs frames until the level is won or lost, printing each wave and
-// the result. Usage: dotnet run --project example [level] [mode] [duration] [difficulty]
+// Starts the game the way the player does. With no arguments, from the first scene: the bridge
+// comes up and runs for a while, printing what it shows. With a level, a new game of that level
+// from the campaign, through GameType.SetupNewGame, played until it is won or lost, printing each
+// wave and the result. Usage: dotnet run --project example [level] [mode] [duration] [difficulty]
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 public static class Program
 {
     public static int Main(string[] args)
     {
-        string level = args.Length > 0 ? args[0] : "level01";
+        Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-example");
+        Directory.CreateDirectory(Host.PersistentDataPath);
+
+        if (args.Length == 0)
+        {
+            Boot();
+            Bridge(60f, Console.WriteLine);
+            foreach (string error in Host.Errors) Console.WriteLine(error);
+            return 0;
+        }
+
+        string level = args[0];
         GameType.MODE mode = GameType.ModeValue(args.Length > 1 ? args[1] : "collect_resources");
         GameType.DURATION duration = GameType.DurationValue(args.Length > 2 ? args[2] : "campaign");
         GameType.DIFFICULTY difficulty = GameType.DifficultyValue(args.Length > 3 ? args[3] : "easy");
-
-        Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "tower-raiders-example");
-        Directory.CreateDirectory(Host.PersistentDataPath);
 
         GameType.Results results;
         try
@@ -41,6 +52,51 @@ public static class Program
     }
 
     /// <summary>
+    /// The host loads the scene that the game asks for: the bridge, or a level of the campaign.
+    /// </summary>
+    static void LoadScene(string scene)
+    {
+        if (scene == "mainmenu") MenuScene.Build(); else LevelScene.Build(scene);
+    }
+
+    /// <summary>
+    /// The player starts the game: the first scene, whose load of "mainmenu" takes effect at the
+    /// end of the first frame.
+    /// </summary>
+    public static void Boot()
+    {
+        Host.SceneLoader = LoadScene;
+        MenuScene.Boot();
+        Host.Step(0.02f);
+    }
+
+    /// <summary>
+    /// Runs the bridge for the given seconds, reporting the balance and each toast, hint, dialog
+    /// and capsule as it shows.
+    /// </summary>
+    public static void Bridge(float seconds, Action<string> report)
+    {
+        HashSet<Object> seen = new HashSet<Object>();
+        int balance = -1;
+        for (float t = 0; t < seconds; t += 0.1f)
+        {
+            Host.Step(0.1f);
+            if (PlayerProfile.Profile.VirtualCurrencyBalance != balance)
+                report("Balance: " + (balance = PlayerProfile.Profile.VirtualCurrencyBalance) + " credits");
+            foreach (ToastRadialMenu toast in Object.FindObjectsOfType(typeof(ToastRadialMenu)))
+                if (!string.IsNullOrEmpty(toast.toastText.text) && seen.Add(toast)) report("Toast: " + toast.toastText.text);
+            foreach (MainMenuHintWidget hint in Object.FindObjectsOfType(typeof(MainMenuHintWidget)))
+                if (!string.IsNullOrEmpty(hint.textLabel.text) && seen.Add(hint)) report("Hint: " + hint.textLabel.text);
+            foreach (Transform dialog in MainMenuHud.Instance.anchorDialog)
+                if (seen.Add(dialog)) report("Dialog: " + dialog.name.Replace("(Clone)", ""));
+            foreach (DockingCapsule capsule in Object.FindObjectsOfType(typeof(DockingCapsule)))
+                if (seen.Add(capsule)) report("Capsule: " + capsule.name.Replace("(Clone)", "") + " carrying " + (capsule.capsuleCargo ?? capsule.GetComponent<FloatingCapsule>().capsuleCargo));
+            foreach (Capsule capsule in Object.FindObjectsOfType(typeof(Capsule)))
+                if (seen.Add(capsule)) report("Capsule: " + capsule.name.Replace("(Clone)", "") + " carrying " + capsule.capsuleCargo);
+        }
+    }
+
+    /// <summary>
     /// Sets up a new game of the level and plays it for at most the given seconds of game time.
     /// Returns GameType's results, or null when the level has not ended by then.
     /// </summary>
@@ -60,11 +116,12 @@ public static class Program
     /// </summary>
     public static void Start(string level, GameType.MODE mode, GameType.DURATION duration, GameType.DIFFICULTY difficulty)
     {
-        Host.SceneLoader = scene => { if (scene != "mainmenu") LevelScene.Build(level); };
+        Host.SceneLoader = LoadScene;
         GameType gameType = GameType.Instance;
         Host.Step(0.02f);
 
         LevelDescription description = PlayerProfile.ActiveCampaign.LevelDescriptions.Get(level);
+        if (description == null) throw new ArgumentException(string.Format("The campaign has no level {0}", level));
         GameTypeDefinition definition = description.gameTypes.gameTypeDefinitions.Find(d => d.mode == mode && d.duration == duration);
         if (definition == null) throw new ArgumentException(string.Format("{0} has no {1} {2} game", level, duration, mode));
         GameType.SetupNewGame(level, definition, difficulty, null);

@@ -250,7 +250,9 @@ namespace UnityEngine
             foreach (Component c in source.components)
             {
                 if (c is Transform || c.destroyed) continue;
-                map[c] = copy.AttachComponent((Component)Activator.CreateInstance(c.GetType(), true), false);
+                Component copied = copy.AttachComponent((Component)Activator.CreateInstance(c.GetType(), true), false);
+                if (c is Behaviour) ((Behaviour)copied).isEnabled = ((Behaviour)c).isEnabled;
+                map[c] = copied;
             }
             foreach (Transform child in source.transform.children) CopyTree(child.gameObject, copy.transform, map);
             return copy;

@@ -323,7 +323,11 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            foreach (GameObject go in Objects.ToArray()) go.destroyed = true;
+            foreach (GameObject go in Objects.ToArray())
+            {
+                foreach (Component c in go.components) c.destroyed = true;
+                go.destroyed = true;
+            }
             Objects.Clear();
             destroyQueue.Clear();
             pendingLevel = null;
