@@ -46,6 +46,7 @@ public static class LevelScene
         gameState.waveInterval = 3;
 
         Spawn("CameraRig", "CameraRig");
+        Spawn("LevelScenery", "Scenery");
         Spawn("HUD", "HUD");
 
         Place("Goal", new Vector3(0, 0, 0), "Goal").AddComponent<Goal>();

@@ -31,8 +31,8 @@ public static class MenuScene
 
     /// <summary>
     /// The bridge: the Orbiter in its orbit with the camera rig inside it, the HUD with its
-    /// anchors and thrust buttons, and one screen for each panel, whose focus button on the bridge
-    /// moves the camera to it.
+    /// anchors and thrust buttons, one screen for each panel, whose focus button on the bridge
+    /// moves the camera to it, and the graphics settings that the options apply.
     /// </summary>
     public static void Build()
     {
@@ -58,6 +58,12 @@ public static class MenuScene
             panel.cameraPan = rig.GetComponentInChildren<CameraPan>();
             if (panel is MapMenuPanel) orbiter.mapPanel = (MapMenuPanel)panel;
             if (screen == "store") orbiter.storePanel = panel;
+            if (screen == "options") Spawn("panel_options").transform.parent = panel.transform;
         }
+
+        GameObject graphics = new GameObject("GraphicsSettings");
+        graphics.SetActive(false);
+        graphics.AddComponent<GraphicsSettingsApplicator>().affectPlayerSettings = true;
+        graphics.SetActive(true);
     }
 }

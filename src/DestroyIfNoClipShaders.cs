@@ -7,7 +7,8 @@ public class DestroyIfNoClipShaders : MonoBehaviour {
 	void Start () {
 		var setting = PlayerOptions.Options.AllowClipShaders;
 		if (setting == PlayerOptions.ClipShaderValue.UNKNOWN ||
-		    setting == PlayerOptions.ClipShaderValue. KNOWN_CLIP_SHADERS_NOT_ALLOWED) {
+		    setting == PlayerOptions.ClipShaderValue. KNOWN_CLIP_SHADERS_NOT_ALLOWED ||
+		    setting == PlayerOptions.ClipShaderValue.DISABLED) {
 			Destroy(gameObject);
 		} else {
 			if (setting == PlayerOptions.ClipShaderValue.ENABLED) {

@@ -67,20 +67,20 @@ public class BridgeTests
         Assert.NotEqual(pose, orbiter.transform.rotation);
         Assert.NotEqual(orbit, orbiter.orbit.rotation);
 
-        MainMenuPanel store = GameObject.Find("panel_store").GetComponent<MainMenuPanel>();
-        Assert.False(UICamera.Click(GameObject.Find("screen_store/panel_store/Back")));
+        MainMenuPanel store = GameObject.Find("screen_store/Panel").GetComponent<MainMenuPanel>();
+        Assert.False(UICamera.Click(GameObject.Find("screen_store/Panel/Back")));
         Assert.True(UICamera.Click(GameObject.Find("button_store")));
         Host.Run(0.5f, 0.1f);
         Assert.True(store.hasFocus);
         Assert.True(store.cameraAnimTarget.IsPlaying("StoreButton"));
         Assert.False(GameObject.Find("button_store").collider.enabled);
-        Assert.True(UICamera.Click(GameObject.Find("screen_store/panel_store/Back")));
+        Assert.True(UICamera.Click(GameObject.Find("screen_store/Panel/Back")));
         Assert.False(store.hasFocus);
         Assert.True(GameObject.Find("button_store").collider.enabled);
 
         GameObject prompt = Dialogs.GetChild(0).gameObject;
         Assert.Equal("VersionPrompt(Clone)", prompt.name);
-        MainMenuPanel map = GameObject.Find("screen_map/panel_map").GetComponent<MainMenuPanel>();
+        MainMenuPanel map = GameObject.Find("screen_map/Panel").GetComponent<MainMenuPanel>();
         UICamera.Click(GameObject.Find("button_play"));
         Host.Run(0.5f, 0.1f);
         Assert.True(map.hasFocus);
