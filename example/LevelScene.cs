@@ -23,7 +23,8 @@ public static class LevelScene
     /// <summary>
     /// One open field: raiders come in from the west, seek the goal in the middle and leave by
     /// the exit in the south-west; a civilian waits in the north, out of the raiders' sight, and
-    /// the jar, which only a DEFEND_ITEM game puts at stake, stands by the goal.
+    /// the jar, which only a DEFEND_ITEM game puts at stake, stands by the goal. The scenery carries
+    /// the graphics settings and the objects they act on; level02 suggests an upgrade.
     /// </summary>
     public static void Build(string sceneName)
     {
@@ -68,5 +69,12 @@ public static class LevelScene
         jarSpawner.spawnLocation = jarSpot.transform;
 
         Place("CivilianSpot", new Vector3(20, 0, 90)).AddComponent<SpawnCharacter>().prefabToSpawn = "civilian1_male";
+
+        if (sceneName == "level02")
+        {
+            IngameUpgradeSuggestion suggestion = Place("UpgradeSuggestion", Vector3.zero).AddComponent<IngameUpgradeSuggestion>();
+            suggestion.upgradeKey = "range";
+            suggestion.description = "Longer range keeps the raiders off the refinery";
+        }
     }
 }

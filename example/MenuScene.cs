@@ -21,12 +21,21 @@ public static class MenuScene
     }
 
     /// <summary>
-    /// The first scene: its ExpansionDownloadManager asks the Android side whether the expansion
+    /// The first scene: the store handler, and the ExpansionDownloadManager that asks the Android side whether the expansion
     /// file must be downloaded and, when it need not, loads "mainmenu".
     /// </summary>
     public static void Boot()
     {
+        StoreHandler();
         new GameObject("Boot").AddComponent<ExpansionDownloadManager>();
+    }
+
+    /// <summary>
+    /// The first scene's "AppStoreHandler", which keeps itself across scenes.
+    /// </summary>
+    public static void StoreHandler()
+    {
+        if (AppStoreInterface.Instance == null) new GameObject("AppStoreHandler").AddComponent<AppStoreInterface>();
     }
 
     /// <summary>

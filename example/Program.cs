@@ -106,7 +106,13 @@ public static class Program
         GameState.Instance.WaveStarted += wave => report("Wave " + wave + " started at " + Time.time.ToString("F1") + "s");
         GameState.Instance.WaveEnded += wave => report("Wave " + wave + " ended at " + Time.time.ToString("F1") + "s");
         GameState.Instance.RaiderCreatedNotification += raider => report(raider.name + " comes in at " + raider.transform.position);
-        for (float t = 0; t < seconds && GameType.Instance.GameResults == null; t += 0.05f) Host.Step(0.05f);
+        for (float t = 0; t < seconds && GameType.Instance.GameResults == null; t += 0.05f)
+        {
+            Host.Step(0.05f);
+            InGameUpsell upsell = (InGameUpsell)Object.FindObjectOfType(typeof(InGameUpsell));
+            if (upsell != null && upsell.cancelButton.collider.enabled && UICamera.Click(upsell.cancelButton.gameObject))
+                report("Declined the offer: " + upsell.titleLabel.text);
+        }
         return GameType.Instance.GameResults;
     }
 
@@ -117,6 +123,7 @@ public static class Program
     public static void Start(string level, GameType.MODE mode, GameType.DURATION duration, GameType.DIFFICULTY difficulty)
     {
         Host.SceneLoader = LoadScene;
+        MenuScene.StoreHandler();
         GameType gameType = GameType.Instance;
         Host.Step(0.02f);
 

@@ -166,6 +166,7 @@ public class InGameUpgrade: MonoBehaviour {
 		foreach (Collider collider in colliders) {
 			collider.enabled = true;
 		}
+		upgradeButtonExt.EnabledState = creditDeficit == 0;
 
 		Time.timeScale = 0.0f;
 	}

@@ -50,3 +50,85 @@ public class PauseTests
         Assert.Empty(Host.Errors);
     }
 }
+
+public class InGameStoreTests
+{
+    static T Find<T>() where T : Object { return (T)Object.FindObjectOfType(typeof(T)); }
+
+    static T Cell<T>(int index) where T : Component
+    {
+        return Find<InGameStoreDialog>().itemRoot.transform.Find("cell_" + index).GetComponent<T>();
+    }
+
+    [Fact]
+    public void TheStoreSellsSuppliesForCreditsWhilePausedAndSendsInAppOffersToBilling()
+    {
+        Fresh.Device();
+        PlayerProfile.Profile.AddVirtualCurrency(50);
+        Program.Start("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY);
+        Host.Run(0.5f, 0.1f);
+
+        HudInterface.Instance.showStrikeTeamPurchase();
+        Assert.True(UICamera.Click(GameObject.Find("HUD/UIAnchor/InGamePurchaseStrikeTeams(Clone)/AddStrikes")));
+        Host.Run(0.5f, 0.1f);
+        Assert.Equal(0f, Time.timeScale);
+        InGameStoreDialog store = Find<InGameStoreDialog>();
+        Assert.Contains("Strikes", store.titleLabel.text);
+        Assert.Contains("50 Credits", store.creditsLabel.text);
+        InGameStoreSupplyCell one = Cell<InGameStoreSupplyCell>(1), three = Cell<InGameStoreSupplyCell>(2), fifty = Cell<InGameStoreSupplyCell>(3);
+        Assert.Equal("Strike Team", one.titleLabel.text);
+        Assert.Contains("30 C", one.costLabel.text);
+        Assert.Contains("- 0 -", one.quantityLabel.text);
+        Assert.False(three.buyButton.GetComponent<UIImageButtonExt>().EnabledState);
+
+        Assert.True(UICamera.Click(one.buyButton.gameObject));
+        Assert.Equal(20, PlayerProfile.Profile.VirtualCurrencyBalance);
+        Assert.Equal(1, PlayerProfile.Profile.StrikeTeamMissionBalance);
+        Assert.Contains("- 1 -", one.quantityLabel.text);
+        Assert.Contains("20 Credits", store.creditsLabel.text);
+        Assert.False(UICamera.Click(one.buyButton.gameObject));
+
+        Assert.True(UICamera.Click(fifty.buyButton.gameObject));
+        Assert.Equal(1, PlayerProfile.Profile.StrikeTeamMissionBalance);
+        Assert.Contains(AndroidJava.Flurry.events, e => e[0] == "Store.PurchaseResult" && e[2] == "cancelled");
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void TheUpsellOffersALockedUpgradeAndBuysItsBillOfMaterialsOrAsksForTheDeficit()
+    {
+        Fresh.Device();
+        Program.Start("level02", GameType.MODE.DEFEND_ITEM, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY);
+        Host.Run(1f, 0.1f);
+        InGameUpsell upsell = Find<InGameUpsell>();
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(UICamera.Click(upsell.upgradeButton.gameObject));
+        Host.Run(1.5f, 0.1f);
+
+        InGameUpgrade upgrade = Find<InGameUpgrade>();
+        Assert.Equal(2, upgrade.gridList.transform.childCount);
+        Assert.Equal("250", upgrade.costLabel.text);
+        Assert.False(UICamera.Click(upgrade.upgradeButton.gameObject));
+        Assert.True(UICamera.Click(upgrade.moreCreditsButton.gameObject));
+        Host.Step(0.1f);
+        InGameCredits credits = Find<InGameCredits>();
+        Assert.Equal("500 Credits", credits.offerTitleLabel.text);
+        Assert.True(UICamera.Click(credits.moreCreditsButton.gameObject));
+        Assert.Equal(0, PlayerProfile.Profile.VirtualCurrencyBalance);
+        UICamera.Click(credits.cancelButton.gameObject);
+        Host.Run(1.5f, 0.1f);
+
+        PlayerProfile.Profile.AddVirtualCurrency(300);
+        Assert.True(UICamera.Click(upgrade.upgradeButton.gameObject));
+        Host.Step(0.1f);
+        Assert.True(PlayerProfile.Profile.IsUpgradeUnlocked("range"));
+        Assert.True(PlayerProfile.Profile.IsUpgradeUnlocked("armor"));
+        Assert.Equal(50, PlayerProfile.Profile.VirtualCurrencyBalance);
+        Assert.Equal(1f, Time.timeScale);
+
+        Application.LoadLevel("level02");
+        Host.Run(2f, 0.1f);
+        Assert.Null(Find<InGameUpsell>());
+        Assert.Empty(Host.Errors);
+    }
+}
