@@ -239,3 +239,29 @@ public class BridgeTests
         Assert.Empty(Host.Errors);
     }
 }
+
+public class TrophiesTests
+{
+    [Fact]
+    public void TrophiesWonInPlayShowUnlockedWithTheirDateAndHiddenOrSecretOnesAsTheyMust()
+    {
+        Fresh.Device();
+        Program.Play("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY, 120f, _ => { });
+        Application.LoadLevel("mainmenu");
+        Host.Run(0.3f, 0.1f);
+        Assert.True(UICamera.Click(GameObject.Find("button_trophies")));
+        Host.Run(0.5f, 0.1f);
+
+        TrophyCell[] cells = GameObject.Find("screen_trophies/Panel/panel_trophies/List").GetComponentsInChildren<TrophyCell>();
+        Assert.Equal(5, cells.Length);
+        TrophyCell won = System.Array.Find(cells, c => c.titleLabel.text == "Outpost");
+        Assert.Equal("Unlocked " + System.DateTime.Now.ToString(Trophies.datePatt) + "!", won.unlockedLabel.text);
+        TrophyCell locked = System.Array.Find(cells, c => c.titleLabel.text == "Refinery");
+        Assert.Equal(Color.grey, locked.titleLabel.color);
+        Assert.True(locked.unlockedLabel == null);
+        TrophyCell secret = System.Array.Find(cells, c => c.titleLabel.text == "?");
+        Assert.Equal("It's a secret!", secret.descriptionLabel.text);
+        Assert.DoesNotContain(cells, c => c.titleLabel.text == "Horde Master");
+        Assert.Empty(Host.Errors);
+    }
+}
