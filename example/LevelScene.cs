@@ -13,7 +13,7 @@ public static class LevelScene
         return go;
     }
 
-    static GameObject Spawn(string prefab, string name)
+    internal static GameObject Spawn(string prefab, string name)
     {
         GameObject go = (GameObject)Object.Instantiate(Resources.Load(prefab));
         go.name = name;
@@ -59,8 +59,11 @@ public static class LevelScene
         spawnpoint.team = (Team)Resources.Load("RaiderTeam");
         spawnpoint.waveDefinitions = new System.Collections.Generic.List<Spawnpoint.WaveConfiguration>();
         foreach (string waves in new[] { "", "Skull" })
-            if (Resources.Load(sceneName + waves + "Modes") != null)
-                spawnpoint.waveDefinitions.Add(new Spawnpoint.WaveConfiguration { modes = (ModePairList)Resources.Load(sceneName + waves + "Modes"), waves = (WaveCollection)Resources.Load(sceneName + waves + "Waves") });
+        {
+            ModePairList modes = (ModePairList)Resources.Load(sceneName + waves + "Modes");
+            if (modes != null)
+                spawnpoint.waveDefinitions.Add(new Spawnpoint.WaveConfiguration { modes = modes, waves = (WaveCollection)Resources.Load(sceneName + waves + "Waves") });
+        }
         spawn.SetActive(true);
 
         GameObject jarSpot = Place("JarSpawner", new Vector3(5, 0, 5));

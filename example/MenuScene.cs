@@ -5,12 +5,7 @@ using UnityEngine;
 
 public static class MenuScene
 {
-    static GameObject Spawn(string prefab)
-    {
-        GameObject go = (GameObject)Object.Instantiate(Resources.Load(prefab));
-        go.name = prefab;
-        return go;
-    }
+    static GameObject Spawn(string prefab) { return LevelScene.Spawn(prefab, prefab); }
 
     static Transform Attach(GameObject parent, string name, Vector3 localPosition)
     {
@@ -21,8 +16,8 @@ public static class MenuScene
     }
 
     /// <summary>
-    /// The first scene: the store handler, and the ExpansionDownloadManager that asks the Android side whether the expansion
-    /// file must be downloaded and, when it need not, loads "mainmenu".
+    /// The first scene: the store handler, and the ExpansionDownloadManager that asks the Android
+    /// side whether the expansion file must be downloaded and, when it need not, loads "mainmenu".
     /// </summary>
     public static void Boot()
     {
