@@ -62,7 +62,7 @@ public static class MenuScene
             panel.cameraPan = rig.GetComponentInChildren<CameraPan>();
             if (panel is MapMenuPanel) orbiter.mapPanel = (MapMenuPanel)panel;
             if (screen == "store") orbiter.storePanel = panel;
-            if (screen == "options" || screen == "trophies") Spawn("panel_" + screen).transform.parent = panel.transform;
+            if (screen == "options" || screen == "trophies" || screen == "store") Spawn("panel_" + screen).transform.parent = panel.transform;
         }
 
         GameObject graphics = new GameObject("GraphicsSettings");

@@ -75,9 +75,14 @@ public class EarnPanel : MonoBehaviour {
 	}
 
 	void purchaseFailed(string error) {
+		purchaseCancelled(error);
 	}
 
 	void purchaseCancelled(string error) {
+		UIButtonPurchaseCredits[] buttons = FindObjectsOfType(typeof(UIButtonPurchaseCredits)) as UIButtonPurchaseCredits[];
+		foreach (UIButtonPurchaseCredits button in buttons) {
+			button.purchaseNotMade(error);
+		}
 	}
 	#endregion
 

@@ -236,7 +236,8 @@ public class PlayerProfile {
 	}
 
 	/// <summary>
-	/// Records a purchase the store has confirmed, and tells whether it was the player's first.
+	/// Records a purchase the store has confirmed, delivers its credits or supplies, and tells
+	/// whether it was the player's first.
 	/// </summary>
 	public bool AddInAppPurchase(string productIdentifier) {
 		bool isFirstPurchase = inAppPurchases.Count == 0;
@@ -244,6 +245,9 @@ public class PlayerProfile {
 		int count = 0;
 		inAppPurchases.TryGetValue(key, out count);
 		inAppPurchases[key] = count + 1;
+		if (!credits.UnlockCredit(key)) {
+			supplies.PurchaseSupplyOffer(key);
+		}
 		Flush();
 		CheckForGoldUpgrade();
 		return isFirstPurchase;

@@ -1,7 +1,8 @@
 /*
  * Purchase button for an EarnPanel row; item and earnPanel must be set before any click. A click
  * passes item to the panel, disables the button and fades its label from white to grey over half a
- * second. A matching purchaseSuccessful re-enables the button, shows "ADDED" and removes the fade.
+ * second. A matching purchaseSuccessful re-enables the button, shows "ADDED" and removes the fade;
+ * a matching purchaseNotMade brings the button back with its buy text.
  */
 using UnityEngine;
 
@@ -29,6 +30,20 @@ public class UIButtonPurchaseCredits : MonoBehaviour {
 		{
 			imageButton.EnabledState = true;
 			label.text = "ADDED";
+			Destroy(label.gameObject.GetComponent<TweenColor>());
+		}
+	}
+	
+	/// <summary>
+	/// A matching purchase that failed or was cancelled brings the button back as it was.
+	/// </summary>
+	public void purchaseNotMade(string productIdentifier)
+	{
+		if(productIdentifier.ToLower().CompareTo(item.ToLower()) == 0)
+		{
+			imageButton.EnabledState = true;
+			label.text = buyText;
+			label.color = Color.white;
 			Destroy(label.gameObject.GetComponent<TweenColor>());
 		}
 	}

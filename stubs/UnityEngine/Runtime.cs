@@ -324,6 +324,12 @@ namespace UnityEngine
         internal static void Reset()
         {
             foreach (GameObject go in Objects.ToArray())
+                foreach (Component c in go.components.ToArray())
+                {
+                    MonoBehaviour b = c as MonoBehaviour;
+                    if (b != null && !b.destroyed && b.awoken && b.enabled && go.activeInHierarchy) Message(b, "OnDisable");
+                }
+            foreach (GameObject go in Objects.ToArray())
             {
                 foreach (Component c in go.components) c.destroyed = true;
                 go.destroyed = true;

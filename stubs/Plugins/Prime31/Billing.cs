@@ -1,14 +1,19 @@
 // Plain stand-in for Prime31's Google Play billing plug-in (a store that can't be reached here):
 // billing reports itself supported, and every purchase is cancelled, so nothing is ever paid for;
 // restoring restores nothing. The native side's answers arrive through IABAndroidManager, as the
-// plug-in's Java side would send them. Own code, written from the game's calls.
+// plug-in's Java side would send them, a purchase's answer on the next frame. Own code, written
+// from the game's calls.
 using System;
+using UnityEngine;
 
 public static class IABAndroid
 {
 	public static void init(string publicKey) { IABAndroidManager.billingSupported(true); }
 
-	public static void purchaseProduct(string productId) { IABAndroidManager.purchaseCancelled(productId); }
+	public static void purchaseProduct(string productId)
+	{
+		new GameObject("IABAndroidAnswer").AddComponent<IABAndroidAnswer>().productId = productId;
+	}
 
 	public static void restoreTransactions() { }
 
@@ -31,5 +36,16 @@ public static class IABAndroidManager
 	internal static void purchaseCancelled(string productId)
 	{
 		if (purchaseCancelledEvent != null) purchaseCancelledEvent(productId, "");
+	}
+}
+
+public class IABAndroidAnswer : MonoBehaviour
+{
+	public string productId;
+
+	void Update()
+	{
+		IABAndroidManager.purchaseCancelled(productId);
+		Destroy(gameObject);
 	}
 }
