@@ -80,7 +80,7 @@ public class BridgeTests
 
         GameObject prompt = Dialogs.GetChild(0).gameObject;
         Assert.Equal("VersionPrompt(Clone)", prompt.name);
-        MainMenuPanel map = GameObject.Find("screen_map/Panel").GetComponent<MainMenuPanel>();
+        MainMenuPanel map = GameObject.Find("screen_map/Screen_Map").GetComponent<MainMenuPanel>();
         UICamera.Click(GameObject.Find("button_play"));
         Host.Run(0.5f, 0.1f);
         Assert.True(map.hasFocus);

@@ -26,7 +26,7 @@ public class LevelPlayTests
         Assert.Equal(20, profile.VirtualCurrencyBalance);
         Assert.True(profile.IsTrophyUnlocked("level01"));
         Assert.True(profile.IsTrophyUnlocked("5stars"));
-        Assert.True(profile.IsUpgradeUnlocked("level02_unlock"));
+        Assert.True(profile.IsUpgradeUnlocked("level02"));
         Assert.Equal(1, PlayerProfile.ActiveCampaign.getCampaignRecord("level01", GameType.MODE.COLLECT_RESOURCES).gameWins);
 
         EndGameSummary summary = Summary();
