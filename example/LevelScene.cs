@@ -43,6 +43,7 @@ public static class LevelScene
         GameObject state = new GameObject("GameState");
         GameState gameState = state.AddComponent<GameState>();
         gameState.playerTeam = (Team)Resources.Load("HumanTeam");
+        gameState.savedObjectPrefabs = (ObjectReferenceList)Resources.Load("SavedObjectPrefabs");
         gameState.firstWaveDelay = 2;
         gameState.waveInterval = 3;
 

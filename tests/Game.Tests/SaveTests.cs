@@ -1,0 +1,84 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class SaveTests
+{
+    static T Find<T>() where T : Object { return (T)Object.FindObjectOfType(typeof(T)); }
+
+    static string[] Units()
+    {
+        return Object.FindObjectsOfType(typeof(Character)).Concat(Object.FindObjectsOfType(typeof(ResourceCollectable)))
+            .Select(c => ((Component)c).name + "@" + ((Component)c).transform.position).OrderBy(s => s).ToArray();
+    }
+
+    static string Roster()
+    {
+        var roster = (System.Collections.Generic.List<HumanIdentity>)typeof(GameType).GetField("recruitRoster", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GameType.Instance);
+        return string.Join(",", roster.Select(h => h.firstName));
+    }
+
+    static void ReturnToTheBridgeAndResume()
+    {
+        UICamera.Click(GameObject.Find("HUD/Pause"));
+        Host.Step(0.1f);
+        UICamera.Click(Find<PauseRadialMenu>().transform.Find("Bridge").gameObject);
+        Host.Run(0.3f, 0.1f);
+        Assert.True(UICamera.Click(GameObject.Find("button_play")));
+        Host.Run(0.5f, 0.1f);
+        UICamera.Click(Find<ResumePanel>().resumeButton.gameObject);
+        for (int i = 0; i < 50 && Application.loadedLevelName != "level01"; i++) Host.Step(0.1f);
+        Host.Step(0.01f);
+    }
+
+    [Fact]
+    public void ALevelLeftForTheBridgeResumesWhereItWasAndPlaysOnToAnEnd()
+    {
+        Fresh.Device();
+        Program.Start("level01", GameType.MODE.DEFEND_ITEM, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY);
+        Host.Run(8f, 0.1f);
+        int wave = GameState.Instance.Wave;
+        string[] units = Units();
+        string roster = Roster();
+        Assert.Contains(units, u => u.StartsWith("Raider1"));
+        Assert.Contains(units, u => u.StartsWith("ResourceCollectable"));
+
+        ReturnToTheBridgeAndResume();
+        Assert.Equal(wave, GameState.Instance.Wave);
+        Assert.Equal(units, Units());
+        Assert.Equal(roster, Roster());
+        Assert.True(GameState.Instance.IsTicking);
+
+        for (int i = 0; i < 3000 && GameType.Instance.GameResults == null; i++) Host.Step(0.05f);
+        Assert.NotNull(GameType.Instance.GameResults);
+        Assert.False(GameType.CheckForSavedGame("level01"));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void ASaveThatCannotBeReadStartsANewGame()
+    {
+        string device = Fresh.Device();
+        Program.Start("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY);
+        Host.Run(8f, 0.1f);
+        Assert.True(GameState.Instance.Wave > 0);
+        HudInterface.Instance.ExitGame();
+        foreach (string save in Directory.GetFiles(device, "level01.save*", SearchOption.AllDirectories)) File.WriteAllText(save, "not a save");
+        Host.Run(0.3f, 0.1f);
+
+        ReturnToTheBridgeAndResumeFromTheBridge();
+        Assert.Equal(0, GameState.Instance.Wave);
+        Assert.DoesNotContain(Units(), u => u.StartsWith("Raider1"));
+        Assert.Empty(Host.Errors);
+    }
+
+    static void ReturnToTheBridgeAndResumeFromTheBridge()
+    {
+        Assert.True(UICamera.Click(GameObject.Find("button_play")));
+        Host.Run(0.5f, 0.1f);
+        UICamera.Click(Find<ResumePanel>().resumeButton.gameObject);
+        for (int i = 0; i < 50 && Application.loadedLevelName != "level01"; i++) Host.Step(0.1f);
+        Host.Step(0.01f);
+    }
+}
