@@ -21,14 +21,35 @@ public static class LevelScene
     }
 
     /// <summary>
+    /// A spawnpoint with the scene's wave configurations of the given sets, where their assets exist.
+    /// </summary>
+    static void AddSpawnpoint<T>(string name, Vector3 position, string team, string sceneName, params string[] sets) where T : Spawnpoint
+    {
+        GameObject spawn = Place(name, position);
+        spawn.SetActive(false);
+        Spawnpoint spawnpoint = spawn.AddComponent<T>();
+        spawnpoint.team = (Team)Resources.Load(team);
+        spawnpoint.waveDefinitions = new System.Collections.Generic.List<Spawnpoint.WaveConfiguration>();
+        foreach (string waves in sets)
+        {
+            ModePairList modes = (ModePairList)Resources.Load(sceneName + waves + "Modes");
+            if (modes != null)
+                spawnpoint.waveDefinitions.Add(new Spawnpoint.WaveConfiguration { modes = modes, waves = (WaveCollection)Resources.Load(sceneName + waves + "Waves") });
+        }
+        spawn.SetActive(true);
+    }
+
+    /// <summary>
     /// One open field: raiders come in from the west, seek the goal in the middle and leave by
-    /// the exit in the south-west; a civilian waits in the north, out of the raiders' sight, and
-    /// the jar, which only a DEFEND_ITEM game puts at stake, stands by the goal. The scenery carries
-    /// the graphics settings and the objects they act on; level02 suggests an upgrade.
+    /// the exit in the south-west; the recruits wait in the north, out of the raiders' sight, with
+    /// crates to gather on either side and a waypoint to the east; in a DEFEND_PEOPLE game runners
+    /// break out near the exit; the jar, which only a DEFEND_ITEM game puts at stake, stands by the
+    /// goal. The camera is held to the field. The scenery carries the graphics settings and the
+    /// objects they act on; level02 suggests an upgrade.
     /// </summary>
     public static void Build(string sceneName)
     {
-        GameObject ground = Place("Ground", new Vector3(0, -1, 0), layer: Layers.TERRAIN);
+        GameObject ground = Place("Ground", new Vector3(0, -1, 0), layer: Layers.PATH);
         ground.AddComponent<BoxCollider>().size = new Vector3(240, 2, 240);
 
         GameObject pathfinder = new GameObject("A*");
@@ -37,7 +58,7 @@ public static class LevelScene
         astar.width = 60;
         astar.depth = 60;
         astar.nodeSize = 4;
-        astar.groundMask = Layers.MASK_TERRAIN;
+        astar.groundMask = Layers.MASK_TERRAIN | Layers.MASK_PATH;
         pathfinder.SetActive(true);
 
         GameObject state = new GameObject("GameState");
@@ -50,29 +71,29 @@ public static class LevelScene
         Spawn("CameraRig", "CameraRig");
         Spawn("LevelScenery", "Scenery");
         Spawn("HUD", "HUD");
+        state.AddComponent<AICivilianCoordinator>();
 
-        Place("Goal", new Vector3(0, 0, 0), "Goal").AddComponent<Goal>();
-        Place("Exit", new Vector3(-80, 0, -60), "Exit").AddComponent<Exit>();
+        Spawn("Goal", "Goal");
+        Spawn("Exit", "Exit").transform.position = new Vector3(-80, 0, -60);
+        Spawn("Waypoint", "Waypoint").transform.position = new Vector3(60, 0, 60);
 
-        GameObject spawn = Place("Spawnpoint", new Vector3(-100, 0, 0));
-        spawn.SetActive(false);
-        Spawnpoint spawnpoint = spawn.AddComponent<Spawnpoint>();
-        spawnpoint.team = (Team)Resources.Load("RaiderTeam");
-        spawnpoint.waveDefinitions = new System.Collections.Generic.List<Spawnpoint.WaveConfiguration>();
-        foreach (string waves in new[] { "", "Skull" })
-        {
-            ModePairList modes = (ModePairList)Resources.Load(sceneName + waves + "Modes");
-            if (modes != null)
-                spawnpoint.waveDefinitions.Add(new Spawnpoint.WaveConfiguration { modes = modes, waves = (WaveCollection)Resources.Load(sceneName + waves + "Waves") });
-        }
-        spawn.SetActive(true);
+        AddSpawnpoint<Spawnpoint>("Spawnpoint", new Vector3(-100, 0, 0), "RaiderTeam", sceneName, "", "Skull");
+        AddSpawnpoint<CivilianSpawnpoint>("RunnerSpawnpoint", new Vector3(-55, 0, -85), "HumanTeam", sceneName, "Runner");
 
         GameObject jarSpot = Place("JarSpawner", new Vector3(5, 0, 5));
         ResourceSpawner jarSpawner = jarSpot.AddComponent<ResourceSpawner>();
         jarSpawner.type = (ResourceCollectableDefinition)Resources.Load("TheJar_Collectable");
         jarSpawner.spawnLocation = jarSpot.transform;
 
-        Place("CivilianSpot", new Vector3(20, 0, 90)).AddComponent<SpawnCharacter>().prefabToSpawn = "civilian1_male";
+        foreach (Vector3 spot in new[] { new Vector3(20, 0, 90), new Vector3(30, 0, 90) })
+            Place("CivilianSpot", spot).AddComponent<SpawnCharacter>().prefabToSpawn = "civilian1_male";
+        foreach (Vector3 field in new[] { new Vector3(40, 0, 60), new Vector3(-30, 0, 70) })
+        {
+            GameObject crates = Place("CrateSpawner", field);
+            ResourceSpawner spawner = crates.AddComponent<ResourceSpawner>();
+            spawner.type = (ResourceCollectableDefinition)Resources.Load("ResourceCrate_Generic");
+            spawner.spawnLocation = crates.transform;
+        }
 
         if (sceneName == "level02")
         {

@@ -338,9 +338,9 @@ public class GameState : MonoBehaviour, IPersistent
 	}
 
 	/// <summary>
-	/// A civilian brought a collectable home: a skull counts towards victory, and an upgrade,
-	/// supply or credit collectable unlocks what its key names. Plain resources are credited by the
-	/// civilian itself.
+	/// A civilian brought a collectable home: plain resources are credited to the balance, a
+	/// skull counts towards victory, and an upgrade, supply or credit collectable unlocks what its
+	/// key names.
 	/// </summary>
 	public void RedeemCollectable(GameObject collectableObject) {
 		ResourceCollectable collectable = collectableObject.GetComponent<ResourceCollectable>();
@@ -348,6 +348,9 @@ public class GameState : MonoBehaviour, IPersistent
 			return;
 		}
 		switch (collectable.collectableType) {
+		case ResourceCollectable.COLLECTABLE_TYPE.RESOURCES:
+			creditPlayerResources(collectable.VALUE);
+			break;
 		case ResourceCollectable.COLLECTABLE_TYPE.SCALP:
 			if (ScalpRedeemedNotification != null) { ScalpRedeemedNotification(); }
 			break;

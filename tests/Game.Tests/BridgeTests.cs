@@ -19,7 +19,7 @@ public class BridgeTests
     /// <summary>The player's way back to the bridge after a game: the summary's map button.</summary>
     static int WinALevelAndReturn()
     {
-        Program.Play("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY, 120f, _ => { });
+        Program.Play("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY, 120f, Fresh.HoldCiviliansHome);
         Host.Step(0.05f);
         int balance = PlayerProfile.Profile.VirtualCurrencyBalance;
         UICamera.Click(Find<EndGameSummary>().mapButton.gameObject);
@@ -246,7 +246,7 @@ public class TrophiesTests
     public void TrophiesWonInPlayShowUnlockedWithTheirDateAndHiddenOrSecretOnesAsTheyMust()
     {
         Fresh.Device();
-        Program.Play("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY, 120f, _ => { });
+        Program.Play("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY, 120f, Fresh.HoldCiviliansHome);
         Application.LoadLevel("mainmenu");
         Host.Run(0.3f, 0.1f);
         Assert.True(UICamera.Click(GameObject.Find("button_trophies")));

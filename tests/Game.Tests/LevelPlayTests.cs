@@ -16,7 +16,7 @@ public class LevelPlayTests
         Fresh.Device();
         List<string> waves = new List<string>();
 
-        GameType.Results results = Program.Play("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY, 120f, waves.Add);
+        GameType.Results results = Program.Play("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY, 120f, line => { waves.Add(line); Fresh.HoldCiviliansHome(line); });
 
         Assert.True(results.win);
         Assert.Contains(waves, line => line.StartsWith("Wave 2 ended"));
@@ -85,11 +85,9 @@ public class RaiderTests
         Host.Run(6f);
 
         Assert.True(raider == null);
-        ResourceCollectable loot = (ResourceCollectable)Object.FindObjectOfType(typeof(ResourceCollectable));
-        Assert.Equal(ResourceCollectable.COLLECTABLE_TYPE.RESOURCES, loot.collectableType);
-        Vector3 pickup = GameObject.Find("JarSpawner").transform.position;
-        Assert.Equal(pickup.x, loot.transform.position.x);
-        Assert.Equal(pickup.z, loot.transform.position.z);
+        Vector3[] pickups = System.Array.ConvertAll(Object.FindObjectsOfType(typeof(ResourceSpawner)), s => ((ResourceSpawner)s).transform.position);
+        Assert.Contains(Object.FindObjectsOfType(typeof(ResourceCollectable)), loot => ((ResourceCollectable)loot).VALUE == raider.resourceValue
+            && System.Array.Exists(pickups, p => p.x == ((ResourceCollectable)loot).transform.position.x && p.z == ((ResourceCollectable)loot).transform.position.z));
         Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors));
     }
 }

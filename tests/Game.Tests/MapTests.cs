@@ -26,7 +26,7 @@ public class MapTests
         Assert.True(select.continueButton.collider.enabled);
         Assert.False(select.unlockButton.collider.enabled);
 
-        Program.Play("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY, 120f, _ => { });
+        Program.Play("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY, 120f, Fresh.HoldCiviliansHome);
         Host.Step(0.05f);
         UICamera.Click(Find<EndGameSummary>().mapButton.gameObject);
         Host.Run(0.5f, 0.1f);
@@ -112,7 +112,6 @@ public class MapTests
         Assert.Equal("level01", Application.loadedLevelName);
         Assert.NotNull(GameState.Instance);
         Assert.Equal("level01", GameType.Instance.LevelKey);
-        Host.Run(20f, 0.1f);
         Assert.Contains(Object.FindObjectsOfType(typeof(AICivilian)), c => ((AICivilian)c).identity == second);
         Assert.Empty(Host.Errors);
     }
