@@ -65,6 +65,7 @@ public static class LevelScene
         GameState gameState = state.AddComponent<GameState>();
         gameState.playerTeam = (Team)Resources.Load("HumanTeam");
         gameState.savedObjectPrefabs = (ObjectReferenceList)Resources.Load("SavedObjectPrefabs");
+        gameState.startingResources = 100;
         gameState.firstWaveDelay = 2;
         gameState.waveInterval = 3;
 
@@ -76,6 +77,9 @@ public static class LevelScene
         Spawn("Goal", "Goal");
         Spawn("Exit", "Exit").transform.position = new Vector3(-80, 0, -60);
         Spawn("Waypoint", "Waypoint").transform.position = new Vector3(60, 0, 60);
+        Vector3[] sites = { new Vector3(-50, 0, 16), new Vector3(-30, 0, -16), new Vector3(16, 0, 16), new Vector3(-10, 0, -40) };
+        for (int i = 0; i < sites.Length; i++) Spawn("BuildSite", "BuildSite" + (i + 1)).transform.position = sites[i];
+        Spawn("CommandSite", "CommandSite").transform.position = new Vector3(24, 0, 48);
 
         AddSpawnpoint<Spawnpoint>("Spawnpoint", new Vector3(-100, 0, 0), "RaiderTeam", sceneName, "", "Skull");
         AddSpawnpoint<CivilianSpawnpoint>("RunnerSpawnpoint", new Vector3(-55, 0, -85), "HumanTeam", sceneName, "Runner");

@@ -18,6 +18,7 @@ namespace UnityEngine
         public string functionName;
         public string stringParameter;
         public float floatParameter;
+        public int intParameter;
     }
 
     public class AnimationClip : Object
@@ -56,7 +57,7 @@ namespace UnityEngine
             if (clip != null)
                 foreach (AnimationEvent e in clip.events.ToArray())
                     if ((e.time > before && e.time <= time) || (before == 0f && e.time == 0f && time > 0f))
-                        owner.gameObject.SendMessage(e.functionName, e.stringParameter ?? (object)e.floatParameter, SendMessageOptions.DontRequireReceiver);
+                        owner.gameObject.SendMessage(e.functionName, e.stringParameter ?? (e.intParameter != 0 ? e.intParameter : (object)e.floatParameter), SendMessageOptions.DontRequireReceiver);
             if (time < length || length <= 0f) return;
             switch (Wrap)
             {

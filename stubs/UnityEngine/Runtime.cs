@@ -108,7 +108,10 @@ namespace UnityEngine
         {
             try
             {
-                return m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { value });
+                ParameterInfo[] parameters = m.GetParameters();
+                if (parameters.Length == 1 && value is IConvertible && parameters[0].ParameterType.IsPrimitive && value.GetType() != parameters[0].ParameterType)
+                    value = Convert.ChangeType(value, parameters[0].ParameterType);
+                return m.Invoke(target, parameters.Length == 0 ? null : new[] { value });
             }
             catch (TargetInvocationException e)
             {

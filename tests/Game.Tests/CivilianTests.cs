@@ -34,10 +34,11 @@ public class CivilianTests
     {
         Fresh.Device();
         Program.Start("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY);
-        float balance = 0;
+        Host.Step(0.05f);
+        float start = GameState.Instance.ResourceBalance, balance = start;
         GameState.Instance.ResourceCountChanged += v => balance = v;
-        for (int i = 0; i < 800 && balance == 0; i++) Host.Step(0.05f);
-        Assert.Equal(10, balance);
+        for (int i = 0; i < 800 && balance == start; i++) Host.Step(0.05f);
+        Assert.Equal(start + 10, balance);
 
         AICivilian civilian = Civilian();
         Tap(civilian.transform.position);

@@ -19,10 +19,14 @@ public class SaveTests
         return string.Join(",", roster.Select(h => h.firstName));
     }
 
-    static void ReturnToTheBridgeAndResume()
+    static void Pause()
     {
         UICamera.Click(GameObject.Find("HUD/Pause"));
         Host.Step(0.1f);
+    }
+
+    static void ReturnToTheBridgeAndResume()
+    {
         UICamera.Click(Find<PauseRadialMenu>().transform.Find("Bridge").gameObject);
         Host.Run(0.3f, 0.1f);
         Assert.True(UICamera.Click(GameObject.Find("button_play")));
@@ -37,8 +41,25 @@ public class SaveTests
     {
         Fresh.Device();
         Program.Start("level01", GameType.MODE.DEFEND_ITEM, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY);
-        Host.Run(8f, 0.1f);
+        PlayerProfile.Profile.AddVirtualCurrency(50);
+        PlayerProfile.Profile.PurchaseSupply("laser_pods_baseoffer");
+        PlayerProfile.Profile.Upgrades.UnlockLevel("minigun2", 1);
+        Host.Run(0.3f, 0.1f);
+        CivilianTests.Tap(GameObject.Find("BuildSite4").transform.position);
+        UICamera.Click(Find<TowerBuildMenu>().transform.Find("Minigun/Button").gameObject);
+        Host.Run(0.5f, 0.1f);
+        GameState.Instance.creditPlayerResources(100);
+        CivilianTests.Tap(GameObject.Find("BuildSite4").transform.position);
+        UICamera.Click(Find<TowerUpgradeMenu>().upgradeButton.gameObject);
+        Host.Run(0.5f, 0.1f);
+        CivilianTests.Tap(GameObject.Find("BuildSite4").transform.position);
+        UICamera.Click(Find<TowerUpgradeMenu>().moreMenuButton.gameObject);
+        Host.Step(0.1f);
+        UICamera.Click(Find<TowerPodMenu>().laserPodButton.gameObject);
+        Host.Run(2.5f, 0.1f);
+        Pause();
         int wave = GameState.Instance.Wave;
+        float balance = GameState.Instance.ResourceBalance;
         string[] units = Units();
         string roster = Roster();
         Assert.Contains(units, u => u.StartsWith("Raider1"));
@@ -46,6 +67,11 @@ public class SaveTests
 
         ReturnToTheBridgeAndResume();
         Assert.Equal(wave, GameState.Instance.Wave);
+        Assert.True(GameState.Instance.ResourceBalance >= balance);
+        BaseTurret tower = GameObject.Find("BuildSite4/Attach").GetComponentInChildren<BaseTurret>();
+        Assert.Equal(2, tower.GetComponent<Character>().upgradeLevel);
+        Assert.True(tower.hasLaserPod());
+        Assert.Single(Object.FindObjectsOfType(typeof(BaseTurret)));
         Assert.Equal(units, Units());
         Assert.Equal(roster, Roster());
         Assert.True(GameState.Instance.IsTicking);
@@ -63,6 +89,7 @@ public class SaveTests
         Program.Start("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY);
         Host.Run(8f, 0.1f);
         Assert.True(GameState.Instance.Wave > 0);
+        Pause();
         HudInterface.Instance.ExitGame();
         foreach (string save in Directory.GetFiles(device, "level01.save*", SearchOption.AllDirectories)) File.WriteAllText(save, "not a save");
         Host.Run(0.3f, 0.1f);
