@@ -80,6 +80,7 @@ public static class LevelScene
         Vector3[] sites = { new Vector3(-50, 0, 16), new Vector3(-30, 0, -16), new Vector3(16, 0, 16), new Vector3(-10, 0, -40) };
         for (int i = 0; i < sites.Length; i++) Spawn("BuildSite", "BuildSite" + (i + 1)).transform.position = sites[i];
         Spawn("CommandSite", "CommandSite").transform.position = new Vector3(24, 0, 48);
+        Place("DropshipRally", new Vector3(-20, 0, 30));
 
         AddSpawnpoint<Spawnpoint>("Spawnpoint", new Vector3(-100, 0, 0), "RaiderTeam", sceneName, "", "Skull");
         AddSpawnpoint<CivilianSpawnpoint>("RunnerSpawnpoint", new Vector3(-55, 0, -85), "HumanTeam", sceneName, "Runner");

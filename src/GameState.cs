@@ -53,7 +53,7 @@ public class GameState : MonoBehaviour, IPersistent
 	public ObjectReferenceList savedObjectPrefabs;
 
 	// strike teams, by the StrikeTeam indices, and weapon pods, by the PodMount indices
-	public string[] strikeTeamDropShips = { "Dropship1", "Dropship1", "Dropship1", "Dropship1", "Dropship1", "Dropship1" };
+	public string[] strikeTeamDropShips = { "CivDropship1", "Dropship1", "Dropship1", "Dropship1", "Dropship1", "Dropship1" };
 	public string[] strikeTeamUnlockKeys = { null, null, "sortie_bravo", "sortie_charlie", "sortie_delta", "sortie_echo" };
 	public int strikeTeamRechargeWaves = 3;
 	public string[] podUnlockKeys = { null, null, null };
