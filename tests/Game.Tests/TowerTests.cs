@@ -92,7 +92,7 @@ public class TowerTests
             PlayerProfile.Profile.Upgrades.UnlockLevel(kind.ToLower() + "_tower", 1);
             GameState.Instance.creditPlayerResources(100);
             GameObject tower = Build("BuildSite1", kind);
-            Assert.StartsWith("Tower_" + kind + "1", tower.name);
+            Assert.StartsWith(kind == "Missile" ? "MissileTower1" : kind + "1", tower.name);
             bool hit = false;
             for (int i = 0; i < 400 && !hit; i++)
             {
