@@ -1,5 +1,6 @@
 // The objects a level's scene would hold. Scenes are not written: when GameType loads a level,
 // the host calls Build with the scene's name and these objects are made in its place.
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class LevelScene
@@ -44,8 +45,10 @@ public static class LevelScene
     /// the exit in the south-west; the recruits wait in the north, out of the raiders' sight, with
     /// crates to gather on either side and a waypoint to the east; in a DEFEND_PEOPLE game runners
     /// break out near the exit; the jar, which only a DEFEND_ITEM game puts at stake, stands by the
-    /// goal. The camera is held to the field. The scenery carries the graphics settings and the
-    /// objects they act on; level02 suggests an upgrade.
+    /// goal. The camera is held to the field. Build sites, a command site and a dropship rally point
+    /// stand by the raiders' way; the sites and crate spawners that the tutorials look up carry
+    /// their names, each level names its tutorial, and a DEFEND_PEOPLE game shows the cover-fire hints. The scenery carries the graphics settings and
+    /// the objects they act on; level02 suggests an upgrade.
     /// </summary>
     public static void Build(string sceneName)
     {
@@ -65,6 +68,8 @@ public static class LevelScene
         GameState gameState = state.AddComponent<GameState>();
         gameState.playerTeam = (Team)Resources.Load("HumanTeam");
         gameState.savedObjectPrefabs = (ObjectReferenceList)Resources.Load("SavedObjectPrefabs");
+        gameState.tutorialPrefab = new Dictionary<string, string> { { "level01", "TutorialLevel01" }, { "level02", "TutorialLevel14" }, { "level03", "TutorialLevel15" } }.GetValueOrDefault(sceneName);
+        gameState.LevelIsPodTutorial = sceneName == "level02";
         gameState.startingResources = 100;
         gameState.firstWaveDelay = 2;
         gameState.waveInterval = 3;
@@ -77,10 +82,20 @@ public static class LevelScene
         Spawn("Goal", "Goal");
         Spawn("Exit", "Exit").transform.position = new Vector3(-80, 0, -60);
         Spawn("Waypoint", "Waypoint").transform.position = new Vector3(60, 0, 60);
-        Vector3[] sites = { new Vector3(-50, 0, 16), new Vector3(-30, 0, -16), new Vector3(16, 0, 16), new Vector3(-10, 0, -40) };
-        for (int i = 0; i < sites.Length; i++) Spawn("BuildSite", "BuildSite" + (i + 1)).transform.position = sites[i];
+        string[] siteNames = { "BuildSite1", "BuildSite2", "tr3_buildsite26", "BuildSite4", "tr3_buildsite47", "tr3_buildsite60" };
+        Vector3[] sites = { new Vector3(-50, 0, 16), new Vector3(-30, 0, -16), new Vector3(16, 0, 16), new Vector3(-10, 0, -40), new Vector3(-60, 0, -30), new Vector3(30, 0, -20) };
+        for (int i = 0; i < sites.Length; i++) Spawn("BuildSite", siteNames[i]).transform.position = sites[i];
         Spawn("CommandSite", "CommandSite").transform.position = new Vector3(24, 0, 48);
         Place("DropshipRally", new Vector3(-20, 0, 30));
+        if (GameType.Instance.Mode == GameType.MODE.DEFEND_PEOPLE)
+        {
+            ShowCoverFireHints hints = Place("CoverFireHints", Vector3.zero).AddComponent<ShowCoverFireHints>();
+            hints.hintInitialDelay = 1;
+            hints.hintRetryDelay = 1;
+            hints.runnerHint = "CoverRunner";
+            hints.doorHint = "CoverDoor";
+            hints.hintTemplate = (GameObject)Resources.Load("ObjectivesWidget");
+        }
 
         AddSpawnpoint<Spawnpoint>("Spawnpoint", new Vector3(-100, 0, 0), "RaiderTeam", sceneName, "", "Skull");
         AddSpawnpoint<CivilianSpawnpoint>("RunnerSpawnpoint", new Vector3(-55, 0, -85), "HumanTeam", sceneName, "Runner");
@@ -92,9 +107,9 @@ public static class LevelScene
 
         foreach (Vector3 spot in new[] { new Vector3(20, 0, 90), new Vector3(30, 0, 90) })
             Place("CivilianSpot", spot).AddComponent<SpawnCharacter>().prefabToSpawn = "civilian1_male";
-        foreach (Vector3 field in new[] { new Vector3(40, 0, 60), new Vector3(-30, 0, 70) })
+        foreach (KeyValuePair<string, Vector3> field in new Dictionary<string, Vector3> { { "tr3_resourcespawn_auto41", new Vector3(40, 0, 60) }, { "tr3_resourcespawn_auto98", new Vector3(-30, 0, 70) } })
         {
-            GameObject crates = Place("CrateSpawner", field);
+            GameObject crates = Place(field.Key, field.Value);
             ResourceSpawner spawner = crates.AddComponent<ResourceSpawner>();
             spawner.type = (ResourceCollectableDefinition)Resources.Load("ResourceCrate_Generic");
             spawner.spawnLocation = crates.transform;

@@ -139,7 +139,8 @@ public class TutorialLevel15 : MonoBehaviour, IPersistent
 
     protected bool ExitTriggerSatisfied()
     {
-        if (HudInterface.Instance.uiAnchor.childCount > 0) return false;
+        // the boresight overlay is itself a dialog, so it does not hold back its own step
+        if (HudInterface.Instance.uiAnchor.childCount > 0 && this.script.steps[this.currentStep].stepExitTrigger != TutorialStep.ExitTrigger.BORESIGHTED) return false;
 
         if ( this.script.steps[this.currentStep].deadmanTime > 0.0f &&
             this.deadmanTimer > this.script.steps[this.currentStep].deadmanTime )

@@ -109,6 +109,8 @@ public class CivilianTests
         }
         Assert.Equal(2, ordered.Count);
         Assert.True(GameType.Instance.GameResults.win);
+        Assert.False(PlayerHints.Instance.isHintLocked("CoverRunner"));
+        Assert.False(PlayerHints.Instance.isHintLocked("CoverDoor"));
         Assert.Empty(Host.Errors);
     }
 

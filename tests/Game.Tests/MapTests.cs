@@ -40,7 +40,7 @@ public class MapTests
         Host.Step(0.1f);
         select = Find<SelectPanel>();
         Assert.Equal("Outpost", select.titleLabel.text);
-        Assert.Equal(new[] { "Resources", "Runners", "Skulls", "The Jar" }, select.modeList.items);
+        Assert.Equal(new[] { "Resources", "Runners", "Skulls", "The Jar", "Training" }, select.modeList.items);
         Assert.Equal(new[] { "Campaign", "Horde" }, select.durationList.items);
         Assert.Equal("Runners", select.modeList.selection);
         Assert.Equal("Hold the outpost", select.descLabel.text);

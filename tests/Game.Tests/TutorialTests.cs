@@ -1,0 +1,89 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class TutorialTests
+{
+    static T Find<T>() where T : Object { return (T)Object.FindObjectOfType(typeof(T)); }
+
+    static string Objective()
+    {
+        ObjectivesWidget widget = Find<ObjectivesWidget>();
+        return widget == null ? null : widget.textLabel.text;
+    }
+
+    static void Until(System.Func<bool> done, float seconds = 20f)
+    {
+        for (float t = 0; t < seconds && !done(); t += 0.05f) Host.Step(0.05f);
+        Assert.True(done());
+    }
+
+    static void LeaveForTheBridgeAndResume()
+    {
+        UICamera.Click(GameObject.Find("HUD/Pause"));
+        Host.Step(0.1f);
+        UICamera.Click(Find<PauseRadialMenu>().transform.Find("Bridge").gameObject);
+        Host.Run(0.3f, 0.1f);
+        UICamera.Click(GameObject.Find("button_play"));
+        Host.Run(0.5f, 0.1f);
+        UICamera.Click(Find<ResumePanel>().resumeButton.gameObject);
+        for (int i = 0; i < 50 && Application.loadedLevelName != "level01"; i++) Host.Step(0.1f);
+        Host.Run(0.5f, 0.05f);
+    }
+
+    [Fact]
+    public void TheFirstTutorialWalksThePlayerFromARecruitToATowerStartsTheWavesAndOutlivesAResumeOnlyUntilItEnds()
+    {
+        Fresh.Device();
+        Program.Start("level01", GameType.MODE.TUTORIAL, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY);
+        Until(() => Objective() == "Tap a recruit");
+        Assert.False(GameState.Instance.IsTicking);
+
+        AICivilian recruit = (AICivilian)Object.FindObjectOfType(typeof(AICivilian));
+        CivilianTests.Tap(recruit.transform.position);
+        Until(() => Objective() == "Send a recruit to a crate");
+        UICamera.Click(Find<ResourceActionIcon>().gameObject);
+        Until(() => Find<TutorialInfoButton>() != null, 60f);
+        Host.Step(0.05f);
+
+        UICamera.Click(Find<TutorialInfoButton>().infoButton.gameObject);
+        Host.Step(0.05f);
+        UICamera.Click(Find<MainMenuInfo>().cancelButton.gameObject);
+        Until(() => Objective() == "Tap a build site");
+        CivilianTests.Tap(GameObject.Find("tr3_buildsite26").transform.position);
+        Until(() => Objective() == "Build a minigun");
+        UICamera.Click(Find<TowerBuildMenu>().transform.Find("Minigun/Button").gameObject);
+        Until(() => GameState.Instance.IsTicking);
+        LeaveForTheBridgeAndResume();
+        Assert.Single(Object.FindObjectsOfType(typeof(TutorialLevel01)));
+        Until(() => Find<TutorialLevel01>() == null, 60f);
+        Assert.True(GameState.Instance.Wave >= 2);
+        LeaveForTheBridgeAndResume();
+        Assert.Null(Find<TutorialLevel01>());
+        Assert.True(GameState.Instance.IsTicking);
+        Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors));
+    }
+
+    [Fact]
+    public void TheBoresightTutorialGivesPodsAndWaitsForACommandTowerAndABoresight()
+    {
+        Fresh.Device();
+        PlayerProfile.Profile.Upgrades.UnlockLevel("level03", 1);
+        Program.Start("level03", GameType.MODE.TUTORIAL, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY);
+        Until(() => Objective() == "Mount all three pods on a tower");
+        Assert.Equal(1, PlayerProfile.Profile.RadarPodBalance);
+        CivilianTests.Tap(GameObject.Find("tr3_buildsite47").transform.position);
+        UICamera.Click(Find<TowerBuildMenu>().transform.Find("Minigun/Button").gameObject);
+        Host.Run(0.5f, 0.05f);
+        CivilianTests.Tap(GameObject.Find("tr3_buildsite47").transform.position);
+        UICamera.Click(Find<TowerUpgradeMenu>().moreMenuButton.gameObject);
+        Host.Step(0.05f);
+        TowerPodMenu pods = Find<TowerPodMenu>();
+        foreach (UIButtonDelegate pod in new[] { pods.laserPodButton, pods.missilePodButton, pods.radarPodButton }) UICamera.Click(pod.gameObject);
+        Until(() => Objective() == "Boresight a tower near the command tower");
+        CivilianTests.Tap(GameObject.Find("tr3_buildsite47").transform.position);
+        UICamera.Click(Find<TowerUpgradeMenu>().boresightToggleButton.gameObject);
+        Until(() => GameState.Instance.IsTicking);
+        Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors));
+    }
+}
