@@ -16,12 +16,13 @@ public static class MenuScene
     }
 
     /// <summary>
-    /// The first scene: the store handler, and the ExpansionDownloadManager that asks the Android
+    /// The first scene: the store handler, the picture cache, and the ExpansionDownloadManager that asks the Android
     /// side whether the expansion file must be downloaded and, when it need not, loads "mainmenu".
     /// </summary>
     public static void Boot()
     {
         StoreHandler();
+        new GameObject("FacebookImageCache").AddComponent<FacebookImageCache>();
         new GameObject("Boot").AddComponent<ExpansionDownloadManager>();
     }
 
@@ -53,7 +54,9 @@ public static class MenuScene
         rig.transform.parent = ship.transform;
         rig.transform.localPosition = Vector3.zero;
 
-        Spawn("MainMenuHud").GetComponentInChildren<screen_orbitercontrol>().orbiter = orbiter;
+        GameObject hud = Spawn("MainMenuHud");
+        hud.GetComponentInChildren<screen_orbitercontrol>().orbiter = orbiter;
+        Spawn("LeaderboardCheckin").transform.parent = hud.transform;
 
         foreach (string screen in new[] { "map", "store", "options", "trophies", "social" })
         {
@@ -63,6 +66,7 @@ public static class MenuScene
             if (panel is MapMenuPanel) orbiter.mapPanel = (MapMenuPanel)panel;
             if (screen == "store") orbiter.storePanel = panel;
             if (screen == "options" || screen == "trophies" || screen == "store") Spawn("panel_" + screen).transform.parent = panel.transform;
+            if (screen == "social") Spawn("panel_facebook_off").transform.parent = panel.transform;
         }
 
         GameObject graphics = new GameObject("GraphicsSettings");

@@ -9,10 +9,10 @@ public class UIButtonFacebookLike : MonoBehaviour {
 	
 	void OnClick() {
 		if (page == PAGE.TOWER_RAIDERS) {
-			PlayerProfile.Identity.setLikeStatus("FACEBOOK_GAME_PAGE_ID");
+			PlayerProfile.Identity.setLikeStatus(Identity.towerRaidersPageId);
 		}
 		else if (page == PAGE.IXBELOR_GAMES) {
-			PlayerProfile.Identity.setLikeStatus("FACEBOOK_STUDIO_PAGE_ID");
+			PlayerProfile.Identity.setLikeStatus(Identity.ixbelorGamesPageId);
 		}
 	}
 

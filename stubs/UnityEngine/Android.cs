@@ -25,7 +25,7 @@ namespace UnityEngine
         object Call(string methodName, object[] args)
         {
             MethodInfo[] methods = standIn.GetMethods(BindingFlags.Public | BindingFlags.Static).Where(x => x.Name == methodName).ToArray();
-            MethodInfo m = methods.FirstOrDefault(x => x.GetParameters().Length == args.Length && !x.IsDefined(typeof(ParamArrayAttribute)));
+            MethodInfo m = methods.FirstOrDefault(x => x.GetParameters().Length == args.Length && !x.GetParameters().Any(p => p.IsDefined(typeof(ParamArrayAttribute))));
             if (m != null) return m.Invoke(null, args);
             m = methods.FirstOrDefault(x => x.GetParameters().Length == 1 && x.GetParameters()[0].IsDefined(typeof(ParamArrayAttribute)));
             if (m == null) throw new Exception("java.lang.NoSuchMethodError: " + methodName);
