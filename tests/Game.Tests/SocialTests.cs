@@ -45,6 +45,7 @@ public class SocialTests
         Assert.Equal("Ada Lane", badge.nameLabel.text);
         Assert.Equal("Springfield", badge.hometownLabel.text);
         Assert.Equal("01/02/1990", badge.DOBlabel.text);
+        Assert.False(badge.facebookImage.enabled);
         Assert.Equal(75, PlayerProfile.Profile.VirtualCurrencyBalance);
         Assert.Equal("Bo", IdentityPool.Instance.getMostExperienced(1)[0].firstName);
 
@@ -68,6 +69,7 @@ public class SocialTests
         Host.Step(0.1f);
         Assert.Equal("Bo Friend", employee.nameLabel.text);
         Assert.Equal("Yes", employee.fbFriendLabel.text);
+        Assert.False(employee.facebookImage.enabled);
         UICamera.Click(employee.cancelButton.gameObject);
         UICamera.Click(Find<ConfirmPanel>().transform.Find("Cancel").gameObject);
         Host.Step(0.1f);
