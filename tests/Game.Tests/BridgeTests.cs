@@ -1,11 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Player;
 
 public class BridgeTests
 {
-    static T Find<T>() where T : Object { return (T)Object.FindObjectOfType(typeof(T)); }
-
     static Transform Dialogs { get { return MainMenuHud.Instance.anchorDialog; } }
 
     static void Escape()
@@ -19,7 +18,7 @@ public class BridgeTests
     /// <summary>The player's way back to the bridge after a game: the summary's map button.</summary>
     static int WinALevelAndReturn()
     {
-        Program.Play("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY, 120f, Fresh.HoldCiviliansHome);
+        Program.Play("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY, 120f, HoldCiviliansHome);
         Host.Step(0.05f);
         int balance = PlayerProfile.Profile.VirtualCurrencyBalance;
         UICamera.Click(Find<EndGameSummary>().mapButton.gameObject);
@@ -246,7 +245,7 @@ public class TrophiesTests
     public void TrophiesWonInPlayShowUnlockedWithTheirDateAndHiddenOrSecretOnesAsTheyMust()
     {
         Fresh.Device();
-        Program.Play("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY, 120f, Fresh.HoldCiviliansHome);
+        Program.Play("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY, 120f, HoldCiviliansHome);
         Application.LoadLevel("mainmenu");
         Host.Run(0.3f, 0.1f);
         Assert.True(UICamera.Click(GameObject.Find("button_trophies")));

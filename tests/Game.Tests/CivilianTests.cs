@@ -2,31 +2,10 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Player;
 
 public class CivilianTests
 {
-    static T Find<T>() where T : Object { return (T)Object.FindObjectOfType(typeof(T)); }
-
-    static Vector2 OnScreen(Vector3 world)
-    {
-        Camera cam = CameraController.Instance.gameCamera;
-        Vector3 p = cam.ViewportToScreenPoint(cam.WorldToViewportPoint(world));
-        return new Vector2(p.x, p.y);
-    }
-
-    internal static void Tap(Vector3 world)
-    {
-        Vector2 p = OnScreen(world);
-        Host.Touch(0, p, TouchPhase.Began);
-        Host.Step(0.05f);
-        Host.Touch(0, p, TouchPhase.Ended);
-        Host.Step(0.05f);
-        Host.Step(0.05f);
-        Host.Step(0.05f);
-    }
-
-    static GameObject Button(Component menu, string slot) { return menu.transform.Find(slot + "/Button").gameObject; }
-
     static AICivilian Civilian() { return Object.FindObjectsOfType(typeof(AICivilian)).Cast<AICivilian>().First(c => c.IsAvailable); }
 
     [Fact]
@@ -70,7 +49,7 @@ public class CivilianTests
         Fresh.Device();
         Program.Start("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY);
         Host.Run(0.5f, 0.05f);
-        Fresh.HoldCiviliansHome("Wave 1 started");
+        HoldCiviliansHome("Wave 1 started");
         Host.Run(0.5f, 0.05f);
         ResourceCollectable crate = Object.FindObjectsOfType(typeof(ResourceCollectable)).Cast<ResourceCollectable>().First(c => c.collectableType == ResourceCollectable.COLLECTABLE_TYPE.RESOURCES);
         Assert.True(crate.IsScheduledForPickup);
@@ -125,7 +104,7 @@ public class CivilianTests
         Assert.All(crates, c => Assert.Equal("InactiveResource", c.tag));
         Assert.All(civilians, c => Assert.Equal(AICivilian.AI_STATE.GOTO_RESOURCE, c.State));
 
-        Fresh.HoldCiviliansHome("Wave 1 started");
+        HoldCiviliansHome("Wave 1 started");
         Assert.All(crates, c => Assert.True(c.IsScheduledForPickup));
         crates[0].IsScheduledForPickup = false;
         civilians[0].State = AICivilian.AI_STATE.FIND_RESOURCE;
@@ -191,10 +170,10 @@ public class CameraTests
         camera.PathClickedEvent += at => hits.Add("path");
         Host.Run(0.5f, 0.05f);
 
-        CivilianTests.Tap(GameObject.Find("Goal").transform.position);
-        CivilianTests.Tap(GameObject.Find("Exit").transform.position);
-        CivilianTests.Tap(((Waypoint)Object.FindObjectOfType(typeof(Waypoint))).transform.position);
-        CivilianTests.Tap(new Vector3(-60, 0, 30));
+        Tap(GameObject.Find("Goal").transform.position);
+        Tap(GameObject.Find("Exit").transform.position);
+        Tap(((Waypoint)Object.FindObjectOfType(typeof(Waypoint))).transform.position);
+        Tap(new Vector3(-60, 0, 30));
         Assert.Equal(new[] { "goal", "exit", "waypoint", "path" }, hits);
 
         Vector3 start = camera.transform.localPosition;

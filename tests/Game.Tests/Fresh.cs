@@ -31,19 +31,4 @@ static class Fresh
         foreach ((Type type, string name) in singletons)
             type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
     }
-
-    /// <summary>
-    /// What a player does to win a level that no tower defends: as the first wave starts, each
-    /// civilian is tapped and told to stop where it stands, out of the raiders' way.
-    /// </summary>
-    public static void HoldCiviliansHome(string report)
-    {
-        if (!report.StartsWith("Wave 1 started")) return;
-        foreach (AICivilian civilian in UnityEngine.Object.FindObjectsOfType(typeof(AICivilian)))
-        {
-            HudInterface.Instance.OnClick_Civilian(civilian.gameObject);
-            foreach (CivilianRadialMenu menu in HudInterface.Instance.radialMenuAnchor.GetComponentsInChildren<CivilianRadialMenu>())
-                if (menu.focus == civilian.gameObject) UICamera.Click(menu.transform.Find("Stop/Button").gameObject);
-        }
-    }
 }

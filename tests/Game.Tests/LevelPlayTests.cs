@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Player;
 
 public class LevelPlayTests
 {
@@ -16,7 +17,7 @@ public class LevelPlayTests
         Fresh.Device();
         List<string> waves = new List<string>();
 
-        GameType.Results results = Program.Play("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY, 120f, line => { waves.Add(line); Fresh.HoldCiviliansHome(line); });
+        GameType.Results results = Program.Play("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY, 120f, line => { waves.Add(line); HoldCiviliansHome(line); });
 
         Assert.True(results.win);
         Assert.Contains(waves, line => line.StartsWith("Wave 2 ended"));

@@ -1,24 +1,15 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Player;
 
 public class MapTests
 {
-    static T Find<T>() where T : Object { return (T)Object.FindObjectOfType(typeof(T)); }
-
-    static void OpenMap()
-    {
-        Program.Boot();
-        Host.Run(0.3f, 0.1f);
-        Assert.True(UICamera.Click(GameObject.Find("button_play")));
-        Host.Run(0.5f, 0.1f);
-    }
-
     [Fact]
     public void TheMapShowsTheCampaignAndTheSelectPanelOffersTheLevelsGameTypesOnceTheFirstIsWon()
     {
         Fresh.Device();
-        OpenMap();
+        OpenScreen("button_play");
         Assert.Equal(new[] { "level01" }, Object.FindObjectsOfType(typeof(MapCell)).Select(c => ((MapCell)c).levelKey));
         SelectPanel select = Find<SelectPanel>();
         Assert.Equal("Outpost", select.titleLabel.text);
@@ -26,7 +17,7 @@ public class MapTests
         Assert.True(select.continueButton.collider.enabled);
         Assert.False(select.unlockButton.collider.enabled);
 
-        Program.Play("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY, 120f, Fresh.HoldCiviliansHome);
+        Program.Play("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY, 120f, HoldCiviliansHome);
         Host.Step(0.05f);
         UICamera.Click(Find<EndGameSummary>().mapButton.gameObject);
         Host.Run(0.5f, 0.1f);
@@ -62,7 +53,7 @@ public class MapTests
     {
         Fresh.Device();
         PlayerProfile.Profile.TrophyCollection.UnlockTrophy("level01");
-        OpenMap();
+        OpenScreen("button_play");
         UICamera.Click(GameObject.Find("screen_map/Screen_Map/ScrollingMap/level02"));
         Host.Step(0.1f);
         SelectPanel select = Find<SelectPanel>();
@@ -90,7 +81,7 @@ public class MapTests
     public void ConfirmTakesRecruitsUpToTheRosterAndEngageLaunchesTheLevel()
     {
         Fresh.Device();
-        OpenMap();
+        OpenScreen("button_play");
         UICamera.Click(Find<SelectPanel>().continueButton);
         Host.Step(0.1f);
         ConfirmPanel confirm = Find<ConfirmPanel>();
@@ -119,12 +110,8 @@ public class MapTests
     static void ReturnToTheMapMidLevel()
     {
         Host.Run(2f, 0.1f);
-        UICamera.Click(GameObject.Find("HUD/Pause"));
-        Host.Step(0.1f);
-        UICamera.Click(Find<PauseRadialMenu>().transform.Find("Bridge").gameObject);
-        Host.Run(0.3f, 0.1f);
-        Assert.True(UICamera.Click(GameObject.Find("button_play")));
-        Host.Run(0.5f, 0.1f);
+        Pause();
+        LeaveForTheMap();
     }
 
     [Fact]

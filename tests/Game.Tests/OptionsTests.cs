@@ -1,25 +1,16 @@
 using UnityEngine;
 using Xunit;
+using static Player;
 
 public class OptionsTests
 {
-    static T Find<T>() where T : Object { return (T)Object.FindObjectOfType(typeof(T)); }
-
     static GameObject Scenery(string name) { return GameObject.Find("Scenery/" + name); }
-
-    static void OpenOptions()
-    {
-        Program.Boot();
-        Host.Run(0.3f, 0.1f);
-        UICamera.Click(GameObject.Find("button_options"));
-        Host.Run(0.5f, 0.1f);
-    }
 
     [Fact]
     public void OptionsChosenOnTheBridgeAreAppliedSavedAndComeBackInALevel()
     {
         Fresh.Device();
-        OpenOptions();
+        OpenScreen("button_options");
         OptionsListener page = Find<OptionsListener>();
         Assert.Equal("Headless", page.deviceType.text);
         Assert.Equal("FAST", page.renderQualityPopup.selection);
@@ -97,7 +88,7 @@ public class OptionsTests
             Host.Step(0.1f);
             Assert.Null(Scenery("HeatHaze"));
 
-            OpenOptions();
+            OpenScreen("button_options");
             UICamera.Click(Find<OptionsListener>().moreOptionsButton.gameObject);
             Host.Step(0.1f);
             Options2Panel page2 = Find<Options2Panel>();
@@ -128,7 +119,7 @@ public class OptionsTests
     {
         Fresh.Device();
         PlayerOptions.Options.ObjectDetail = PlayerOptions.GraphicsObjectDetailValue.HIGH;
-        OpenOptions();
+        OpenScreen("button_options");
         Host.Run(5f, 0.05f);
         Assert.Equal(PlayerOptions.GraphicsObjectDetailValue.HIGH, GraphicsSettingsApplicator.ObjectDetailValue());
 

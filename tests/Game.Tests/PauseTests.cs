@@ -1,10 +1,9 @@
 using UnityEngine;
 using Xunit;
+using static Player;
 
 public class PauseTests
 {
-    static T Find<T>() where T : Object { return (T)Object.FindObjectOfType(typeof(T)); }
-
     static void StartLevel()
     {
         Fresh.Device();
@@ -53,8 +52,6 @@ public class PauseTests
 
 public class InGameStoreTests
 {
-    static T Find<T>() where T : Object { return (T)Object.FindObjectOfType(typeof(T)); }
-
     static T Cell<T>(int index) where T : Component
     {
         return Find<InGameStoreDialog>().itemRoot.transform.Find("cell_" + index).GetComponent<T>();

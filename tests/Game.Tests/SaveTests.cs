@@ -2,11 +2,10 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Player;
 
 public class SaveTests
 {
-    static T Find<T>() where T : Object { return (T)Object.FindObjectOfType(typeof(T)); }
-
     static string[] Units()
     {
         return Object.FindObjectsOfType(typeof(Character)).Concat(Object.FindObjectsOfType(typeof(ResourceCollectable)))
@@ -19,23 +18,6 @@ public class SaveTests
         return string.Join(",", roster.Select(h => h.firstName));
     }
 
-    static void Pause()
-    {
-        UICamera.Click(GameObject.Find("HUD/Pause"));
-        Host.Step(0.1f);
-    }
-
-    static void ReturnToTheBridgeAndResume()
-    {
-        UICamera.Click(Find<PauseRadialMenu>().transform.Find("Bridge").gameObject);
-        Host.Run(0.3f, 0.1f);
-        Assert.True(UICamera.Click(GameObject.Find("button_play")));
-        Host.Run(0.5f, 0.1f);
-        UICamera.Click(Find<ResumePanel>().resumeButton.gameObject);
-        for (int i = 0; i < 50 && Application.loadedLevelName != "level01"; i++) Host.Step(0.1f);
-        Host.Step(0.01f);
-    }
-
     [Fact]
     public void ALevelLeftForTheBridgeResumesWhereItWasAndPlaysOnToAnEnd()
     {
@@ -45,14 +27,14 @@ public class SaveTests
         PlayerProfile.Profile.PurchaseSupply("laser_pods_baseoffer");
         PlayerProfile.Profile.Upgrades.UnlockLevel("minigun2", 1);
         Host.Run(0.3f, 0.1f);
-        CivilianTests.Tap(GameObject.Find("BuildSite4").transform.position);
+        Tap(GameObject.Find("BuildSite4").transform.position);
         UICamera.Click(Find<TowerBuildMenu>().transform.Find("Minigun/Button").gameObject);
         Host.Run(0.5f, 0.1f);
         GameState.Instance.creditPlayerResources(100);
-        CivilianTests.Tap(GameObject.Find("BuildSite4").transform.position);
+        Tap(GameObject.Find("BuildSite4").transform.position);
         UICamera.Click(Find<TowerUpgradeMenu>().upgradeButton.gameObject);
         Host.Run(0.5f, 0.1f);
-        CivilianTests.Tap(GameObject.Find("BuildSite4").transform.position);
+        Tap(GameObject.Find("BuildSite4").transform.position);
         UICamera.Click(Find<TowerUpgradeMenu>().moreMenuButton.gameObject);
         Host.Step(0.1f);
         UICamera.Click(Find<TowerPodMenu>().laserPodButton.gameObject);
@@ -65,7 +47,8 @@ public class SaveTests
         Assert.Contains(units, u => u.StartsWith("Raider1"));
         Assert.Contains(units, u => u.StartsWith("ResourceCollectable"));
 
-        ReturnToTheBridgeAndResume();
+        LeaveForTheMap();
+        Resume();
         Assert.Equal(wave, GameState.Instance.Wave);
         Assert.True(GameState.Instance.ResourceBalance >= balance);
         BaseTurret tower = GameObject.Find("BuildSite4/Attach").GetComponentInChildren<BaseTurret>();
@@ -90,22 +73,12 @@ public class SaveTests
         Host.Run(8f, 0.1f);
         Assert.True(GameState.Instance.Wave > 0);
         Pause();
-        HudInterface.Instance.ExitGame();
+        LeaveForTheMap();
         foreach (string save in Directory.GetFiles(device, "level01.save*", SearchOption.AllDirectories)) File.WriteAllText(save, "not a save");
-        Host.Run(0.3f, 0.1f);
 
-        ReturnToTheBridgeAndResumeFromTheBridge();
+        Resume();
         Assert.Equal(0, GameState.Instance.Wave);
         Assert.DoesNotContain(Units(), u => u.StartsWith("Raider1"));
         Assert.Empty(Host.Errors);
-    }
-
-    static void ReturnToTheBridgeAndResumeFromTheBridge()
-    {
-        Assert.True(UICamera.Click(GameObject.Find("button_play")));
-        Host.Run(0.5f, 0.1f);
-        UICamera.Click(Find<ResumePanel>().resumeButton.gameObject);
-        for (int i = 0; i < 50 && Application.loadedLevelName != "level01"; i++) Host.Step(0.1f);
-        Host.Step(0.01f);
     }
 }

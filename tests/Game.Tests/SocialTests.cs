@@ -2,11 +2,10 @@ using System.Collections;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Player;
 
 public class SocialTests
 {
-    static T Find<T>() where T : Object { return (T)Object.FindObjectOfType(typeof(T)); }
-
     static Hashtable Person(string id, string first, string last, string town)
     {
         return new Hashtable { { "id", id }, { "name", first + " " + last }, { "first_name", first }, { "last_name", last }, { "birthday", "01/02/1990" }, { "hometown", new Hashtable { { "name", town } } } };
@@ -22,20 +21,12 @@ public class SocialTests
         if (FacebookAndroid.isSessionValid()) FacebookAndroid.logout();
     }
 
-    static void OpenSocial()
-    {
-        Program.Boot();
-        Host.Run(0.3f, 0.1f);
-        Assert.True(UICamera.Click(GameObject.Find("button_social")));
-        Host.Run(0.5f, 0.1f);
-    }
-
     [Fact]
     public void ConnectingFillsTheCommanderAndHiresFriendsAndLikesAndLoginGrantTheirCreditsOnce()
     {
         Fresh.Device();
         Account(Person("100", "Ada", "Lane", "Springfield"), Person("200", "Bo", "Friend", "Shelbyville"));
-        OpenSocial();
+        OpenScreen("button_social");
         Assert.True(UICamera.Click(Find<FacebookOffPanel>().transform.Find("Connect").gameObject));
         Host.Run(0.5f, 0.1f);
         FacebookOnPanel on = Find<FacebookOnPanel>();
@@ -91,7 +82,7 @@ public class SocialTests
     {
         Fresh.Device();
         Account(null);
-        OpenSocial();
+        OpenScreen("button_social");
         Assert.True(UICamera.Click(Find<FacebookOffPanel>().transform.Find("Connect").gameObject));
         Host.Run(0.5f, 0.1f);
         Assert.Equal("[ffB33F]status:[-] NO LINK", Find<FacebookOnPanel>().statusLabel.text);

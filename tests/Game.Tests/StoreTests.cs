@@ -2,15 +2,13 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Player;
 
 public class StoreTests
 {
     static Transform OpenStore(string tab)
     {
-        Program.Boot();
-        Host.Run(0.3f, 0.1f);
-        Assert.True(UICamera.Click(GameObject.Find("button_store")));
-        Host.Run(0.5f, 0.1f);
+        OpenScreen("button_store");
         Assert.True(UICamera.Click(GameObject.Find("screen_store/Panel/panel_store/" + tab)));
         Host.Step(0.1f);
         return GameObject.Find("screen_store/Panel/panel_store/AttachPanel").transform;

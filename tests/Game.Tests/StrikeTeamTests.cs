@@ -1,19 +1,16 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Player;
 
 public class StrikeTeamTests
 {
-    static T Find<T>() where T : Object { return (T)Object.FindObjectOfType(typeof(T)); }
-
     static void Level(int missions)
     {
         Fresh.Device();
         PlayerProfile.Profile.AddVirtualCurrency(30 * missions);
         for (int i = 0; i < missions; i++) PlayerProfile.Profile.PurchaseSupply("strikes_1_vc");
-        Program.Start("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY);
-        Fresh.HoldCiviliansHome("Wave 1 started");
-        Host.Run(0.3f, 0.05f);
+        StartLevelWithRecruitsHome();
     }
 
     [Fact]
@@ -29,7 +26,7 @@ public class StrikeTeamTests
         UICamera.Click(select.transform.Find("Team1").gameObject);
         Host.Step(0.05f);
         Assert.NotNull(Find<StrikeTeamLocate>());
-        CivilianTests.Tap(new Vector3(-60, 0, 0));
+        Tap(new Vector3(-60, 0, 0));
         Host.Step(0.05f);
         AIDropship ship = Find<AIDropship>();
         Assert.NotNull(ship);
@@ -59,7 +56,7 @@ public class StrikeTeamTests
         Host.Step(0.05f);
         UICamera.Click(HudInterface.Instance.uiAnchor.Find("CallCivilianDropship(Clone)/Team0").gameObject);
         Host.Step(0.05f);
-        CivilianTests.Tap(new Vector3(30, 0, 80));
+        Tap(new Vector3(30, 0, 80));
         Host.Run(8f, 0.05f);
         Assert.Equal(recruits + 1, Object.FindObjectsOfType(typeof(AICivilian)).Length);
         Assert.Null(Find<AICivDropship>());

@@ -1,24 +1,19 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Player;
 
 public class TowerTests
 {
-    static T Find<T>() where T : Object { return (T)Object.FindObjectOfType(typeof(T)); }
-
-    static GameObject Button(Component menu, string slot) { return menu.transform.Find(slot + "/Button").gameObject; }
-
     static void Level()
     {
         Fresh.Device();
-        Program.Start("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY);
-        Fresh.HoldCiviliansHome("Wave 1 started");
-        Host.Run(0.3f, 0.05f);
+        StartLevelWithRecruitsHome();
     }
 
     static GameObject Build(string site, string kind)
     {
-        CivilianTests.Tap(GameObject.Find(site).transform.position);
+        Tap(GameObject.Find(site).transform.position);
         UICamera.Click(Button(Find<TowerBuildMenu>(), kind));
         Host.Run(0.5f, 0.05f);
         return GameObject.Find(site + "/Attach").transform.GetChild(0).gameObject;
@@ -41,7 +36,7 @@ public class TowerTests
     {
         Level();
         PlayerProfile.Profile.Upgrades.UnlockLevel("minigun2", 1);
-        CivilianTests.Tap(GameObject.Find("BuildSite1").transform.position);
+        Tap(GameObject.Find("BuildSite1").transform.position);
         TowerBuildMenu build = Find<TowerBuildMenu>();
         Host.Step(0.05f);
         Assert.Equal(new[] { "Minigun" }, build.GetComponentsInChildren<UIButtonBuildCharacter>().Select(b => b.transform.parent.name));
@@ -51,7 +46,7 @@ public class TowerTests
         GameObject tower = GameObject.Find("BuildSite1/Attach").transform.GetChild(0).gameObject;
         Assert.True(ARaiderIsHit(15f));
 
-        CivilianTests.Tap(GameObject.Find("BuildSite1").transform.position);
+        Tap(GameObject.Find("BuildSite1").transform.position);
         TowerUpgradeMenu menu = Find<TowerUpgradeMenu>();
         Assert.Equal("80", menu.upgradeButton.GetComponentInChildren<UILabel>().text);
         Assert.False(menu.upgradeButton.EnabledState);
@@ -63,7 +58,7 @@ public class TowerTests
         Assert.Equal(2, upgraded.GetComponent<Character>().upgradeLevel);
         Assert.True(tower == null);
 
-        CivilianTests.Tap(GameObject.Find("BuildSite1").transform.position);
+        Tap(GameObject.Find("BuildSite1").transform.position);
         UICamera.Click(Button(Find<TowerUpgradeMenu>(), "Info"));
         UnitUpgradePanel info = Find<UnitUpgradePanel>();
         Assert.Equal("Minigun II", info.titleLabel.text);
@@ -72,7 +67,7 @@ public class TowerTests
         Host.Run(0.5f, 0.05f);
 
         PlayerOptions.Options.ConfirmRecycle = true;
-        CivilianTests.Tap(GameObject.Find("BuildSite1").transform.position);
+        Tap(GameObject.Find("BuildSite1").transform.position);
         float before = GameState.Instance.ResourceBalance;
         UICamera.Click(Button(Find<TowerUpgradeMenu>(), "Recycle"));
         ConfirmRecycleMenu confirm = Find<ConfirmRecycleMenu>();
@@ -113,7 +108,7 @@ public class TowerTests
         BaseTurret command = Build("BuildSite1", "Minigun").GetComponent<BaseTurret>();
         BaseTurret neighbour = Build("BuildSite2", "Minigun").GetComponent<BaseTurret>();
 
-        CivilianTests.Tap(GameObject.Find("BuildSite1").transform.position);
+        Tap(GameObject.Find("BuildSite1").transform.position);
         UICamera.Click(Button(Find<TowerUpgradeMenu>(), "More"));
         Host.Step(0.05f);
         TowerPodMenu pods = Find<TowerPodMenu>();
@@ -125,14 +120,14 @@ public class TowerTests
         Assert.True(neighbour.boresightCanBeEnabled);
         Assert.Equal(1, neighbour.attach_beacon.childCount);
 
-        CivilianTests.Tap(GameObject.Find("BuildSite2").transform.position);
+        Tap(GameObject.Find("BuildSite2").transform.position);
         UICamera.Click(Button(Find<TowerUpgradeMenu>(), "Boresight"));
         Host.Step(0.05f);
         Assert.True(neighbour.manualMode);
         BoresightLocate aim = Find<BoresightLocate>();
         Assert.NotNull(aim);
         float yaw = neighbour.yawTarget;
-        CivilianTests.Tap(new Vector3(-30, 0, 40));
+        Tap(new Vector3(-30, 0, 40));
         Assert.NotEqual(yaw, neighbour.yawTarget);
         UICamera.Click(aim.cancelButton.gameObject);
         Host.Step(0.05f);

@@ -1,11 +1,10 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Player;
 
 public class TutorialTests
 {
-    static T Find<T>() where T : Object { return (T)Object.FindObjectOfType(typeof(T)); }
-
     static string Objective()
     {
         ObjectivesWidget widget = Find<ObjectivesWidget>();
@@ -20,14 +19,9 @@ public class TutorialTests
 
     static void LeaveForTheBridgeAndResume()
     {
-        UICamera.Click(GameObject.Find("HUD/Pause"));
-        Host.Step(0.1f);
-        UICamera.Click(Find<PauseRadialMenu>().transform.Find("Bridge").gameObject);
-        Host.Run(0.3f, 0.1f);
-        UICamera.Click(GameObject.Find("button_play"));
-        Host.Run(0.5f, 0.1f);
-        UICamera.Click(Find<ResumePanel>().resumeButton.gameObject);
-        for (int i = 0; i < 50 && Application.loadedLevelName != "level01"; i++) Host.Step(0.1f);
+        Pause();
+        LeaveForTheMap();
+        Resume();
         Host.Run(0.5f, 0.05f);
     }
 
@@ -40,7 +34,7 @@ public class TutorialTests
         Assert.False(GameState.Instance.IsTicking);
 
         AICivilian recruit = (AICivilian)Object.FindObjectOfType(typeof(AICivilian));
-        CivilianTests.Tap(recruit.transform.position);
+        Tap(recruit.transform.position);
         Until(() => Objective() == "Send a recruit to a crate");
         UICamera.Click(Find<ResourceActionIcon>().gameObject);
         Until(() => Find<TutorialInfoButton>() != null, 60f);
@@ -50,7 +44,7 @@ public class TutorialTests
         Host.Step(0.05f);
         UICamera.Click(Find<MainMenuInfo>().cancelButton.gameObject);
         Until(() => Objective() == "Tap a build site");
-        CivilianTests.Tap(GameObject.Find("tr3_buildsite26").transform.position);
+        Tap(GameObject.Find("tr3_buildsite26").transform.position);
         Until(() => Objective() == "Build a minigun");
         UICamera.Click(Find<TowerBuildMenu>().transform.Find("Minigun/Button").gameObject);
         Until(() => GameState.Instance.IsTicking);
@@ -72,16 +66,16 @@ public class TutorialTests
         Program.Start("level03", GameType.MODE.TUTORIAL, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY);
         Until(() => Objective() == "Mount all three pods on a tower");
         Assert.Equal(1, PlayerProfile.Profile.RadarPodBalance);
-        CivilianTests.Tap(GameObject.Find("tr3_buildsite47").transform.position);
+        Tap(GameObject.Find("tr3_buildsite47").transform.position);
         UICamera.Click(Find<TowerBuildMenu>().transform.Find("Minigun/Button").gameObject);
         Host.Run(0.5f, 0.05f);
-        CivilianTests.Tap(GameObject.Find("tr3_buildsite47").transform.position);
+        Tap(GameObject.Find("tr3_buildsite47").transform.position);
         UICamera.Click(Find<TowerUpgradeMenu>().moreMenuButton.gameObject);
         Host.Step(0.05f);
         TowerPodMenu pods = Find<TowerPodMenu>();
         foreach (UIButtonDelegate pod in new[] { pods.laserPodButton, pods.missilePodButton, pods.radarPodButton }) UICamera.Click(pod.gameObject);
         Until(() => Objective() == "Boresight a tower near the command tower");
-        CivilianTests.Tap(GameObject.Find("tr3_buildsite47").transform.position);
+        Tap(GameObject.Find("tr3_buildsite47").transform.position);
         UICamera.Click(Find<TowerUpgradeMenu>().boresightToggleButton.gameObject);
         Until(() => GameState.Instance.IsTicking);
         Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors));
