@@ -30,7 +30,7 @@ public static class LevelScene
         spawn.SetActive(false);
         Spawnpoint spawnpoint = spawn.AddComponent<T>();
         spawnpoint.team = (Team)Resources.Load(team);
-        spawnpoint.waveDefinitions = new System.Collections.Generic.List<Spawnpoint.WaveConfiguration>();
+        spawnpoint.waveDefinitions = new List<Spawnpoint.WaveConfiguration>();
         foreach (string waves in sets)
         {
             ModePairList modes = (ModePairList)Resources.Load(sceneName + waves + "Modes");
@@ -47,8 +47,9 @@ public static class LevelScene
     /// break out near the exit; the jar, which only a DEFEND_ITEM game puts at stake, stands by the
     /// goal. The camera is held to the field. Build sites, a command site and a dropship rally point
     /// stand by the raiders' way; the sites and crate spawners that the tutorials look up carry
-    /// their names, each level names its tutorial, and a DEFEND_PEOPLE game shows the cover-fire hints. The scenery carries the graphics settings and
-    /// the objects they act on; level02 suggests an upgrade.
+    /// their names, each level names its tutorial, and a DEFEND_PEOPLE game shows the cover-fire
+    /// hints. The scenery carries the graphics settings and the objects they act on; level02
+    /// suggests an upgrade.
     /// </summary>
     public static void Build(string sceneName)
     {
@@ -82,9 +83,10 @@ public static class LevelScene
         Spawn("Goal", "Goal");
         Spawn("Exit", "Exit").transform.position = new Vector3(-80, 0, -60);
         Spawn("Waypoint", "Waypoint").transform.position = new Vector3(60, 0, 60);
-        string[] siteNames = { "BuildSite1", "BuildSite2", "tr3_buildsite26", "BuildSite4", "tr3_buildsite47", "tr3_buildsite60" };
-        Vector3[] sites = { new Vector3(-50, 0, 16), new Vector3(-30, 0, -16), new Vector3(16, 0, 16), new Vector3(-10, 0, -40), new Vector3(-60, 0, -30), new Vector3(30, 0, -20) };
-        for (int i = 0; i < sites.Length; i++) Spawn("BuildSite", siteNames[i]).transform.position = sites[i];
+        Dictionary<string, Vector3> sites = new Dictionary<string, Vector3> {
+            { "BuildSite1", new Vector3(-50, 0, 16) }, { "BuildSite2", new Vector3(-30, 0, -16) }, { "tr3_buildsite26", new Vector3(16, 0, 16) },
+            { "BuildSite4", new Vector3(-10, 0, -40) }, { "tr3_buildsite47", new Vector3(-60, 0, -30) }, { "tr3_buildsite60", new Vector3(30, 0, -20) } };
+        foreach (KeyValuePair<string, Vector3> site in sites) Spawn("BuildSite", site.Key).transform.position = site.Value;
         Spawn("CommandSite", "CommandSite").transform.position = new Vector3(24, 0, 48);
         Place("DropshipRally", new Vector3(-20, 0, 30));
         if (GameType.Instance.Mode == GameType.MODE.DEFEND_PEOPLE)
