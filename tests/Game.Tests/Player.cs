@@ -13,6 +13,9 @@ static class Player
     /// <summary>A radial menu's button in the named slot.</summary>
     public static GameObject Button(Component menu, string slot) { return menu.transform.Find(slot + "/Button").gameObject; }
 
+    /// <summary>The build menu's button for a kind of tower, named as the tutorials look it up.</summary>
+    public static GameObject BuildButton(string kind) { return Find<TowerBuildMenu>().transform.Find(kind + "/" + kind + " Button").gameObject; }
+
     static Vector2 OnScreen(Vector3 world)
     {
         Camera cam = CameraController.Instance.gameCamera;

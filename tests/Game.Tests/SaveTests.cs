@@ -28,7 +28,7 @@ public class SaveTests
         PlayerProfile.Profile.Upgrades.UnlockLevel("minigun2", 1);
         Host.Run(0.3f, 0.1f);
         Tap(GameObject.Find("BuildSite4").transform.position);
-        UICamera.Click(Find<TowerBuildMenu>().transform.Find("Minigun/Button").gameObject);
+        UICamera.Click(BuildButton("Minigun"));
         Host.Run(0.5f, 0.1f);
         GameState.Instance.creditPlayerResources(100);
         Tap(GameObject.Find("BuildSite4").transform.position);

@@ -14,7 +14,7 @@ public class TowerTests
     static GameObject Build(string site, string kind)
     {
         Tap(GameObject.Find(site).transform.position);
-        UICamera.Click(Button(Find<TowerBuildMenu>(), kind));
+        UICamera.Click(BuildButton(kind));
         Host.Run(0.5f, 0.05f);
         return GameObject.Find(site + "/Attach").transform.GetChild(0).gameObject;
     }
@@ -40,7 +40,7 @@ public class TowerTests
         TowerBuildMenu build = Find<TowerBuildMenu>();
         Host.Step(0.05f);
         Assert.Equal(new[] { "Minigun" }, build.GetComponentsInChildren<UIButtonBuildCharacter>().Select(b => b.transform.parent.name));
-        UICamera.Click(Button(build, "Minigun"));
+        UICamera.Click(BuildButton("Minigun"));
         Host.Run(0.5f, 0.05f);
         Assert.Equal(50, GameState.Instance.ResourceBalance);
         GameObject tower = GameObject.Find("BuildSite1/Attach").transform.GetChild(0).gameObject;
@@ -117,6 +117,16 @@ public class TowerTests
         Assert.True(command.hasLaserPod() && command.hasMissilePod() && command.hasRadarPod());
         Assert.Equal(2, PlayerProfile.Profile.LaserPodBalance);
         Assert.Equal("CommandGoal", command.attach_commandGoals.GetChild(0).tag);
+        LaserPod laser = command.GetComponentInChildren<LaserPod>();
+        MissilePod missiles = command.GetComponentInChildren<MissilePod>();
+        bool laserLocked = false, missilesLocked = false;
+        for (int i = 0; i < 400 && !(laserLocked && missilesLocked); i++)
+        {
+            Host.Step(0.05f);
+            laserLocked |= laser.IsLockedOn;
+            missilesLocked |= missiles.IsLockedOn;
+        }
+        Assert.True(laserLocked && missilesLocked);
         Assert.True(neighbour.boresightCanBeEnabled);
         Assert.Equal(1, neighbour.attach_beacon.childCount);
 

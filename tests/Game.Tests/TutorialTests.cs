@@ -46,7 +46,9 @@ public class TutorialTests
         Until(() => Objective() == "Tap a build site");
         Tap(GameObject.Find("tr3_buildsite26").transform.position);
         Until(() => Objective() == "Build a minigun");
-        UICamera.Click(Find<TowerBuildMenu>().transform.Find("Minigun/Button").gameObject);
+        Host.Step(0.05f);
+        Assert.NotNull(Find<ObjectivesWidget>().GetComponent<LineRenderer>());
+        UICamera.Click(BuildButton("Minigun"));
         Until(() => GameState.Instance.IsTicking);
         LeaveForTheBridgeAndResume();
         Assert.Single(Object.FindObjectsOfType(typeof(TutorialLevel01)));
@@ -67,7 +69,7 @@ public class TutorialTests
         Until(() => Objective() == "Mount all three pods on a tower");
         Assert.Equal(1, PlayerProfile.Profile.RadarPodBalance);
         Tap(GameObject.Find("tr3_buildsite47").transform.position);
-        UICamera.Click(Find<TowerBuildMenu>().transform.Find("Minigun/Button").gameObject);
+        UICamera.Click(BuildButton("Minigun"));
         Host.Run(0.5f, 0.05f);
         Tap(GameObject.Find("tr3_buildsite47").transform.position);
         UICamera.Click(Find<TowerUpgradeMenu>().moreMenuButton.gameObject);
