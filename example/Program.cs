@@ -129,6 +129,8 @@ public static class Program
 
         LevelDescription description = PlayerProfile.ActiveCampaign.LevelDescriptions.Get(level);
         if (description == null) throw new ArgumentException(string.Format("The campaign has no level {0}", level));
+        if (!string.IsNullOrEmpty(description.levelUnlockKey) && !PlayerProfile.Profile.IsUpgradeUnlocked(description.levelUnlockKey, 1))
+            throw new ArgumentException(string.Format("{0} is locked: win the level before it, or unlock it for credits on the map", level));
         GameTypeDefinition definition = description.gameTypes.gameTypeDefinitions.Find(d => d.mode == mode && d.duration == duration);
         if (definition == null) throw new ArgumentException(string.Format("{0} has no {1} {2} game", level, duration, mode));
         GameType.SetupNewGame(level, definition, difficulty, null);

@@ -15,6 +15,7 @@ public class LevelPlayTests
     public void ALevelSurvivedToItsLastWaveIsWonAndRewardsTheProfile()
     {
         Fresh.Device();
+        Assert.Throws<System.ArgumentException>(() => Program.Start("level02", GameType.MODE.DEFEND_ITEM, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY));
         List<string> waves = new List<string>();
 
         GameType.Results results = Program.Play("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY, 120f, line => { waves.Add(line); HoldCiviliansHome(line); });

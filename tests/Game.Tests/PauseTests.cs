@@ -95,6 +95,7 @@ public class InGameStoreTests
     public void TheUpsellOffersALockedUpgradeAndBuysItsBillOfMaterialsOrAsksForTheDeficit()
     {
         Fresh.Device();
+        PlayerProfile.Profile.Upgrades.UnlockLevel("level02", 1);
         Program.Start("level02", GameType.MODE.DEFEND_ITEM, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY);
         Host.Run(1f, 0.1f);
         InGameUpsell upsell = Find<InGameUpsell>();
