@@ -263,6 +263,14 @@ namespace UnityEngine
 
         static bool Live(MonoBehaviour b) { return !b.destroyed && b.enabled && b.gameObject.activeInHierarchy; }
 
+        /// <summary>Destroyed before its Start: Unity gives it no Start, and so no Update.</summary>
+        static bool Doomed(MonoBehaviour b)
+        {
+            if (b.pendingDestroy) return true;
+            for (Transform t = b.transform; t != null; t = t.parent) if (t.gameObject.pendingDestroy) return true;
+            return false;
+        }
+
         internal static void Frame(float step)
         {
             Time.deltaTime = step * Time.timeScale;
@@ -271,7 +279,7 @@ namespace UnityEngine
 
             foreach (MonoBehaviour b in Behaviours())
             {
-                if (b.started || !Live(b)) continue;
+                if (b.started || !Live(b) || Doomed(b)) continue;
                 b.started = true;
                 MethodInfo start = Messages.Find(b.GetType(), "Start");
                 if (start == null) continue;

@@ -27,6 +27,7 @@ public class OptionsTests
         Host.Step(0.1f);
         Options2Panel page2 = Find<Options2Panel>();
         Assert.Null(page2.clipShadersCheckbox);
+        Assert.Equal(PlayerOptions.ClipShaderValue.KNOWN_CLIP_SHADERS_ALLOWED, PlayerOptions.Options.AllowClipShaders);
         Assert.True(UICamera.Click(page2.recycleConfirmCheckbox.gameObject));
         Assert.True(UICamera.Click(page2.recycleInfoButton.gameObject));
         Assert.Equal("Recycle Confirm", Find<MainMenuInfo>().titleText);
