@@ -242,7 +242,6 @@ public class SelectPanel : MonoBehaviour
         {
             return selectedLevelDescription.gameTypes.gameTypeDefinitions[0];
         }
-        if (modeList.selection == null || durationList.selection == null) return null;
         
         if (selectedLevelDescription != null)
         {

@@ -45,6 +45,17 @@ public class MapTests
         select.durationList.selection = "Horde";
         Assert.Equal(GameType.DURATION.HORDE, select.gameTypeDefinition.duration);
         Assert.Equal("Hold the outpost", select.descLabel.text);
+
+        // the panel opens on the game last confirmed, a won one: its list shows the difficulty it plays
+        PlayerProfile.ActiveCampaign.SetDefaultMode("level01", GameType.MODE.COLLECT_RESOURCES);
+        PlayerProfile.ActiveCampaign.SetDefaultDuration("level01", GameType.DURATION.CAMPAIGN);
+        UICamera.Click(GameObject.Find("screen_map/Screen_Map/ScrollingMap/level02"));
+        Host.Step(0.1f);
+        UICamera.Click(GameObject.Find("screen_map/Screen_Map/ScrollingMap/level01"));
+        Host.Step(0.1f);
+        select = Find<SelectPanel>();
+        Assert.Equal("Resources", select.modeList.selection);
+        Assert.Equal(GameType.DifficultyString(select.gameDifficulty), select.difficultyList.selection);
         Assert.Empty(Host.Errors);
     }
 

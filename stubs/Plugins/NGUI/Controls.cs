@@ -60,7 +60,7 @@ public class UIPopupList : MonoBehaviour
 	public GameObject eventReceiver;
 	public string functionName = "OnSelectionChange";
 	public UILabel textLabel;
-	string mSelection;
+	[SerializeField] string mSelection;
 
 	public string selection
 	{
@@ -72,5 +72,13 @@ public class UIPopupList : MonoBehaviour
 			if (textLabel != null) textLabel.text = value;
 			if (eventReceiver != null) eventReceiver.SendMessage(functionName, value, SendMessageOptions.DontRequireReceiver);
 		}
+	}
+
+	/// <summary>On its start the list sends its selection, its first item where none is set.</summary>
+	void Start()
+	{
+		string start = string.IsNullOrEmpty(mSelection) && items.Count > 0 ? items[0] : mSelection;
+		mSelection = null;
+		selection = start;
 	}
 }
