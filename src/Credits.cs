@@ -90,6 +90,9 @@ public class Credits {
 			} else {
 				return false;
 			}
+			if (key.ToLower().CompareTo("daily25")==0) {
+				PlayerProfile.Profile.BakeDailyBread();
+			}
 			PlugIns.Instance.LogBIEvent("CREDIT_UNLOCK", "KEY", key);
 			return true;
 		}

@@ -59,7 +59,7 @@ public class Orbiter : MonoBehaviour {
         
 		// Accept daily bread if available and give it a random reward type
 		// AND check to see if we want to show the hint or not yet
-		if (GameType.Instance.GameResults != null && PlayerProfile.Profile.ShouldBakeDailyBread()) {
+		if (PlayerProfile.Profile.ShouldBakeDailyBread() && GameType.Instance.GameResults != null) {
 			bool newbieNewPlayer = PlayerHints.Instance.isHintLocked("dailybread");
 			GameObject dailyBreadGO = FloatingCapsule.Create("FloatingCapsule", FloatingCapsule.OfferType.Credits, "daily25", 1, this.transform, (newbieNewPlayer) ? 0.01f : 0.25f);
 			dailyBreadGO.name = "FloatingCapsule";

@@ -372,15 +372,18 @@ public class PlayerProfile {
 	}
 
 	/// <summary>
-	/// True once a day: the first call after a day has passed since the last bake records the bake.
+	/// True once a day has passed since the daily credit was last taken.
 	/// </summary>
 	public bool ShouldBakeDailyBread() {
-		if (DateTime.Now - lastDailyBread < TimeSpan.FromDays(1)) {
-			return false;
-		}
+		return DateTime.Now - lastDailyBread >= TimeSpan.FromDays(1);
+	}
+
+	/// <summary>
+	/// The daily credit is taken: the next comes a day from now.
+	/// </summary>
+	public void BakeDailyBread() {
 		lastDailyBread = DateTime.Now;
 		Flush();
-		return true;
 	}
 
 	public float OrbiterTheta {

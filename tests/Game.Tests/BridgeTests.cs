@@ -180,6 +180,9 @@ public class BridgeTests
     {
         Fresh.Device();
         PlayerProfile.Profile.AutoBread = true;
+        Program.Boot();
+        Host.Run(0.5f, 0.1f);
+        Assert.Null(Find<DockingCapsule>());
 
         int balance = WinALevelAndReturn();
         Assert.Null(Find<FloatingCapsule>());
