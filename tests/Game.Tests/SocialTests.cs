@@ -43,7 +43,7 @@ public class SocialTests
         UICamera.Click(on.transform.Find("LikeGame").gameObject);
         UICamera.Click(on.transform.Find("LikeGame").gameObject);
         Assert.Equal(175, PlayerProfile.Profile.VirtualCurrencyBalance);
-        Assert.Contains("me/likes/" + Identity.towerRaidersPageId, Facebook.instance.posts);
+        Assert.True(PlayerProfile.Profile.Credits.IsOwned("facebook100"));
 
         UICamera.Click(GameObject.Find("screen_social/Panel/Back"));
         Host.Run(0.5f, 0.1f);
