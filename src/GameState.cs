@@ -123,18 +123,26 @@ public class GameState : MonoBehaviour, IPersistent
 	}
 
 	/// <summary>
-	/// Binds the level's rules, then restores the saved game GameType names, or starts a new one.
-	/// Outside a tutorial the new game starts at once; a tutorial starts it itself.
+	/// Reads the rules of the saved game GameType names, binds the level's rules, then restores
+	/// that game, or starts a new one. Outside a tutorial the new game starts at once; a tutorial
+	/// starts it itself.
 	/// </summary>
 	void Start() {
 		GameType gameType = GameType.Instance;
 		spawnpoints = FindObjectsOfType(typeof(Spawnpoint)) as Spawnpoint[];
+		NVStore savedGame = null;
+		if (!string.IsNullOrEmpty(gameType.savedGameName)) {
+			savedGame = getSavedGameStore(gameType.savedGameName);
+			if (!savedGame.Read() || !gameType.Load(savedGame.Root)) {
+				savedGame = null;
+			}
+		}
 		gameType.Bind(this);
 		gameType.GameIsWon += OnGameOver;
 		gameType.GameIsLost += OnGameOver;
 		trophiesAtStart = UnlockedTrophies();
 
-		if (!string.IsNullOrEmpty(gameType.savedGameName) && LoadSavedGame(gameType.savedGameName)) {
+		if (savedGame != null && LoadSavedGame(savedGame)) {
 			if (SavedGameLoaded != null) { SavedGameLoaded(); }
 			return;
 		}
@@ -530,6 +538,8 @@ public class GameState : MonoBehaviour, IPersistent
 		foreach (StrikeTeam team in strikeTeams) { team.Store(teamsGroup); }
 		NVStore.NGroup podsGroup = stateGroup.AddGroup("Pods");
 		foreach (PodMount pod in pods) { pod.Store(podsGroup); }
+		StoreEach(stateGroup.AddGroup("Spawnpoints"), spawnpoints);
+		StoreEach(stateGroup.AddGroup("ResourceSpawners"), FindObjectsOfType(typeof(ResourceSpawner)) as ResourceSpawner[]);
 		return true;
 	}
 
@@ -553,7 +563,25 @@ public class GameState : MonoBehaviour, IPersistent
 		if (podsGroup != null) {
 			foreach (PodMount pod in pods) { pod.Load(podsGroup); }
 		}
+		LoadEach(stateGroup.GetGroup("Spawnpoints"), spawnpoints);
+		LoadEach(stateGroup.GetGroup("ResourceSpawners"), FindObjectsOfType(typeof(ResourceSpawner)) as ResourceSpawner[]);
 		return true;
+	}
+
+	/// <summary>
+	/// The scene's spawnpoints and resource spawners keep their state by their place in the scene.
+	/// </summary>
+	private static void StoreEach(NVStore.NGroup toGroup, IPersistent[] parts) {
+		for (int i = 0; i < parts.Length; i++) {
+			parts[i].Store(toGroup.AddGroup(i.ToString()));
+		}
+	}
+
+	private static void LoadEach(NVStore.NGroup fromGroup, IPersistent[] parts) {
+		for (int i = 0; fromGroup != null && i < parts.Length; i++) {
+			NVStore.NGroup partGroup = fromGroup.GetGroup(i.ToString());
+			if (partGroup != null) { parts[i].Load(partGroup); }
+		}
 	}
 
 	public void PostLoad() {
@@ -575,9 +603,8 @@ public class GameState : MonoBehaviour, IPersistent
 		store.Commit();
 	}
 
-	private bool LoadSavedGame(string savedGameName) {
-		NVStore store = getSavedGameStore(savedGameName);
-		if (!store.Read() || !GameType.Instance.Load(store.Root) || !Load(store.Root)) {
+	private bool LoadSavedGame(NVStore store) {
+		if (!Load(store.Root)) {
 			return false;
 		}
 		NVStore.NGroup objects = store.Root.GetGroup("Objects");

@@ -9,6 +9,7 @@ public class SaveTests
     static string[] Units()
     {
         return Object.FindObjectsOfType(typeof(Character)).Concat(Object.FindObjectsOfType(typeof(ResourceCollectable)))
+            .Where(c => ((Component)c).GetComponent<Destructable>() == null || !((Component)c).GetComponent<Destructable>().IsDead)
             .Select(c => ((Component)c).name + "@" + ((Component)c).transform.position).OrderBy(s => s).ToArray();
     }
 
@@ -18,11 +19,17 @@ public class SaveTests
         return string.Join(",", roster.Select(h => h.firstName));
     }
 
-    [Fact]
-    public void ALevelLeftForTheBridgeResumesWhereItWasAndPlaysOnToAnEnd()
+    /// <summary>
+    /// The Jar at level01 with an upgraded minigun that carries a laser pod, played until wave 2
+    /// has sent its first raider; then either played on, or left for the bridge, the device
+    /// restarted and the level resumed from the map. Returns the results and the raiders that came.
+    /// </summary>
+    static (GameType.Results, int) PlayTheJar(bool restartMidWave)
     {
         Fresh.Device();
         Program.Start("level01", GameType.MODE.DEFEND_ITEM, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY);
+        int raiders = 0;
+        GameState.Instance.RaiderCreatedNotification += raider => raiders++;
         PlayerProfile.Profile.AddVirtualCurrency(50);
         PlayerProfile.Profile.PurchaseSupply("laser_pods_baseoffer");
         PlayerProfile.Profile.Upgrades.UnlockLevel("minigun2", 1);
@@ -38,31 +45,82 @@ public class SaveTests
         UICamera.Click(Find<TowerUpgradeMenu>().moreMenuButton.gameObject);
         Host.Step(0.1f);
         UICamera.Click(Find<TowerPodMenu>().laserPodButton.gameObject);
-        Host.Run(2.5f, 0.1f);
-        Pause();
-        int wave = GameState.Instance.Wave;
-        float balance = GameState.Instance.ResourceBalance;
-        string[] units = Units();
-        string roster = Roster();
-        Assert.Contains(units, u => u.StartsWith("Raider1"));
-        Assert.Contains(units, u => u.StartsWith("ResourceCollectable"));
+        for (int i = 0; i < 2000 && (GameState.Instance.Wave < 2 || raiders < 2); i++) Host.Step(0.05f);
 
-        LeaveForTheMap();
-        Resume();
-        Assert.Equal(wave, GameState.Instance.Wave);
-        Assert.True(GameState.Instance.ResourceBalance >= balance);
-        BaseTurret tower = GameObject.Find("BuildSite4/Attach").GetComponentInChildren<BaseTurret>();
-        Assert.Equal(2, tower.GetComponent<Character>().upgradeLevel);
-        Assert.True(tower.hasLaserPod());
-        Assert.Single(Object.FindObjectsOfType(typeof(BaseTurret)));
-        Assert.Equal(units, Units());
-        Assert.Equal(roster, Roster());
-        Assert.True(GameState.Instance.IsTicking);
+        if (restartMidWave)
+        {
+            Pause();
+            int wave = GameState.Instance.Wave;
+            float balance = GameState.Instance.ResourceBalance;
+            string[] units = Units();
+            string roster = Roster();
+            Assert.Contains(units, u => u.StartsWith("Raider1"));
+            Assert.Single(units, u => u.StartsWith("ResourceCollectable"));
+
+            LeaveForTheMap();
+            Fresh.Restart();
+            OpenScreen("button_play");
+            Resume();
+            GameState.Instance.RaiderCreatedNotification += raider => raiders++;
+            Assert.Equal(wave, GameState.Instance.Wave);
+            Assert.True(GameState.Instance.ResourceBalance >= balance);
+            BaseTurret tower = GameObject.Find("BuildSite4/Attach").GetComponentInChildren<BaseTurret>();
+            Assert.Equal(2, tower.GetComponent<Character>().upgradeLevel);
+            Assert.True(tower.hasLaserPod());
+            Assert.Single(Object.FindObjectsOfType(typeof(BaseTurret)));
+            Assert.Equal(units, Units());
+            Assert.Equal(roster, Roster());
+            Assert.True(GameState.Instance.IsTicking);
+        }
 
         for (int i = 0; i < 3000 && GameType.Instance.GameResults == null; i++) Host.Step(0.05f);
         Assert.NotNull(GameType.Instance.GameResults);
         Assert.False(GameType.CheckForSavedGame("level01"));
         Assert.Empty(Host.Errors);
+        return (GameType.Instance.GameResults, raiders);
+    }
+
+    [Fact]
+    public void ALevelLeftForTheBridgeResumesAfterARestartWhereItWasAndPlaysOnToTheSameEnd()
+    {
+        (GameType.Results unbroken, int unbrokenRaiders) = PlayTheJar(false);
+        (GameType.Results resumed, int resumedRaiders) = PlayTheJar(true);
+        Assert.Equal(unbrokenRaiders, resumedRaiders);
+        Assert.Equal(unbroken.win, resumed.win);
+        Assert.Equal(unbroken.finalWave, resumed.finalWave);
+    }
+
+    [Fact]
+    public void QuittingFromTheBridgeKeepsTheOptionsAndQuittingInALevelSavesIt()
+    {
+        Fresh.Device();
+        Program.Boot();
+        Host.Run(0.5f, 0.1f);
+        VersionPrompt prompt = Find<VersionPrompt>();
+        UICamera.Click(prompt.ignoreCheckbox.gameObject);
+        UICamera.Click(prompt.cancelButton.gameObject);
+        Host.Step(0.1f);
+        Host.Key(KeyCode.Escape, true);
+        Host.Step(0.1f);
+        Host.Key(KeyCode.Escape, false);
+        Host.Step(0.1f);
+        Host.Key(KeyCode.Escape, true);
+        Host.Step(0.1f);
+        Assert.True(Host.HasQuit);
+
+        Fresh.Restart();
+        Program.Boot();
+        Host.Run(0.5f, 0.1f);
+        Assert.Null(Find<VersionPrompt>());
+        Program.Start("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY);
+        Host.Run(3f, 0.1f);
+        Application.Quit();
+        Host.Step(0.1f);
+        Assert.True(Host.HasQuit);
+        Assert.Empty(Host.Errors);
+
+        Fresh.Restart();
+        Assert.True(GameType.CheckForSavedGame("level01"));
     }
 
     [Fact]
