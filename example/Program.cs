@@ -19,6 +19,7 @@ public static class Program
         {
             Boot();
             Bridge(60f, Console.WriteLine);
+            if (Host.HasQuit) Console.WriteLine("The game has quit.");
             foreach (string error in Host.Errors) Console.WriteLine(error);
             return 0;
         }
@@ -71,8 +72,8 @@ public static class Program
     }
 
     /// <summary>
-    /// Runs the bridge for the given seconds, reporting the balance and each toast, hint, dialog
-    /// and capsule as it shows.
+    /// Runs the bridge for the given seconds, or until the game quits, reporting the balance and
+    /// each toast, hint, dialog and capsule as it shows.
     /// </summary>
     public static void Bridge(float seconds, Action<string> report)
     {
@@ -81,6 +82,7 @@ public static class Program
         for (float t = 0; t < seconds; t += 0.1f)
         {
             Host.Step(0.1f);
+            if (Host.HasQuit) return;
             if (PlayerProfile.Profile.VirtualCurrencyBalance != balance)
                 report("Balance: " + (balance = PlayerProfile.Profile.VirtualCurrencyBalance) + " credits");
             foreach (ToastRadialMenu toast in Object.FindObjectsOfType(typeof(ToastRadialMenu)))

@@ -14,7 +14,11 @@ namespace UnityEngine
 
         public static void LoadLevel(string name) { Scene.pendingLevel = name; }
         public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
-        public static void Quit() { Debug.Log("Application.Quit"); }
+        public static void Quit()
+        {
+            Debug.Log("Application.Quit");
+            Scene.quitting = true;
+        }
     }
 
     public static class Screen

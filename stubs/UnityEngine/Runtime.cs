@@ -146,6 +146,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> Objects = new List<GameObject>();
         static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
         internal static string pendingLevel;
+        internal static bool quitting;
         static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
 
         internal static Type FindType(string name)
@@ -319,6 +320,22 @@ namespace UnityEngine
                 Application.loadedLevelName = level;
                 if (Host.SceneLoader != null) Host.SceneLoader(level);
             }
+            if (quitting) Quit();
+        }
+
+        /// <summary>
+        /// The player quits at the end of the frame: every behaviour hears OnApplicationQuit, the
+        /// loaded scene's before those kept across loads, then every object is torn down.
+        /// </summary>
+        static void Quit()
+        {
+            quitting = false;
+            foreach (MonoBehaviour b in Behaviours().OrderBy(b => b.transform.root.gameObject.keepOnLoad))
+                if (Live(b)) Message(b, "OnApplicationQuit");
+            foreach (GameObject go in Objects.ToArray())
+                if (go && go.transform.parent == null) DestroyNow(go);
+            destroyQueue.Clear();
+            Host.HasQuit = true;
         }
 
         static void StepCoroutines(MonoBehaviour b)
@@ -348,6 +365,7 @@ namespace UnityEngine
             Objects.Clear();
             destroyQueue.Clear();
             pendingLevel = null;
+            quitting = false;
         }
     }
 
@@ -358,6 +376,7 @@ namespace UnityEngine
     public static class Host
     {
         public static Action<string> SceneLoader;
+        public static bool HasQuit { get; internal set; }
         public static readonly List<string> Log = new List<string>();
         public static readonly List<string> Errors = new List<string>();
 
@@ -381,6 +400,7 @@ namespace UnityEngine
             Log.Clear();
             Errors.Clear();
             SceneLoader = null;
+            HasQuit = false;
             Application.loadedLevelName = "";
         }
 

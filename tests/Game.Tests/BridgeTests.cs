@@ -98,9 +98,6 @@ public class BridgeTests
         UICamera.Click(exit.cancelButton.gameObject);
         Host.Step(0.1f);
         Assert.Equal(0, Dialogs.childCount);
-        Escape();
-        Escape();
-        Assert.Contains("Application.Quit", Host.Log);
 
         Quaternion kept = orbiter.transform.rotation;
         Application.LoadLevel("mainmenu");
