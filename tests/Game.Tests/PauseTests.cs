@@ -65,7 +65,7 @@ public class InGameStoreTests
         Program.Start("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY);
         Host.Run(0.5f, 0.1f);
 
-        HudInterface.Instance.showStrikeTeamPurchase();
+        Assert.True(UICamera.Click(GameObject.Find("HUD/BuyStrikeTeams")));
         Assert.True(UICamera.Click(GameObject.Find("HUD/UIAnchor/InGamePurchaseStrikeTeams(Clone)/AddStrikes")));
         Host.Run(0.5f, 0.1f);
         Assert.Equal(0f, Time.timeScale);

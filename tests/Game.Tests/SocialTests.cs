@@ -78,6 +78,22 @@ public class SocialTests
     }
 
     [Fact]
+    public void InALevelTheHudsScreenshotButtonPostsTheScreenWithACaptionNamingThePlayer()
+    {
+        Fresh.Device();
+        Account(Person("100", "Ada", "Lane", "Springfield"));
+        OpenScreen("button_social");
+        UICamera.Click(Find<FacebookOffPanel>().transform.Find("Connect").gameObject);
+        Host.Run(0.5f, 0.1f);
+        Program.Start("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY);
+
+        Assert.True(UICamera.Click(GameObject.Find("HUD/Screenshot")));
+        Host.Run(1.5f, 0.1f);
+        Assert.StartsWith("Ada ", Assert.Single(Facebook.instance.posts));
+        Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors));
+    }
+
+    [Fact]
     public void AFailedLoginShowsItsStatusAndGrantsNothing()
     {
         Fresh.Device();

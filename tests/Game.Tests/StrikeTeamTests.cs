@@ -83,6 +83,13 @@ public class StrikeTeamTests
         Host.Step(0.05f);
         InGameStoreDialog store = Find<InGameStoreDialog>();
         Assert.NotNull(store);
+
+        Assert.True(UICamera.Click(GameObject.Find("HUD/BuyRecruits")));
+        Host.Step(0.05f);
+        Assert.True(store == null);
+        Assert.True(UICamera.Click(HudInterface.Instance.uiAnchor.Find("InGamePurchaseRecruits(Clone)/AddStrikes").gameObject));
+        Host.Step(0.05f);
+        Assert.Contains("Strikes", Find<InGameStoreDialog>().titleLabel.text);
         Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors));
     }
 }

@@ -1,6 +1,7 @@
 // Replacement for NGUI's controls (a UI library that can't be had here): checkboxes, sliders and
 // popup lists keep their values and send their change message (functionName to eventReceiver, as
-// the prefabs name them) when set. Own code, written from the game's calls.
+// the prefabs name them) when set; a button message sends its function name to its target on click.
+// Own code, written from the game's calls.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -81,4 +82,12 @@ public class UIPopupList : MonoBehaviour
 		mSelection = null;
 		selection = start;
 	}
+}
+
+public class UIButtonMessage : MonoBehaviour
+{
+	public GameObject target;
+	public string functionName;
+
+	void OnClick() { target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver); }
 }
