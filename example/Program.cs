@@ -1,7 +1,8 @@
 // Starts the game the way the player does. With no arguments, from the first scene: the bridge
 // comes up and runs for a while, printing what it shows. With a level, a new game of that level
 // from the campaign, through GameType.SetupNewGame, played until it is won or lost, printing each
-// wave and the result. Usage: dotnet run --project example [level] [mode] [duration] [difficulty]
+// wave and the result. With "equipment", NGUI's equipment example scripts in a scene of their own.
+// Usage: dotnet run --project example [level [mode] [duration] [difficulty] | equipment]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,6 +21,13 @@ public static class Program
             Boot();
             Bridge(60f, Console.WriteLine);
             if (Host.HasQuit) Console.WriteLine("The game has quit.");
+            foreach (string error in Host.Errors) Console.WriteLine(error);
+            return 0;
+        }
+
+        if (args[0] == "equipment")
+        {
+            Equipment(Console.WriteLine);
             foreach (string error in Host.Errors) Console.WriteLine(error);
             return 0;
         }
@@ -95,6 +103,25 @@ public static class Program
                 if (seen.Add(capsule)) report("Capsule: " + capsule.name.Replace("(Clone)", "") + " carrying " + (capsule.capsuleCargo ?? capsule.GetComponent<FloatingCapsule>().capsuleCargo));
             foreach (Capsule capsule in Object.FindObjectsOfType(typeof(Capsule)))
                 if (seen.Add(capsule)) report("Capsule: " + capsule.name.Replace("(Clone)", "") + " carrying " + capsule.capsuleCargo);
+        }
+    }
+
+    /// <summary>
+    /// Builds the equipment scene, lets the hero equip its items on start and clicks the random-item
+    /// button twice, reporting each time what each slot shows and what each attachment point holds.
+    /// </summary>
+    public static void Equipment(Action<string> report)
+    {
+        EquipmentScene.Build();
+        for (int click = 0; click <= 2; click++)
+        {
+            if (click > 0) UICamera.Click(GameObject.Find("RandomItem"));
+            Host.Step(0.1f);
+            report(click == 0 ? "Equipped:" : "Random item " + click + ":");
+            foreach (UIItemSlot slot in Object.FindObjectsOfType(typeof(UIItemSlot)))
+                report("  " + slot.name + " shows " + slot.label.text);
+            foreach (InvAttachmentPoint point in Object.FindObjectsOfType(typeof(InvAttachmentPoint)))
+                report("  " + point.name + " holds " + (point.transform.childCount > 0 ? point.transform.GetChild(0).name : "nothing"));
         }
     }
 

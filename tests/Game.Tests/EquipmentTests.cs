@@ -3,53 +3,45 @@ using Xunit;
 
 public class EquipmentTests
 {
-    static InvBaseItem Item(int id, string name, GameObject prefab)
+    /// <summary>Each equipment slot shows the item in it, and its attachment point holds that item's model alone.</summary>
+    static void ShowsWhatIsEquipped(InvEquipment equipment)
     {
-        return new InvBaseItem { id16 = id, name = name, slot = InvBaseItem.Slot.Weapon, minItemLevel = 2, maxItemLevel = 4, attachment = prefab };
+        foreach ((string slot, string point, InvBaseItem.Slot kind) in new[] { ("WeaponSlot", "Hero/Hand", InvBaseItem.Slot.Weapon), ("ShieldSlot", "Hero/Arm", InvBaseItem.Slot.Shield) })
+        {
+            InvGameItem item = equipment.GetItem(kind);
+            Assert.Equal(item.name, GameObject.Find(slot).GetComponent<UILabel>().text);
+            Transform held = GameObject.Find(point).transform;
+            Assert.Equal(1, held.childCount);
+            Assert.Equal(item.baseItem.name + "Model(Clone)", held.GetChild(0).name);
+        }
     }
 
     [Fact]
-    public void ItemsAreEquippedOnStartAndARandomOneOnClick()
+    public void TheHeroEquipsItsItemsOnStartAndARandomOneOnEachClick()
     {
         Host.Reset();
-        GameObject axeModel = new GameObject("AxeModel");
-        axeModel.SetActive(false);
-        InvDatabase randomPool = new GameObject("RandomPool").AddComponent<InvDatabase>();
-        randomPool.items.Add(Item(1, "Axe", axeModel));
-        InvDatabase armory = new GameObject("Armory").AddComponent<InvDatabase>();
-        armory.items.Add(Item(7, "Sword", new GameObject("SwordModel")));
-
-        GameObject hero = new GameObject("Hero");
-        GameObject hand = new GameObject("Hand");
-        hand.transform.parent = hero.transform;
-        hand.AddComponent<InvAttachmentPoint>().slot = InvBaseItem.Slot.Weapon;
-        hero.AddComponent<EquipItems>().itemIDs = new[] { 7 };
-
-        UIEquipmentSlot slot = new GameObject("WeaponSlot").AddComponent<UIEquipmentSlot>();
-        slot.slot = InvBaseItem.Slot.Weapon;
-        slot.label = slot.gameObject.AddComponent<UILabel>();
-
+        EquipmentScene.Build();
         Host.Step(0.1f);
+
+        GameObject hero = GameObject.Find("Hero");
         InvEquipment equipment = hero.GetComponent<InvEquipment>();
-        slot.equipment = equipment;
-        Host.Step(0.1f);
-
         Assert.Null(hero.GetComponent<EquipItems>());
         InvGameItem sword = equipment.GetItem(InvBaseItem.Slot.Weapon);
         Assert.Equal("Sword", sword.baseItem.name);
         Assert.InRange(sword.itemLevel, 2, 4);
-        Assert.EndsWith("Sword", slot.label.text);
-        Assert.Equal("SwordModel(Clone)", hand.transform.GetChild(0).name);
+        Assert.Equal("Shield", equipment.GetItem(InvBaseItem.Slot.Shield).baseItem.name);
+        ShowsWhatIsEquipped(equipment);
+        Assert.EndsWith("Axe", GameObject.Find("BackpackSlot").GetComponent<UILabel>().text);
 
-        GameObject button = new GameObject("RandomButton");
-        button.AddComponent<BoxCollider>();
-        button.AddComponent<EquipRandomItem>().equipment = equipment;
-        Assert.True(UICamera.Click(button));
-        Host.Step(0.1f);
-
-        Assert.EndsWith("Axe", slot.label.text);
-        Assert.Equal("AxeModel(Clone)", hand.transform.GetChild(0).name);
-        Assert.Equal(1, hand.transform.childCount);
+        for (int click = 0; click < 2; click++)
+        {
+            InvGameItem weapon = equipment.GetItem(InvBaseItem.Slot.Weapon), shield = equipment.GetItem(InvBaseItem.Slot.Shield);
+            Assert.True(UICamera.Click(GameObject.Find("RandomItem")));
+            Host.Step(0.1f);
+            Assert.True(weapon != equipment.GetItem(InvBaseItem.Slot.Weapon) || shield != equipment.GetItem(InvBaseItem.Slot.Shield));
+            ShowsWhatIsEquipped(equipment);
+        }
+        Assert.Equal("Axe", equipment.GetItem(InvBaseItem.Slot.Weapon).baseItem.name);
         Assert.Empty(Host.Errors);
     }
 }
