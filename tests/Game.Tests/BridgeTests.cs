@@ -7,14 +7,6 @@ public class BridgeTests
 {
     static Transform Dialogs { get { return MainMenuHud.Instance.anchorDialog; } }
 
-    static void Escape()
-    {
-        Host.Key(KeyCode.Escape, true);
-        Host.Step(0.1f);
-        Host.Key(KeyCode.Escape, false);
-        Host.Step(0.1f);
-    }
-
     /// <summary>The player's way back to the bridge after a game: the summary's map button.</summary>
     static int WinALevelAndReturn()
     {

@@ -67,6 +67,15 @@ static class Player
         Host.Run(0.3f, 0.05f);
     }
 
+    /// <summary>The device's back key, pressed and let go.</summary>
+    public static void Escape()
+    {
+        Host.Key(KeyCode.Escape, true);
+        Host.Step(0.1f);
+        Host.Key(KeyCode.Escape, false);
+        Host.Step(0.1f);
+    }
+
     public static void Pause()
     {
         UICamera.Click(GameObject.Find("HUD/Pause"));

@@ -100,12 +100,8 @@ public class SaveTests
         UICamera.Click(prompt.ignoreCheckbox.gameObject);
         UICamera.Click(prompt.cancelButton.gameObject);
         Host.Step(0.1f);
-        Host.Key(KeyCode.Escape, true);
-        Host.Step(0.1f);
-        Host.Key(KeyCode.Escape, false);
-        Host.Step(0.1f);
-        Host.Key(KeyCode.Escape, true);
-        Host.Step(0.1f);
+        Escape();
+        Escape();
         Assert.True(Host.HasQuit);
 
         Fresh.Restart();
