@@ -117,12 +117,12 @@ public class ConfirmPanel : MonoBehaviour
 			
 			StartCoroutine ("loadLevel");
 			PlugIns.Instance.LogBIEvent( string.Format("{0}_LAUNCH", levelDescription.levelSceneFile), "DURATION", gameTypeDefinition.durationTitle, "MODE", gameTypeDefinition.modeTitle);
-		}
 	
-		connectingLabel.enabled = true;
-		connectingLabel.text = string.Format("Connecting to Battle Cam PR-{0}", levelDescription.levelSceneFile.Substring(levelDescription.levelSceneFile.Length-2, 2));
+			connectingLabel.enabled = true;
+			connectingLabel.text = string.Format("Connecting to Battle Cam PR-{0}", levelDescription.levelSceneFile.Substring(levelDescription.levelSceneFile.Length-2, 2));
 		
-		UnityEngine.Object.Destroy (identitiesRoot.gameObject);
+			UnityEngine.Object.Destroy (identitiesRoot.gameObject);
+		}
 	}
 
  	// Take first item off the "GRID OF RECRUITS" and use it to populate the next slot

@@ -53,7 +53,9 @@ public class ConfirmRecycleMenu : RadialMenu
 	public override void AnimatedDestroy ()
 	{
 		base.AnimatedDestroy ();
-		focus.SendMessage("OnDeselected");
+		if (focus != null) {
+			focus.SendMessage("OnDeselected");
+		}
 	}
 	
 	

@@ -824,7 +824,7 @@ public class HudInterface : MonoBehaviour
             {
                 bAttachPods &= baseTurret.acceptsPods();
             }
-            if (!bAttachPods)
+            if (!bAttachPods && baseTurret != null)
             {
                 bAttachPods |= (baseTurret.boresightCanBeDisabled || baseTurret.boresightCanBeEnabled);
             }
@@ -1127,7 +1127,7 @@ public class HudInterface : MonoBehaviour
 
         civilian.SendMessage("OnSelected");
         SelectedCivilian = civilian;
-        if (CivilianSelectedEvent != null && GameState.Instance.IsTicking || GameType.Instance.Mode == GameType.MODE.TUTORIAL)
+        if (CivilianSelectedEvent != null && (GameState.Instance.IsTicking || GameType.Instance.Mode == GameType.MODE.TUTORIAL))
         {
             //If we are ticking fire the selection event, which could open menus, but if we are not ticking don't fire the event.
             CivilianSelectedEvent(civilian);
@@ -1544,6 +1544,7 @@ public class HudInterface : MonoBehaviour
         tex.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0, false);
         yield return null;
         byte[] bytes = tex.EncodeToPNG();
+        Destroy(tex);
         PlayerProfile.Identity.PostScreenShot(bytes, string.Format("{0} is stomping Raiders - in {1}", PlayerProfile.Identity.FirstName, "Tower Raiders 3"));
     }
 

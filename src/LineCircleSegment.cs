@@ -14,11 +14,11 @@ public class LineCircleSegment : MonoBehaviour
 								// marks to be evenly spaced.
 	
 	void OnEnable() {
-		upgradeMenu.radialMenuDirty += UpdatePosition;
+		if (upgradeMenu != null) upgradeMenu.radialMenuDirty += UpdatePosition;
 	}
 	
 	void OnDisable() {
-		upgradeMenu.radialMenuDirty -= UpdatePosition;
+		if (upgradeMenu != null) upgradeMenu.radialMenuDirty -= UpdatePosition;
 	}
 	
 	void Start() {

@@ -82,6 +82,7 @@ public class MainMenuPanel : MonoBehaviour {
 	}
 	
 	public virtual void transitionOut() {
+		StopCoroutine("waitForTransitionComplete");
 		foreach(UIPanel panel in otherPanels) {
 			panel.enabled = true;
 		}
@@ -98,6 +99,11 @@ public class MainMenuPanel : MonoBehaviour {
 			}
 		}
 		hasFocus = false;
+		// End of "transition" - totally destroy hint
+		if (hintInstance != null) {
+			GameObject.Destroy(hintInstance);
+			hintInstance = null;
+		}
 		if (dontTransitionOut) {
 			return;
 		}
@@ -117,11 +123,6 @@ public class MainMenuPanel : MonoBehaviour {
 		}
 		if (GameObject.Find("FloatingCapsule") != null) {
 			PlayerHints.Instance.showHintAndUnlock("dailybread");
-		}
-		// End of "transition" - totally destroy hint
-		if (hintInstance != null) {
-			GameObject.Destroy(hintInstance);
-			hintInstance = null;
 		}
 	}
 	

@@ -24,9 +24,8 @@ public class MapCell : MonoBehaviour {
 			levelDescription = PlayerProfile.ActiveCampaign.LevelDescriptions.Get(levelKey);
 		}
 		
-		if (levelDescription != null) {
-			label.text = levelDescription.levelTitle;
-		}
+		if (levelDescription == null) return;
+		label.text = levelDescription.levelTitle;
 
 		if (levelDescription != null && isUnlocked()) {
 			linkToPreviousLevel.color = Color.red;
@@ -115,7 +114,7 @@ public class MapCell : MonoBehaviour {
 	}
 	
 	public void UpgradeListener(string upgrade, int level) {
-		if (!string.IsNullOrEmpty(levelDescription.levelUnlockKey)
+		if (levelDescription != null && !string.IsNullOrEmpty(levelDescription.levelUnlockKey)
 			&& upgrade.ToLower().CompareTo(levelDescription.levelUnlockKey.ToLower()) == 0 && level > 0) {
 			linkToPreviousLevel.color = Color.red;
 			linkToPreviousLevel.enabled = true;

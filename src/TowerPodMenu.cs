@@ -54,7 +54,7 @@ public class TowerPodMenu : RadialMenu
 		
 		if(!string.IsNullOrEmpty(storeUnlockKey) && !PlayerProfile.Profile.IsTrophyUnlocked(storeUnlockKey))
 		{
-			Destroy(storeButton);
+			Destroy(storeButton.transform.parent.gameObject);
 			storeButton = null;
 		}
 		
@@ -174,6 +174,8 @@ public class TowerPodMenu : RadialMenu
 			laserPodBalance.text = string.Format("{0}", laserPods > 0 ? laserPods : 0);
 			if(laserPods <= 0)
 				laserPodBalance.color = Color.red;
+			else
+				laserPodBalance.color = Color.white;
 		}
 		
 		if(missilePodBalance != null)
@@ -182,6 +184,8 @@ public class TowerPodMenu : RadialMenu
 			missilePodBalance.text = string.Format("{0}", missilePods > 0 ? missilePods : 0);
 			if(missilePods <= 0)
 				missilePodBalance.color = Color.red;
+			else
+				missilePodBalance.color = Color.white;
 		}
 		
 		if(radarPodBalance != null)
@@ -190,6 +194,8 @@ public class TowerPodMenu : RadialMenu
 			radarPodBalance.text = string.Format("{0}", radarPods > 0 ? radarPods : 0);
 			if(radarPods <= 0)
 				radarPodBalance.color = Color.red;
+			else
+				radarPodBalance.color = Color.white;
 		}
 	}
 	

@@ -140,6 +140,7 @@ public class TowerUpgradeMenu : RadialMenu
 				else if(turret.boresightCanBeDisabled)
 				{
 					turret.setBoresightMode(false);
+					focus.SendMessage("OnDeselected");
 				}
 			}
 		}

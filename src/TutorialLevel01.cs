@@ -60,8 +60,11 @@ public class TutorialLevel01 : MonoBehaviour, IPersistent
 		initialAngleLerp = CameraController.Instance.angleLerp;
 		initialCameraPosition = CameraController.Instance.transform.localPosition;
 		
-		if (currentStep >= script.steps.Count)  // we're done w/ the tut
+		if (currentStep >= script.steps.Count) {  // we're done w/ the tut
 			Destroy(gameObject);
+			enabled = false;
+			return;
+		}
 
 		cratePickedUp = false;
 		recruitSelected = false;

@@ -46,8 +46,11 @@ public class TutorialLevel14 : MonoBehaviour, IPersistent
 	 
 	void Start ()
 	{
-		if (currentStep >= script.steps.Count)  // we're done w/ the tut
+		if (currentStep >= script.steps.Count) {  // we're done w/ the tut
 			Destroy(gameObject);
+			enabled = false;
+			return;
+		}
 		
 		// clear flags
 		wave2Started = false;

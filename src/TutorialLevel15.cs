@@ -51,6 +51,8 @@ public class TutorialLevel15 : MonoBehaviour, IPersistent
         if ( this.currentStep >= this.script.steps.Count )
         {
             GameObject.Destroy( this.gameObject );
+            this.enabled = false;
+            return;
         }
 
         wave2Started = false;

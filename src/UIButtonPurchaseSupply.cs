@@ -1,6 +1,6 @@
 /*
- * Purchase button for a SupplyCell; SupplyCell.Create sets item and supplyPanel. A click asks the
- * panel to buy, disables the button and fades its label to grey over half a second. A matching
+ * Purchase button for a SupplyCell; SupplyCell.Create sets item and supplyPanel. A click disables
+ * the button, fades its label to grey over half a second and asks the panel to buy. A matching
  * purchaseSuccessful re-enables it, shows "ADDED" and removes the fade.
  */
 using UnityEngine;
@@ -34,14 +34,14 @@ public class UIButtonPurchaseSupply : MonoBehaviour {
 	
 	private void OnClick()
 	{
-		// For a credit purchase the panel's success handling runs inside this call. The button is
-		// therefore already marked "ADDED" when the lines below disable it and start the fade.
-		supplyPanel.purchase(item);
-		
 		imageButton.EnabledState = false;
 		TweenColor colorTween = label.gameObject.AddComponent<TweenColor>();
 		colorTween.duration = 0.5f;
 		colorTween.from = Color.white;
 		colorTween.to = Color.grey;
+		
+		// For a credit purchase the panel's success handling runs inside this call, after the
+		// lines above, so it re-enables the button and marks it "ADDED".
+		supplyPanel.purchase(item);
 	}
 }

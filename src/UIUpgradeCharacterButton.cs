@@ -95,17 +95,17 @@ public class UIUpgradeCharacterButton : MonoBehaviour
 				buildSite.onUnoccupy();
 				buildSite.onOccupy(newUnit);
 			}
-		}
 
-		BaseTurret	oldTurret = unitOfFocus.GetComponent< BaseTurret >();
-		BaseTurret	newTurret = newUnit.GetComponent< BaseTurret >();
-		newTurret.targetLayerMask = oldTurret.targetLayerMask;
-		newTurret.yaw = oldTurret.yaw;
-		newTurret.pitch = oldTurret.pitch;
-		newTurret.yawTarget = oldTurret.yawTarget;
-		newTurret.pitchTarget = oldTurret.pitchTarget;
+			BaseTurret	oldTurret = unitOfFocus.GetComponent< BaseTurret >();
+			BaseTurret	newTurret = newUnit.GetComponent< BaseTurret >();
+			newTurret.targetLayerMask = oldTurret.targetLayerMask;
+			newTurret.yaw = oldTurret.yaw;
+			newTurret.pitch = oldTurret.pitch;
+			newTurret.yawTarget = oldTurret.yawTarget;
+			newTurret.pitchTarget = oldTurret.pitchTarget;
 		
-		GameState.Instance.exitUnit(unitOfFocus);
+			GameState.Instance.exitUnit(unitOfFocus);
+		}
 		HudInterface.Instance.hideUpgradeMenu();
 	}
 }

@@ -292,6 +292,7 @@ namespace UnityEngine
             c.methodName = methodName;
             return c;
         }
+        public void StopCoroutine(string methodName) { foreach (Coroutine c in coroutines) if (c.methodName == methodName) c.done = true; }
 
     }
 }

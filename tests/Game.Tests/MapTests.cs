@@ -56,7 +56,13 @@ public class MapTests
         select = Find<SelectPanel>();
         Assert.Equal("Resources", select.modeList.selection);
         Assert.Equal(GameType.DifficultyString(select.gameDifficulty), select.difficultyList.selection);
-        Assert.Empty(Host.Errors);
+
+        // a cell whose level the campaign lacks is left as it is, also when a level is unlocked
+        GameObject stray = (GameObject)Object.Instantiate(GameObject.Find("screen_map/Screen_Map/ScrollingMap/level01"));
+        stray.GetComponent<MapCell>().levelKey = "level09";
+        Host.Step(0.1f);
+        PlayerProfile.Profile.Upgrades.UnlockLevel("level03", 1);
+        Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors));
     }
 
     [Fact]

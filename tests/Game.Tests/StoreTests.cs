@@ -93,6 +93,8 @@ public class StoreTests
         Assert.Equal(80, PlayerProfile.Profile.VirtualCurrencyBalance);
         Assert.Equal("- 3 -", pods.quantityLabel.text);
         Assert.Equal("Balance: [ffB33F]80 Credits[-]", balance.text);
+        Assert.True(pods.purchaseButton.GetComponent<UIImageButtonExt>().EnabledState);
+        Assert.Equal("ADDED", pods.purchaseButton.GetComponentInChildren<UILabel>().text);
         Host.Run(1f, 0.1f);
         Assert.Contains(Object.FindObjectsOfType(typeof(Capsule)), c => ((Capsule)c).capsuleName == "Care Package");
         UICamera.Click(GameObject.Find("screen_store/Panel/panel_store/Supplies"));
