@@ -268,7 +268,7 @@ public abstract class AIBaseDropship : MonoBehaviour, IPersistent
                 }
                 
                 
-                if(aiz != null && aiz.Length >=0 && !waitForMovementPlayed)
+                if(aiz != null && aiz.Length > 0 && !waitForMovementPlayed)
                 {
                     StartCoroutine("waitForMovementChatter");
                     waitForMovementPlayed = true;                    

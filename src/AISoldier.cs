@@ -260,7 +260,7 @@ public class AISoldier : MonoBehaviour
         // only ping the radar every so often...
         radarPingTimer = radarPingTimer - deltaT;
         if (radarPingTimer > 0) return;
-        radarPingTimer = 1.0f;
+        radarPingTimer = RADAR_PING_INTERVAL;
 
 
         Vector3 pos = transform.position;
@@ -406,7 +406,7 @@ public class AISoldier : MonoBehaviour
         }
 
         float actualYawChange = yawError * targetGain_asScale;
-        actualYawChange = Mathf.Min(actualYawChange, maxYawSpeed * deltaT);
+        actualYawChange = Mathf.Clamp(actualYawChange, -maxYawSpeed * deltaT, maxYawSpeed * deltaT);
 
         currentYaw += actualYawChange;
         if (currentYaw < -180.0f)

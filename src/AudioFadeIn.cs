@@ -15,7 +15,7 @@ public class AudioFadeIn : MonoBehaviour {
             source.volume = 0;
             source.Play();
         }
-        else Destroy(this);
+        else { Destroy(this); enabled = false; }
 	}
 	
 	// Update is called once per frame

@@ -12,7 +12,7 @@ public class AudioFadeOut : MonoBehaviour {
             source = GetComponent<AudioSource>();
         if (source != null)
             source.volume = maxVolume;
-        else Destroy(this);
+        else { Destroy(this); enabled = false; }
 	}
 	
 	// Update is called once per frame

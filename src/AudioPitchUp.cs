@@ -13,7 +13,7 @@ public class AudioPitchUp : MonoBehaviour {
         if (source != null)
         {
         }
-        else Destroy(this);
+        else { Destroy(this); enabled = false; }
 	}
 	
 	// Update is called once per frame

@@ -204,6 +204,7 @@ public class BaseTurret : MonoBehaviour, IPersistent
 
 		if( boresightEnabled )
 		{
+			boresightEnabled = false;
 			enableBoresighting(null);
 		}
 
@@ -384,7 +385,7 @@ public class BaseTurret : MonoBehaviour, IPersistent
 		}
 		
 		float correction = yawError * turnStep;
-		correction = Mathf.Min(correction,maxYawSpeed*deltaT);
+		correction = Mathf.Clamp(correction,-maxYawSpeed*deltaT,maxYawSpeed*deltaT);
 		this.yaw += correction;
 		
 		if( this.yaw < -180.0f )
@@ -403,7 +404,7 @@ public class BaseTurret : MonoBehaviour, IPersistent
 		turnStep = Mathf.Clamp(turnStep,0.0f,1.0f);
 		float pitchError = this.pitchTarget - this.pitch;
 		float correction = pitchError * turnStep;
-		correction = Mathf.Min(correction,maxPitchSpeed*deltaT);
+		correction = Mathf.Clamp(correction,-maxPitchSpeed*deltaT,maxPitchSpeed*deltaT);
 		this.pitch += correction;
 	}
 
@@ -501,7 +502,7 @@ public class BaseTurret : MonoBehaviour, IPersistent
 				continue;
 			}
 
-			if( minTarget == null || sqrDistToCol < minDist ) 
+			if( minTarget == null || targetingPriority > maxTargetingPriority || sqrDistToCol < minDist ) 
 			{
 				if( LOSIsBlocked(col.gameObject) == true )
 				{

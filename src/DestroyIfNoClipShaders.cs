@@ -14,8 +14,9 @@ public class DestroyIfNoClipShaders : MonoBehaviour {
 			if (setting == PlayerOptions.ClipShaderValue.ENABLED) {
 				// start JIT test
 				StartCoroutine("LevelRunsOkayTest");
+			} else {
+				Destroy(this);
 			}
-			Destroy(this);
 		}
 	}
 	

@@ -274,7 +274,7 @@ public class Destructable : MonoBehaviour, IPersistent
 		bool rv = Damage(hitDamage, shieldDamage, otherTeam, flameOrigin);
 		AIRaider raider = base.GetComponent<AIRaider>();
 		if (raider != null)
-			raider.actHurt(flameOrigin, UnityEngine.Random.Range(2, 4));
+			raider.actHurt(flameOrigin, UnityEngine.Random.Range(2f, 4f));
 		return rv;
 	}
 
@@ -299,7 +299,7 @@ public class Destructable : MonoBehaviour, IPersistent
 
 		AIRaider raider = base.GetComponent<AIRaider>();
 		if (raider != null)
-			raider.actHurt(laserOrigin, UnityEngine.Random.Range(1, 2));
+			raider.actHurt(laserOrigin, UnityEngine.Random.Range(1f, 2f));
 		
 		if (hitpoints <= 0f)
 			return false;

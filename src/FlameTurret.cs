@@ -120,6 +120,7 @@ public class FlameTurret : BaseTurret
 			
 			if(victims.Count > 0) {
 				wasFiring = true;
+				timeToFire = FIRE_PERIOD;
 			}
 			
 		} else if (IsLockedOn) {

@@ -72,7 +72,7 @@ public class LaserPod : MonoBehaviour, IPersistent, IPod {
 		if(!string.IsNullOrEmpty(ownerName))
 		{
 			GameObject o = GameObject.Find(ownerName);
-			owner = o.GetComponent<BaseTurret>();
+			if(o != null) owner = o.GetComponent<BaseTurret>();
 		}
 		
 		// ...and attach!

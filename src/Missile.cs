@@ -42,10 +42,9 @@ public class Missile : MonoBehaviour, IPersistent {
 			toGroup.AddValue("target", target.name);
 		}
 		
-		// BUG: dunno why i cant store teams as their name but whatever
 		if(team != null)
 		{
-			toGroup.AddValue("team", team.teamDefinition.name);
+			toGroup.AddValue("team", team.name);
 		}
 		
 		return true;

@@ -28,6 +28,8 @@ public class MissileLauncher : MonoBehaviour, IPersistent {
 	{
 		// store these guys
 		toGroup.AddValue("timeToFire", timeToFire);
+		toGroup.AddValue("FIRE_DAMAGE", FIRE_DAMAGE);
+		toGroup.AddValue("SHIELD_DAMAGE", SHIELD_DAMAGE);
 		
 		// store target for reload
 		if(target != null)
@@ -35,10 +37,9 @@ public class MissileLauncher : MonoBehaviour, IPersistent {
 			toGroup.AddValue("target", target.name);
 		}
 		
-		// BUG: dunno why i cant store teams as their name but whatever
 		if(team != null)
 		{
-			toGroup.AddValue("team", team.teamDefinition.name);
+			toGroup.AddValue("team", team.name);
 		}
 
 		return true;
@@ -48,6 +49,8 @@ public class MissileLauncher : MonoBehaviour, IPersistent {
 	{
 		// read the class's variables
 		timeToFire = fromGroup.GetValueFloat("timeToFire");
+		FIRE_DAMAGE = fromGroup.GetValueFloat("FIRE_DAMAGE", FIRE_DAMAGE);
+		SHIELD_DAMAGE = fromGroup.GetValueFloat("SHIELD_DAMAGE", SHIELD_DAMAGE);
 		
 		// read my target
 		targetName = fromGroup.GetValue("target");

@@ -98,7 +98,7 @@ public class MissilePod : MonoBehaviour, IPersistent, IPod
     // We need to re-bind the pods to the turret owner.
 		if(!string.IsNullOrEmpty(ownerName)) {
 			GameObject player = GameObject.Find(ownerName);
-	    owner = player.GetComponent<BaseTurret>();
+	    if(player != null) owner = player.GetComponent<BaseTurret>();
 		}
 		
 		if(owner != null) {

@@ -29,7 +29,7 @@ public class MortarShot : MonoBehaviour, IPersistent
 		toGroup.AddValue("AREA_RADIUS", AREA_RADIUS);
 
 		if(team != null) {
-			toGroup.AddValue("team",team.teamDefinition.name);
+			toGroup.AddValue("team",team.name);
 		}
 
 		return true;

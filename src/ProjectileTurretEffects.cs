@@ -70,7 +70,7 @@ public class ProjectileTurretEffects : MonoBehaviour {
 		if ( casingDrops != null && casingDrops.Length > 0 && UnityEngine.Random.Range(0, 4) == 0 )
 		{
 			AudioClip dropEffect = casingDrops[UnityEngine.Random.Range(0, casingDrops.Length)];
-			AudioSource.PlayClipAtPoint(dropEffect, Vector3.zero, 0.5f);
+			AudioSource.PlayClipAtPoint(dropEffect, transform.position, 0.5f);
 		}
 	}
 	public void TriggerAllFireEffects()

@@ -25,7 +25,7 @@ public class RadarPod : MonoBehaviour, IPod, IPersistent
 		if ( !string.IsNullOrEmpty(ownerName))
 		{
 			GameObject ownerGo = GameObject.Find(ownerName);
-			owner = ownerGo.GetComponent<BaseTurret>();
+			if(ownerGo != null) owner = ownerGo.GetComponent<BaseTurret>();
 			
 		}
 		if ( owner != null )

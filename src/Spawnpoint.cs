@@ -50,7 +50,7 @@ public class Spawnpoint : MonoBehaviour,IPersistent
                 {
                     TimelineEvent px = (TimelineEvent)x;
                     TimelineEvent py = (TimelineEvent)y;
-                    return px.time < py.time ? -1 : 1;
+                    return px.time.CompareTo(py.time);
                 }
             }
         } 

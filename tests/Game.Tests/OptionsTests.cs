@@ -102,6 +102,8 @@ public class OptionsTests
             Program.Start("level01", GameType.MODE.COLLECT_RESOURCES, GameType.DURATION.CAMPAIGN, GameType.DIFFICULTY.EASY);
             Host.Step(0.1f);
             Assert.NotNull(Scenery("HeatHaze"));
+            Host.Run(10.5f, 0.5f);
+            Assert.Contains(AndroidJava.Flurry.events, e => e[0] == "CONFIG.CLIP_SHADERS_OK");
 
             PlayerOptions.Options.AllowClipShaders = PlayerOptions.ClipShaderValue.DISABLED;
             Application.LoadLevel("level01");

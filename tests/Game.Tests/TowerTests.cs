@@ -134,6 +134,10 @@ public class TowerTests
         UICamera.Click(Button(Find<TowerUpgradeMenu>(), "Boresight"));
         Host.Step(0.05f);
         Assert.True(neighbour.manualMode);
+        float yaw0 = neighbour.yaw;
+        neighbour.yawTarget = yaw0 - 150f;
+        Host.Step(0.05f);
+        Assert.InRange((yaw0 - neighbour.yaw + 540f) % 360f - 180f, 1f, neighbour.maxYawSpeed * 0.05f + 0.01f);
         BoresightLocate aim = Find<BoresightLocate>();
         Assert.NotNull(aim);
         float yaw = neighbour.yawTarget;
