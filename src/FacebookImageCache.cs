@@ -92,8 +92,9 @@ public class FacebookImageCache : MonoBehaviour {
 
 
 
-        if (!(www.texture == null)) {
-            updateCallback(www.texture);
+        Texture2D texture = www.texture;
+        if (!(texture == null)) {
+            updateCallback(texture);
         }
 
         www.Dispose();

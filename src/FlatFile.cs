@@ -40,8 +40,8 @@ public class FlatFile : IFileStore
 		if(saveFile.Exists)
 		{
 			StreamReader reader = saveFile.OpenText();
-			data = reader.ReadToEnd();
-			reader.Close();
+			try { data = reader.ReadToEnd(); }
+			finally { reader.Close(); }
 			isValid = true;
 		}
 		
@@ -63,8 +63,8 @@ public class FlatFile : IFileStore
 	   		writer = saveFile.CreateText();
 		}
 		
-		writer.Write(data);
-	    writer.Close();
+		try { writer.Write(data); }
+	    finally { writer.Close(); }
 		
 		return true;
 	}

@@ -758,7 +758,7 @@ public class GameType : MonoBehaviour, IPersistent
             List<HumanIdentity> newRecruits = IdentityPool.Instance.getMostExperienced(25);
             foreach(var _candidate in newRecruits)
             {
-                if(keys.Contains(_candidate.poolKey) == false)
+                if(keys.Contains(_candidate.poolKey) == false && recruitRoster.Count < 25)
                 {
                     recruitRoster.Insert(recruitRoster.Count, _candidate);
                 }

@@ -96,7 +96,7 @@ public class HumanIdentity
 	public bool bumpSpeedExperience() {
 		bool ret = false;
 		speedExperience++;
-		if( speedExperience >= speedExperienceForNextLevel(speedLevel) ) {
+		if( speedLevel < 10 && speedExperience >= speedExperienceForNextLevel(speedLevel) ) {
 			speedLevel++;
 			
 			int speedPercentBonus = (int)((SpeedFactor - 1.0f) * 100.0f);
@@ -129,7 +129,7 @@ public class HumanIdentity
 	public bool bumpCarryExperience() {
 		bool ret = false;
 		carryExperience++;
-		if( carryExperience >= carryExperienceForNextLevel(carryLevel) ) {
+		if( carryLevel < 10 && carryExperience >= carryExperienceForNextLevel(carryLevel) ) {
 			carryLevel++;
 			
 			int carryPercentBonus = (int)((CarryFactor - 1.0f) * 100.0f);
@@ -161,10 +161,10 @@ public class HumanIdentity
 	public bool bumpResistExperience() {
 		bool ret = false;
 		resistExperience++;
-		if( resistExperience >= resistExperienceForNextLevel(resistLevel) ) {
+		if( resistLevel < 10 && resistExperience >= resistExperienceForNextLevel(resistLevel) ) {
 			resistLevel++;
 			
-			int resistPercentBonus = (int)(resistLevel * 100.0f);
+			int resistPercentBonus = (int)(ResistFactor * 100.0f);
 			if( resistLevel < 10 ) {
 				PlayerProfile.showToastQueued(string.Format("{0} +1 Resist Level", firstName), firstName,
             		string.Format("Resist Experience:\n{0}\n\nDamage Level:\n{1} ({2}%)\n\nPoints for next level:\n{3}\n\n" +

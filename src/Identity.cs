@@ -457,7 +457,7 @@ public class Identity {
                     HudInterface.Instance.showMessageQueued("Error posting screenshot: " + error.ToString(),
                                                             Color.red, 0, 4);
                 }
-            } else {
+            } else if (HudInterface.Instance != null) {
                 HudInterface.Instance.showMessageQueued("Screenshot posted to Facebook", Color.blue, 0, 4);
             }
         });

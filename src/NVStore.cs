@@ -167,7 +167,7 @@ public class NVStore
 	      string grouptype = reader.GetAttribute("type"); 		// return null if not found 
 	      if (reader.Name.CompareTo("Group") == 0 && name != null) {
 		NGroup subgroup = AddGroup(name, grouptype);
-		subgroup.Deserialize(reader);
+		if (!reader.IsEmptyElement) subgroup.Deserialize(reader);
 		name = null;
 	      }
 	      else if (reader.Name.CompareTo("Value") == 0 && name != null) {

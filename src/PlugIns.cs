@@ -114,8 +114,10 @@ public class PlugIns : IDisposable
 
 	public void LogBIEvent(string eventName, string param1Name, string param1Value, string param2Name, string param2Value, string param3Name, string param3Value)
 	{
-		AndroidJavaClass androidFlurry = new AndroidJavaClass(sku.AndroidPackage+".Flurry");
-		androidFlurry.CallStatic("LogEvent", new string[]{eventName, param1Name, param1Value, param2Name, param2Value, param3Name, param3Value});
+		using(AndroidJavaClass androidFlurry = new AndroidJavaClass(sku.AndroidPackage+".Flurry"))
+		{
+			androidFlurry.CallStatic("LogEvent", new string[]{eventName, param1Name, param1Value, param2Name, param2Value, param3Name, param3Value});
+		}
 	}
 
 	/// <summary>

@@ -31,7 +31,7 @@ public class Trophies
             string value = fromGroup.GetValue(key);
             if (string.IsNullOrEmpty(value))
             {
-                value = System.DateTime.Now.ToString(datePatt);
+                value = System.DateTime.Now.ToString(datePatt, System.Globalization.CultureInfo.InvariantCulture);
             }
             unlockedTrophies.Add(key, value);
         }
@@ -68,7 +68,7 @@ public class Trophies
             TrophyDefinition def = null;
             if (trophyDefinitions.TryGetValue(key, out def))
             {
-                unlockedTrophies.Add(def.key.ToLower(), System.DateTime.Now.ToString(datePatt));
+                unlockedTrophies.Add(def.key.ToLower(), System.DateTime.Now.ToString(datePatt, System.Globalization.CultureInfo.InvariantCulture));
                 PlayerProfile.showToastQueued(string.Format("UNLOCKED: {0}", def.toastText), def.title, def.description, OfferPriority.NONE, 4f);
             }
             else

@@ -82,7 +82,7 @@ public class Upgrades
 		{
 			
 			Offer offer = null;
-			upgradeDefinitions.TryGetValue(key, out offer);
+			upgradeDefinitions.TryGetValue(key.ToLower(), out offer);
 			if ( offer != null )
 			{
 				if ( unlockedUpgrades.ContainsKey(offer.key.ToLower()) )
@@ -114,7 +114,7 @@ public class Upgrades
 		if ( UnlockedLevel(key) <= level )
 		{
 			Offer offer = null;
-			upgradeDefinitions.TryGetValue(key, out offer);
+			upgradeDefinitions.TryGetValue(key.ToLower(), out offer);
 			if ( offer != null )
 			{
 				if ( unlockedUpgrades.ContainsKey(offer.key.ToLower()) )
@@ -137,7 +137,7 @@ public class Upgrades
 	public Offer GetOffer(string key)
 	{
 		Offer offer = null;
-		upgradeDefinitions.TryGetValue(key, out offer);
+		upgradeDefinitions.TryGetValue(key.ToLower(), out offer);
 		return offer;
 	}
 	

@@ -125,8 +125,16 @@ public class CivilianTests
         Assert.Equal(1.05f, recruit.SpeedFactor, 3);
         for (; bumps < 45; bumps++) if (recruit.bumpSpeedExperience()) levelUps++;
         Assert.Equal(2, levelUps);
-        for (int i = 0; i < 20000; i++) recruit.bumpSpeedExperience();
+        for (int i = 0; i < 20000; i++) if (recruit.bumpSpeedExperience()) levelUps++;
         Assert.Equal(10, recruit.speedLevel);
+        Assert.Equal(10, levelUps);
+        int carryUps = 0, resistUps = 0;
+        for (int i = 0; i < 80000; i++)
+        {
+            if (recruit.bumpCarryExperience()) carryUps++;
+            if (recruit.bumpResistExperience()) resistUps++;
+        }
+        Assert.Equal(new[] { 10, 10 }, new[] { carryUps, resistUps });
     }
 
     [Fact]

@@ -31,7 +31,7 @@ public class ProfileTests
         Assert.Equal(1, profile.Upgrades.UnlockedLevel("armor"));
         Assert.Equal(3, profile.LaserPodBalance);
         Assert.True(profile.Credits.IsOwned("rateme120"));
-        Assert.Equal(System.DateTime.Now.ToString(Trophies.datePatt), profile.TrophyCollection.DateTrophyUnlocked("level01"));
+        Assert.Equal(System.DateTime.Now.ToString(Trophies.datePatt, System.Globalization.CultureInfo.InvariantCulture), profile.TrophyCollection.DateTrophyUnlocked("level01"));
         Campaign.CampaignRecord record = PlayerProfile.ActiveCampaign.getCampaignRecord("level01", GameType.MODE.COLLECT_RESOURCES);
         Assert.Equal(1, record.gameWins);
         Assert.Equal(6, record.bestStarsTimesTwo);
@@ -69,6 +69,9 @@ public class ProfileRuleTests
         Assert.True(profile.PurchaseUpgrade("range"));
         Assert.Equal(1000 - 100 - 150, profile.VirtualCurrencyBalance);
 
+        Assert.True(profile.Upgrades.UnlockLevel("Level02", 1));
+        Assert.True(profile.IsUpgradeUnlocked("level02"));
+
         Assert.True(profile.PurchaseSupply("level15_laser_pods"));
         Assert.False(profile.PurchaseSupply("level15_laser_pods"));
         Assert.Equal(1, profile.LaserPodBalance);
@@ -98,6 +101,20 @@ public class ProfileRuleTests
         Assert.False(profile.TrophyCollection.UnlockTrophy("5stars"));
         Assert.False(profile.TrophyCollection.UnlockTrophy("nosuchtrophy"));
         Assert.True(profile.IsTrophyUnlocked("5stars"));
+    }
+
+    [Fact]
+    public void AGroupHoldingOnlyEmptyGroupsLeavesTheGroupsAfterItInPlace()
+    {
+        Fresh.Device();
+        NVStore store = new NVStore("groups.xml");
+        store.Root.AddGroup("a").AddGroup("empty");
+        store.Root.AddGroup("b").AddValue("x", 1);
+        Assert.True(store.Commit());
+        NVStore read = new NVStore("groups.xml");
+        Assert.True(read.Read());
+        Assert.Equal(1, read.Root.GetGroup("b").GetValueInt("x"));
+        Assert.NotNull(read.Root.GetGroup("a"));
     }
 
     [Fact]
