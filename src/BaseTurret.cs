@@ -583,7 +583,7 @@ public class BaseTurret : MonoBehaviour, IPersistent
 				continue;
 			}
 
-			if( maxTarget == null || sqrDistToCol > maxDist ) 
+			if( maxTarget == null || targetingPriority > maxTargetingPriority || sqrDistToCol > maxDist ) 
 			{
 				if( LOSIsBlocked(col.gameObject) == true )
 				{
@@ -625,7 +625,7 @@ public class BaseTurret : MonoBehaviour, IPersistent
 			}
 
 			float targetShieldValue = col.GetComponent<Destructable>().Shields;
-			if( maxTarget == null || targetShieldValue > maxDist ) 
+			if( maxTarget == null || targetingPriority > maxTargetingPriority || targetShieldValue > maxDist ) 
 			{
 				if( LOSIsBlocked(col.gameObject) == true )
 				{
@@ -668,7 +668,7 @@ public class BaseTurret : MonoBehaviour, IPersistent
 			}
 
 			float targetShieldValue = col.GetComponent<Destructable>().Shields;
-			if( minTarget == null || targetShieldValue < minDist ) 
+			if( minTarget == null || targetingPriority > maxTargetingPriority || targetShieldValue < minDist ) 
 			{
 				if( LOSIsBlocked(col.gameObject) == true )
 				{
@@ -719,7 +719,7 @@ public class BaseTurret : MonoBehaviour, IPersistent
 				targetSpeed = col.GetComponent<PathFlier>().Speed;
 			}
 			
-			if( maxTarget == null || targetSpeed > maxDist ) 
+			if( maxTarget == null || targetingPriority > maxTargetingPriority || targetSpeed > maxDist ) 
 			{
 				if( LOSIsBlocked(col.gameObject) == true )
 				{

@@ -79,6 +79,40 @@ public class TowerTests
     }
 
     [Fact]
+    public void ATowerPrefersARaiderWhoseTargettingIsRaisedToANearerOne()
+    {
+        Level();
+        BaseTurret tower = Build("BuildSite1", "Minigun").GetComponent<BaseTurret>();
+        AIRaider[] inRange = { };
+        for (int i = 0; i < 600 && inRange.Length < 2; i++)
+        {
+            Host.Step(0.05f);
+            inRange = Object.FindObjectsOfType(typeof(AIRaider)).Cast<AIRaider>()
+                .Where(r => !r.GetComponent<Destructable>().IsDead && Vector3.Distance(r.transform.position, tower.transform.position) < tower.FIRE_RANGE * 0.8f)
+                .OrderBy(r => Vector3.Distance(r.transform.position, tower.transform.position)).ToArray();
+        }
+        Assert.Equal(2, inRange.Length);
+        inRange[1].GetComponent<Destructable>().IncreaseTargettingPriority();
+        tower.think();
+        Assert.Same(inRange[1].gameObject, tower.TargetLock);
+        Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors));
+    }
+
+    [Fact]
+    public void AFlameTowerInBoresightBurnsOncePerFirePeriod()
+    {
+        Level();
+        PlayerProfile.Profile.Upgrades.UnlockLevel("flame_tower", 1);
+        GameState.Instance.creditPlayerResources(100);
+        FlameTurret flame = Build("BuildSite1", "Flame").GetComponent<FlameTurret>();
+        for (int i = 0; i < 600 && !flame.IsLockedOn; i++) Host.Step(0.05f);
+        Destructable victim = flame.TargetLock.GetComponent<Destructable>();
+        flame.manualMode = true;
+        Host.Run(0.3f, 0.05f);
+        Assert.False(victim.IsDead);
+    }
+
+    [Fact]
     public void EachKindOfTowerFiresOnTheRaiders()
     {
         foreach (string kind in new[] { "Laser", "Flame", "Missile", "Mortar", "AntiAir", "Slow" })
