@@ -4,10 +4,10 @@ using System.Collections.Generic;
 
 public class BaseTurret : MonoBehaviour, IPersistent 
 {
-	[NonSerialized] public LayerMask notifyMask = (int)Layers.MASK_HUMAN | (int)Layers.MASK_HUMANAIR;
+	[NonSerialized] public LayerMask notifyMask = Layers.MASK_HUMAN | Layers.MASK_HUMANAIR;
 	public float notifyRange = 7.0f;
 
-	[NonSerialized] public LayerMask notifyMask2 = (int)Layers.MASK_RAIDER | (int)Layers.MASK_BUG | (int)Layers.MASK_RAIDERAIR;
+	[NonSerialized] public LayerMask notifyMask2 = Layers.MASK_RAIDER | Layers.MASK_BUG | Layers.MASK_RAIDERAIR;
 	public float notifyRange2 = 25.0f;
 
 	public const float RANGE_INDICATOR_MAX = 100f;
@@ -244,7 +244,7 @@ public class BaseTurret : MonoBehaviour, IPersistent
 				this.poseYawJoint();
 		
 				Vector3 pitchTargetLocal = pitchNode.parent.InverseTransformPoint(this.targetPosition.position);
-				float yzLengthMag = (float)Mathf.Sqrt(pitchTargetLocal.z*pitchTargetLocal.z + pitchTargetLocal.y*pitchTargetLocal.y);
+				float yzLengthMag = Mathf.Sqrt(pitchTargetLocal.z*pitchTargetLocal.z + pitchTargetLocal.y*pitchTargetLocal.y);
 				float pitchTargetLocalRad = Mathf.Atan2(-pitchTargetLocal.x, yzLengthMag);
 				this.pitch = pitchTargetLocalRad / Mathf.PI * 180f;
 				this.applyPitchJointConstraints();
@@ -322,7 +322,7 @@ public class BaseTurret : MonoBehaviour, IPersistent
 			this.poseYawJoint();
 			
 			Vector3 pitchTargetLocal = pitchNode.parent.InverseTransformPoint(this.targetPosition.position);
-			float yzLengthMag = (float)Mathf.Sqrt(pitchTargetLocal.z*pitchTargetLocal.z + pitchTargetLocal.y*pitchTargetLocal.y);
+			float yzLengthMag = Mathf.Sqrt(pitchTargetLocal.z*pitchTargetLocal.z + pitchTargetLocal.y*pitchTargetLocal.y);
 			float pitchTargetLocalRad = Mathf.Atan2(-pitchTargetLocal.x, yzLengthMag);
 			this.pitchTarget = pitchTargetLocalRad / Mathf.PI * 180f;
 		}
@@ -985,7 +985,7 @@ public class BaseTurret : MonoBehaviour, IPersistent
 			this.yawTarget = yawTargetLocalRad / Mathf.PI * 180f;
 			
 			Vector3 pitchTargetLocal = pitchNode.parent.InverseTransformPoint(worldPosition);
-			float yzLengthMag = (float)Mathf.Sqrt(pitchTargetLocal.z*pitchTargetLocal.z + pitchTargetLocal.y*pitchTargetLocal.y);
+			float yzLengthMag = Mathf.Sqrt(pitchTargetLocal.z*pitchTargetLocal.z + pitchTargetLocal.y*pitchTargetLocal.y);
 			float pitchTargetLocalRad = Mathf.Atan2(-pitchTargetLocal.x, yzLengthMag);
 			this.pitchTarget = pitchTargetLocalRad / Mathf.PI * 180f;
 		}

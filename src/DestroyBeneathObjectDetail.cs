@@ -7,10 +7,10 @@ public class DestroyBeneathObjectDetail : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		var currentSetting = GraphicsSettingsApplicator.ObjectDetailValue();
-		var dve = ToInt(currentSetting);
-		var mve = ToInt(minActiveSetting);
+		var currentDetail = ToInt(currentSetting);
+		var minActiveDetail = ToInt(minActiveSetting);
 
-		if (dve < mve)
+		if (currentDetail < minActiveDetail)
 			Destroy(gameObject);
 		else
 			Destroy(this);

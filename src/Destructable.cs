@@ -205,7 +205,7 @@ public class Destructable : MonoBehaviour, IPersistent
 		{
 			AIRaider raider = base.GetComponent<AIRaider>();
 			if (raider != null)
-				raider.actHurt(damagerPosition, projectileDamageHurtTime * UnityEngine.Random.Range(MAX_SLOW_HEALTH, 1.5f));
+				raider.actHurt(damagerPosition, projectileDamageHurtTime * UnityEngine.Random.Range(0.75f, 1.5f));
 		}
 		
 		shields -= shieldDamage;

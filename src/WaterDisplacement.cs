@@ -42,13 +42,13 @@ public class WaterDisplacement : MonoBehaviour
 			{
 				for (int j = 0; j <= 48; j++)
 				{
-					int num = i * 49 + j;
-					float num2 = -1008f;
+					int index = i * 49 + j;
+					float corner = -1008f;
 					// Height is the sine of 100 degrees per column plus the frame's phase, so
 					// ripples run along x only; frame i of 60 is shifted by i * 6 degrees, and
 					// with no table the grid stays flat.
-					vertices[num] = new Vector3(num2 + (float)j * 42f, (sinCosTable != null) ? (1f * sinCosTable.Sin(100f * (float)j + normalizedTime * 360f)) : 0f, num2 + (float)i * 42f);
-					normals[num] = new Vector3((sinCosTable != null) ? (0.02f * sinCosTable.Cos(100f * (float)j + normalizedTime * 360f)) : 0f, 1f, 0f);
+					vertices[index] = new Vector3(corner + j * cellSize, (sinCosTable != null) ? sinCosTable.Sin(100f * j + normalizedTime * 360f) : 0f, corner + i * cellSize);
+					normals[index] = new Vector3((sinCosTable != null) ? (0.02f * sinCosTable.Cos(100f * j + normalizedTime * 360f)) : 0f, 1f, 0f);
 				}
 			}
 			if (uvs == null)
@@ -58,8 +58,8 @@ public class WaterDisplacement : MonoBehaviour
 				{
 					for (int l = 0; l <= 48; l++)
 					{
-						int num3 = k * 49 + l;
-						uvs[num3] = new Vector2((float)l / 48f, (float)k / 48f);
+						int index = k * 49 + l;
+						uvs[index] = new Vector2((float)l / patchCells, (float)k / patchCells);
 					}
 				}
 			}
@@ -70,33 +70,33 @@ public class WaterDisplacement : MonoBehaviour
 				{
 					for (int n = 0; n <= 48; n++)
 					{
-						int num4 = m * 49 + n;
-						tangents[num4] = new Vector4(1f, 0f, 0f, 1f);
+						int index = m * 49 + n;
+						tangents[index] = new Vector4(1f, 0f, 0f, 1f);
 					}
 				}
 			}
 			if (triangles == null)
 			{
-				int num5 = 0;
+				int next = 0;
 				triangles = new int[13824];
-				for (int num6 = 0; num6 < 48; num6++)
+				for (int row = 0; row < patchCells; row++)
 				{
-					for (int num7 = 0; num7 < 48; num7++)
+					for (int column = 0; column < patchCells; column++)
 					{
-						// num8 is the cell's corner, num9 its right neighbour, num10 the corner
-						// one row on (49 vertices per row) and num11 that one's right neighbour;
-						// the cell's two triangles fill 6 of the 13824 indices.
-						int num8 = num6 * 49 + num7;
-						int num9 = num8 + 1;
-						int num10 = num8 + 48 + 1;
-						int num11 = num10 + 1;
-						triangles[num5] = num10;
-						triangles[num5 + 1] = num9;
-						triangles[num5 + 2] = num8;
-						triangles[num5 + 3] = num11;
-						triangles[num5 + 4] = num9;
-						triangles[num5 + 5] = num10;
-						num5 += 6;
+						// The cell's corner, its right neighbour, the corner one row on (49
+						// vertices per row) and that one's right neighbour; the cell's two
+						// triangles fill 6 of the 13824 indices.
+						int corner = row * 49 + column;
+						int right = corner + 1;
+						int above = corner + patchCells + 1;
+						int aboveRight = above + 1;
+						triangles[next] = above;
+						triangles[next + 1] = right;
+						triangles[next + 2] = corner;
+						triangles[next + 3] = aboveRight;
+						triangles[next + 4] = right;
+						triangles[next + 5] = above;
+						next += 6;
 					}
 				}
 			}
@@ -112,7 +112,7 @@ public class WaterDisplacement : MonoBehaviour
 			sinTable = new float[720];
 			for (int i = 0; i < 720; i++)
 			{
-				sinTable[i] = Mathf.Sin((float)i / 360f * 3.1415927f);
+				sinTable[i] = Mathf.Sin(i / 360f * Mathf.PI);
 			}
 		}
 
@@ -120,13 +120,13 @@ public class WaterDisplacement : MonoBehaviour
 		{
 			if (degrees < 0f)
 			{
-				return -Sin(0f - degrees);
+				return -Sin(-degrees);
 			}
 			// Entry i holds the sine of i/2 degrees, so the angle is truncated to half degrees and
 			// wrapped: 450 gives 900 % 720 = 180, the 90-degree entry.
-			int num = (int)(degrees * 2f);
-			num %= sinTable.Length;
-			return sinTable[num];
+			int index = (int)(degrees * 2f);
+			index %= sinTable.Length;
+			return sinTable[index];
 		}
 
 		public float Cos(float degrees)
@@ -154,18 +154,16 @@ public class WaterDisplacement : MonoBehaviour
 		PlayerOptions.GraphicsObjectDetailValue objectDetail = PlayerOptions.Options.ObjectDetail;
 		if (objectDetail == PlayerOptions.GraphicsObjectDetailValue.NAKED)
 		{
-			UnityEngine.Object.Destroy(base.gameObject);
+			Destroy(gameObject);
 			return;
 		}
 		if (objectDetail == PlayerOptions.GraphicsObjectDetailValue.HIGH)
 		{
-			MeshRenderer component = GetComponent<MeshRenderer>();
-			component.sharedMaterial = highSettingsMaterial;
+			GetComponent<MeshRenderer>().sharedMaterial = highSettingsMaterial;
 		}
 		else
 		{
-			MeshRenderer component2 = GetComponent<MeshRenderer>();
-			component2.sharedMaterial = fallbackMaterial;
+			GetComponent<MeshRenderer>().sharedMaterial = fallbackMaterial;
 		}
 		// LOW writes one flat frame once; with frame_count at 1, Update leaves the mesh alone.
 		if (objectDetail == PlayerOptions.GraphicsObjectDetailValue.LOW)
@@ -200,11 +198,11 @@ public class WaterDisplacement : MonoBehaviour
 			elapsed += Config.ToTimestep(Time.deltaTime);
 			// Twenty frames per unit of elapsed, wrapped at 60, so 3.5 gives 70 % 60 = 10; this 60
 			// must match the frame_count set in Start.
-			int num = (int)(elapsed * 20f);
-			num %= 60;
+			int frame = (int)(elapsed * 20f);
+			frame %= 60;
 			Mesh mesh = GetComponent<MeshFilter>().mesh;
-			mesh.vertices = frames[num].vertices;
-			mesh.normals = frames[num].normals;
+			mesh.vertices = frames[frame].vertices;
+			mesh.normals = frames[frame].normals;
 			mesh.triangles = WaterFrame.triangles;
 			mesh.uv = WaterFrame.uvs;
 			mesh.tangents = WaterFrame.tangents;
