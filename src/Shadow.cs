@@ -7,10 +7,6 @@ using UnityEngine;
 [ExecuteInEditMode()]
 public class Shadow : MonoBehaviour
 {
-	public Shadow()
-	{
-	}
-
 	private void Awake()
 	{
 		down = Quaternion.AngleAxis(80f, Vector3.right);
