@@ -40,7 +40,7 @@ public class SelectPanel : MonoBehaviour
             return;
         }
         
-        bool unlock = (PlayerProfile.Profile.IsUpgradeUnlocked(selectedLevelDescription.levelUnlockKey) || false);
+        bool unlock = PlayerProfile.Profile.IsUpgradeUnlocked(selectedLevelDescription.levelUnlockKey);
         
         if(unlock)
         {
@@ -278,7 +278,7 @@ public class SelectPanel : MonoBehaviour
         if (modeDef != null && modeDef.gameStarts != 0 && gameTypeDefinition.duration == GameType.DURATION.CAMPAIGN)
         {
             int wins = (modeDef is Campaign.CampaignRecord) ? (modeDef as Campaign.CampaignRecord).gameWins : 0;
-            int losses = (modeDef as Campaign.ModeRecord).gameLosses;
+            int losses = modeDef.gameLosses;
             int ties = modeDef.gameStarts - wins - losses;
             descLabel.text = string.Format("Campaign Record: {0}-{1}-{2}", wins, losses, ties);
         }

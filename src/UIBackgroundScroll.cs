@@ -6,12 +6,7 @@ using UnityEngine;
 
 public class UIBackgroundScroll : MonoBehaviour {
 	public Vector2 scrollDirection;
-	public float scrollSpeed;
-
-	public UIBackgroundScroll()
-	{
-		scrollSpeed = 1.0f;
-	}
+	public float scrollSpeed = 1.0f;
 
 	void Update()
 	{

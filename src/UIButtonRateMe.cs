@@ -6,12 +6,7 @@
 using UnityEngine;
 
 public class UIButtonRateMe : MonoBehaviour {
-	public string offerKey;
-
-	public UIButtonRateMe()
-	{
-		offerKey = "rateme120";
-	}
+	public string offerKey = "rateme120";
 	
 	void OnClick()
 	{

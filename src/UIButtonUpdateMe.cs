@@ -6,12 +6,7 @@
 using UnityEngine;
 
 public class UIButtonUpdateMe : MonoBehaviour {
-	public string offerKey;
-	
-	public UIButtonUpdateMe()
-	{
-		offerKey = "updateme80";
-	}
+	public string offerKey = "updateme80";
 	
 	void OnClick()
 	{
