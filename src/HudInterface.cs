@@ -818,7 +818,7 @@ public class HudInterface : MonoBehaviour
             // Failing that, it is picked when the turret's boresight can be switched on or off.
             // For example, with no pods enabled but boresightCanBeEnabled true, the extended menu
             // is still used.
-            bool bAttachPods = GameState.Instance.IsEnabledAnyPod() || false;
+            bool bAttachPods = GameState.Instance.IsEnabledAnyPod();
             BaseTurret baseTurret = focusOn.transform.FindChild("Attach").GetChild(0).GetComponent<BaseTurret>();
             if (baseTurret != null)
             {
