@@ -10,11 +10,11 @@ public class UIButtonRecycleCharacter : MonoBehaviour
 		{
 			upgradeMenu.AnimatedDestroy();
 			
-			GameObject gameObject = ConfirmRecycleMenu.Create(upgradeMenu.focus, upgradeMenu.confirmPanelTemplate);
-			gameObject.transform.parent = upgradeMenu.transform.parent;
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.transform.localRotation = Quaternion.identity;
-			gameObject.transform.localScale = Vector3.one;
+			GameObject confirmMenu = ConfirmRecycleMenu.Create(upgradeMenu.focus, upgradeMenu.confirmPanelTemplate);
+			confirmMenu.transform.parent = upgradeMenu.transform.parent;
+			confirmMenu.transform.localPosition = Vector3.zero;
+			confirmMenu.transform.localRotation = Quaternion.identity;
+			confirmMenu.transform.localScale = Vector3.one;
 			return;
 		}
 		else if (upgradeMenu.focus != null)

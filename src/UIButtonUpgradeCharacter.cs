@@ -6,21 +6,21 @@ public class UIButtonUpgradeCharacter : MonoBehaviour
 
 	void OnClick ()
 	{
-		GameObject gameObject = GameState.Instance.purchasePlayerUnit(upgradeMenu.focus.GetComponent<Character>().upgradeTemplate, upgradeMenu.focus.transform.parent);
+		GameObject newUnit = GameState.Instance.purchasePlayerUnit(upgradeMenu.focus.GetComponent<Character>().upgradeTemplate, upgradeMenu.focus.transform.parent);
 		
-		if (gameObject != null)
+		if (newUnit != null)
 		{
 			BuildSite b = upgradeMenu.focus.transform.parent.parent.GetComponent<BuildSite>();
 			
 			if (b != null)
 			{
 				b.onUnoccupy();
-				b.onOccupy(gameObject);
+				b.onOccupy(newUnit);
 			}
 			
 			// Copy over pertinent stuff from old unit
 			BaseTurret oldTurret = upgradeMenu.focus.GetComponent<BaseTurret>();
-			BaseTurret newTurret = gameObject.GetComponent<BaseTurret>();
+			BaseTurret newTurret = newUnit.GetComponent<BaseTurret>();
 			
 			newTurret.targetLayerMask = oldTurret.targetLayerMask;
 			newTurret.yaw = oldTurret.yaw;
