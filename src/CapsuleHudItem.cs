@@ -53,9 +53,7 @@ public class CapsuleHudItem : MonoBehaviour
 		if (existing != null)
 			Destroy(existing.gameObject);
 			
-		GameObject gameObject = null;
-
-		gameObject = Instantiate(Resources.Load(template)) as GameObject;		
+		GameObject gameObject = Instantiate(Resources.Load(template)) as GameObject;		
 		existing = gameObject.GetComponent<CapsuleHudItem>();
 		
 		if (gameObject != null)

@@ -38,8 +38,7 @@ public class CommanderBadge : MonoBehaviour {
 	
 	#region HELPERS
 	public static GameObject Create(GameObject template) {
-		GameObject go = Instantiate(template) as GameObject;
-		return go;
+		return Instantiate(template) as GameObject;
 	}
 	#endregion
 

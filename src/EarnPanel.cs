@@ -37,8 +37,7 @@ public class EarnPanel : MonoBehaviour {
 
 	public bool purchase(string item) {
 		AppStoreInterface.Instance.Purchase (item, "EarnPanel");
-		bool success = true;
-		return success;
+		return true;
 	}
 
 
