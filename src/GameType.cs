@@ -653,8 +653,7 @@ public class GameType : MonoBehaviour, IPersistent
    
     public static string GetSavedGameName(string levelKey)
     {
-        string theKey = string.Format("{0}.save", levelKey);
-        return theKey;
+        return string.Format("{0}.save", levelKey);
     }
     public static bool CheckForSavedGame(string levelKey)
     {
@@ -1107,8 +1106,7 @@ public class GameType : MonoBehaviour, IPersistent
         step.objectiveText = "Defend the jar";
         step.objectiveInfo = "Inside this jar is the living head of our great leader.  The jar must not be captured by The Raiders.";
         step.title = "Objective";
-        GameObject jar = null;
-        jar = GameObject.FindGameObjectWithTag( "Jar" );
+        GameObject jar = GameObject.FindGameObjectWithTag( "Jar" );
         if(jar != null)
         {
             lookAt = jar.transform;
@@ -1148,8 +1146,7 @@ public class GameType : MonoBehaviour, IPersistent
             (victoryCountsForVictory - victoryCounter == 1 ? string.Empty : "s")
         );
         step.title = "Objective";
-        GameObject[] resources = null;
-        resources = GameObject.FindGameObjectsWithTag( "InactiveResource" );
+        GameObject[] resources = GameObject.FindGameObjectsWithTag( "InactiveResource" );
         GameObject skull = null;
         foreach(GameObject go in resources)
         {
@@ -1182,8 +1179,7 @@ public class GameType : MonoBehaviour, IPersistent
     }
     public void checkForJar(int wave) 
     {
-        GameObject jar = null;
-        jar = GameObject.FindGameObjectWithTag( "Jar" );
+        GameObject jar = GameObject.FindGameObjectWithTag( "Jar" );
         
         if(jar == null)
         {
