@@ -99,7 +99,7 @@ public class BaseTurret : MonoBehaviour, IPersistent
 		{
 			if( targetPosition != null )
 			{
-				Vector3 vectorToTarget = targetPosition.position - base.transform.position;
+				Vector3 vectorToTarget = targetPosition.position - transform.position;
 				float range = vectorToTarget.magnitude;
 				if( range < this.FIRE_RANGE )
 				{
@@ -120,7 +120,7 @@ public class BaseTurret : MonoBehaviour, IPersistent
 		{
 			if( targetPosition != null )
 			{
-				Vector3 vectorToTarget = targetPosition.position - base.transform.position;
+				Vector3 vectorToTarget = targetPosition.position - transform.position;
 				float range = vectorToTarget.magnitude;
 				if( range < this.TARGETTING_RANGE )
 				{
@@ -184,7 +184,7 @@ public class BaseTurret : MonoBehaviour, IPersistent
 
 	public virtual void PostLoad()
 	{
-		Transform parentTransform = base.transform.parent;
+		Transform parentTransform = transform.parent;
 		BuildSite parentBuildSite = null;
 
 		if( parentTransform != null )
@@ -222,7 +222,7 @@ public class BaseTurret : MonoBehaviour, IPersistent
 
 		if( this.yawNode == null )
 		{
-			this.yawNode = base.transform.FindChild("Root").FindChild("Yaw");
+			this.yawNode = transform.FindChild("Root").FindChild("Yaw");
 		}
 
 		if( this.pitchNode == null )
@@ -475,7 +475,7 @@ public class BaseTurret : MonoBehaviour, IPersistent
 
 	protected GameObject getMinDistanceTarget(float range, int targetLayerMask)
 	{
-		Collider[] colliders = Physics.OverlapSphere (base.transform.position, range, targetLayerMask);
+		Collider[] colliders = Physics.OverlapSphere (transform.position, range, targetLayerMask);
 		float minDist = 0f;
 		Collider minTarget = null;
 		float sqrRange = range*range;
@@ -484,7 +484,7 @@ public class BaseTurret : MonoBehaviour, IPersistent
 		//find the least ignorable thing in the area
 		foreach (Collider col in colliders)
 		{
-			float sqrDistToCol = (col.transform.position - base.transform.position).sqrMagnitude;
+			float sqrDistToCol = (col.transform.position - transform.position).sqrMagnitude;
 			if (sqrDistToCol > sqrRange)
 			{
 				continue;
@@ -520,7 +520,7 @@ public class BaseTurret : MonoBehaviour, IPersistent
 
 	protected List<GameObject> getTargetsInBoresight(float range, int targetLayerMask)
 	{
-		Collider[] colliders = Physics.OverlapSphere (base.transform.position, range, targetLayerMask);
+		Collider[] colliders = Physics.OverlapSphere (transform.position, range, targetLayerMask);
 		List<GameObject> targetsList = new List<GameObject>();
 		
 		float sqrRange = range*range;
@@ -528,7 +528,7 @@ public class BaseTurret : MonoBehaviour, IPersistent
 		//add each thing within cone of boresight to the list of stuff in boresight
 		foreach (Collider col in colliders)
 		{
-			float sqrDistToCol = (col.transform.position - base.transform.position).sqrMagnitude;
+			float sqrDistToCol = (col.transform.position - transform.position).sqrMagnitude;
 			if (sqrDistToCol > sqrRange)
 			{
 				continue;
@@ -559,14 +559,14 @@ public class BaseTurret : MonoBehaviour, IPersistent
 	
 	protected GameObject getMaxDistanceTarget(float range, int targetLayerMask)
 	{
-		Collider[] colliders = Physics.OverlapSphere (base.transform.position, range, targetLayerMask);
+		Collider[] colliders = Physics.OverlapSphere (transform.position, range, targetLayerMask);
 		float maxDist = 0f;
 		Collider maxTarget = null;
 		float sqrRange = range*range;
 		int maxTargetingPriority = 1;
 		foreach (Collider col in colliders)
 		{
-			float sqrDistToCol = (col.transform.position - base.transform.position).sqrMagnitude;
+			float sqrDistToCol = (col.transform.position - transform.position).sqrMagnitude;
 			if (sqrDistToCol > sqrRange)
 			{
 				continue;
@@ -600,14 +600,14 @@ public class BaseTurret : MonoBehaviour, IPersistent
 	
 	protected GameObject getMaxShieldTarget(float range, int targetLayerMask)
 	{
-		Collider[] colliders = Physics.OverlapSphere (base.transform.position, range, targetLayerMask);
+		Collider[] colliders = Physics.OverlapSphere (transform.position, range, targetLayerMask);
 		float maxDist = 0f;
 		Collider maxTarget = null;
 		float sqrRange = range*range;
 		int maxTargetingPriority = 1;
 		foreach (Collider col in colliders)
 		{
-			float sqrDistToCol = (col.transform.position - base.transform.position).sqrMagnitude;
+			float sqrDistToCol = (col.transform.position - transform.position).sqrMagnitude;
 			if (sqrDistToCol > sqrRange)
 			{
 				continue;
@@ -643,14 +643,14 @@ public class BaseTurret : MonoBehaviour, IPersistent
 
 	protected GameObject getMinShieldTarget(float range, int targetLayerMask)
 	{
-		Collider[] colliders = Physics.OverlapSphere (base.transform.position, range, targetLayerMask);
+		Collider[] colliders = Physics.OverlapSphere (transform.position, range, targetLayerMask);
 		float minDist = 0f;
 		Collider minTarget = null;
 		float sqrRange = range*range;
 		int maxTargetingPriority = 1;
 		foreach (Collider col in colliders)
 		{
-			float sqrDistToCol = (col.transform.position - base.transform.position).sqrMagnitude;
+			float sqrDistToCol = (col.transform.position - transform.position).sqrMagnitude;
 			if (sqrDistToCol > sqrRange)
 			{
 				continue;
@@ -685,14 +685,14 @@ public class BaseTurret : MonoBehaviour, IPersistent
 	
 	protected GameObject getMaxSpeedTarget(float range, int targetLayerMask)
 	{
-		Collider[] colliders = Physics.OverlapSphere (base.transform.position, range, targetLayerMask);
+		Collider[] colliders = Physics.OverlapSphere (transform.position, range, targetLayerMask);
 		float maxDist = 0f;
 		Collider maxTarget = null;
 		float sqrRange = range*range;
 		int maxTargetingPriority = 1;
 		foreach (Collider col in colliders)
 		{
-			float sqrDistToCol = (col.transform.position - base.transform.position).sqrMagnitude;
+			float sqrDistToCol = (col.transform.position - transform.position).sqrMagnitude;
 			if (sqrDistToCol > sqrRange)
 			{
 				continue;
@@ -763,7 +763,7 @@ public class BaseTurret : MonoBehaviour, IPersistent
 	{
 		if (this.rangeIndicator == null)
 		{
-			Vector3 center = base.transform.position;
+			Vector3 center = transform.position;
 			center.y += 1.5f;
 			this.rangeIndicator = RangeIndicator.Create(this);
 		}
@@ -994,7 +994,7 @@ public class BaseTurret : MonoBehaviour, IPersistent
 	//turn this turret into a command tower and let nearby turrets know
 	private void MakeCommandTower()
 	{
-		if( base.transform.parent != null )
+		if( transform.parent != null )
 		{
 			GameObject notificationPrefab = HudInterface.Instance.notification3DTemplate;
 
@@ -1002,8 +1002,8 @@ public class BaseTurret : MonoBehaviour, IPersistent
 			                            "+Command",
 			                            this.GetComponent<Character>().lookAtPoint.position );
 		
-			if( ( base.transform.parent.parent.tag.ToLower().CompareTo("buildsite") == 0
-			   || base.transform.parent.parent.tag.ToLower().CompareTo("commandsite") == 0 )
+			if( ( transform.parent.parent.tag.ToLower().CompareTo("buildsite") == 0
+			   || transform.parent.parent.tag.ToLower().CompareTo("commandsite") == 0 )
 			   && attach_commandGoals != null )
 			{
 				foreach( Transform commandGoal in attach_commandGoals )

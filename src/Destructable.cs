@@ -139,14 +139,14 @@ public class Destructable : MonoBehaviour, IPersistent
 			{
 				timeRemainingSlow = 0f;
 
-				PathFollower path = base.GetComponent<PathFollower>();
+				PathFollower path = GetComponent<PathFollower>();
 				if (path != null)
 				{
 					path.speedScale = 1f;
 					stopSlowVisualization();
 				}
 				
-				AIRaider raider = base.GetComponent<AIRaider>();
+				AIRaider raider = GetComponent<AIRaider>();
 				if (raider != null)
 				{
 					raider.setAnimSpeedFactor();
@@ -203,7 +203,7 @@ public class Destructable : MonoBehaviour, IPersistent
 		
 		if (hitDamage > projectileDamageHurtThreshold)
 		{
-			AIRaider raider = base.GetComponent<AIRaider>();
+			AIRaider raider = GetComponent<AIRaider>();
 			if (raider != null)
 				raider.actHurt(damagerPosition, projectileDamageHurtTime * UnityEngine.Random.Range(0.75f, 1.5f));
 		}
@@ -272,7 +272,7 @@ public class Destructable : MonoBehaviour, IPersistent
 		}
 
 		bool rv = Damage(hitDamage, shieldDamage, otherTeam, flameOrigin);
-		AIRaider raider = base.GetComponent<AIRaider>();
+		AIRaider raider = GetComponent<AIRaider>();
 		if (raider != null)
 			raider.actHurt(flameOrigin, UnityEngine.Random.Range(2f, 4f));
 		return rv;
@@ -297,7 +297,7 @@ public class Destructable : MonoBehaviour, IPersistent
 			}
 		}
 
-		AIRaider raider = base.GetComponent<AIRaider>();
+		AIRaider raider = GetComponent<AIRaider>();
 		if (raider != null)
 			raider.actHurt(laserOrigin, UnityEngine.Random.Range(1f, 2f));
 		
@@ -333,14 +333,14 @@ public class Destructable : MonoBehaviour, IPersistent
 			timeRemainingSlow = timeToStaySlow;
 			slowHealth = 0f;
 			
-			PathFollower path = base.GetComponent<PathFollower>();
+			PathFollower path = GetComponent<PathFollower>();
 			if (path != null)
 			{
 				path.speedScale = SLOW_SPEED_FACTOR;
 				showSlowVisualization();
 			}
 			
-			AIRaider raider = base.GetComponent<AIRaider>();
+			AIRaider raider = GetComponent<AIRaider>();
 			if (raider != null)
 			{
 				raider.setAnimSpeedFactor();

@@ -36,7 +36,7 @@ public class Waypoint : MonoBehaviour
 	private void OnDrawGizmos()
 	{
 		Gizmos.color = new Color(0f, 1f, 1f, 0.25f);
-		Gizmos.DrawCube(base.transform.position, base.transform.localScale);
+		Gizmos.DrawCube(transform.position, transform.localScale);
 	}
 
 	public void OnCivilianSelected(GameObject civilian)
@@ -54,7 +54,7 @@ public class Waypoint : MonoBehaviour
 	{
 		if (selectedCivilian != null && actionIcon == null)
 		{
-			actionIcon = ActionIcon.Create(actionIconTemplate, base.gameObject, attachUI);
+			actionIcon = ActionIcon.Create(actionIconTemplate, gameObject, attachUI);
 		}
 		if (selectedCivilian != null && actionIcon != null)
 		{
