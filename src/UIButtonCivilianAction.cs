@@ -27,7 +27,7 @@ public class UIButtonCivilianAction : MonoBehaviour
 				{
 				case ACTION.DROP:
 					if (!GameType.Instance.CiviliansCanDrop)
-						Destroy(base.transform.parent.gameObject);
+						Destroy(transform.parent.gameObject);
 					
 					if (ai.IsCarrying && !collider.enabled)
 					{
@@ -43,7 +43,7 @@ public class UIButtonCivilianAction : MonoBehaviour
 					
 				case ACTION.EXIT:
 					if (!GameType.Instance.CiviliansCanExit)			
-						Destroy(base.transform.parent.gameObject);
+						Destroy(transform.parent.gameObject);
 					break;
 				}
 			}
@@ -101,7 +101,7 @@ public class UIButtonCivilianAction : MonoBehaviour
 				case ACTION.DROP:
 					ai.State = AICivilian.AI_STATE.IDLE;
 					ai.DropItLikeItsHot();
-					Destroy(base.transform.parent.gameObject);
+					Destroy(transform.parent.gameObject);
 					break;
 					
 				case ACTION.EXIT:

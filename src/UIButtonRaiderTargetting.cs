@@ -24,11 +24,11 @@ public class UIButtonRaiderTargetting : MonoBehaviour
 		{
 		case OPERATION.DECREASE_PRI:
 			if (destructable.TargettingPriorityIsMinimum == true)	
-				Destroy(base.transform.parent.gameObject);
+				Destroy(transform.parent.gameObject);
 			break;
 		case OPERATION.INCREASE_PRI:
 			if (destructable.TargettingPriorityIsMaximum == true)	
-				Destroy(base.transform.parent.gameObject);
+				Destroy(transform.parent.gameObject);
 			break;
 		}
 	}
