@@ -62,11 +62,11 @@ public class ObjectSerializer : MonoBehaviour, IPersistent {
 	}
       }
       if (parentTransform != null) {
-	base.transform.parent = parentTransform;
+	transform.parent = parentTransform;
       }
     }
-    base.transform.localPosition = localPosition;
-    base.transform.localEulerAngles = localRotation;
+    transform.localPosition = localPosition;
+    transform.localEulerAngles = localRotation;
   }
   
   public bool Load(NVStore.NGroup fromGroup) {
@@ -85,17 +85,17 @@ public class ObjectSerializer : MonoBehaviour, IPersistent {
   
   public bool Store(NVStore.NGroup toGroup) {
     toGroup.GroupType = basePrefab;
-    if (!selfAttach && base.transform.parent != null) 
-      toGroup.AddValue("parent", base.transform.parent.name);
-    if (!selfAttach && base.transform.parent != null && base.transform.parent.parent != null)
-      toGroup.AddValue("parent.parent", base.transform.parent.parent.name);
+    if (!selfAttach && transform.parent != null) 
+      toGroup.AddValue("parent", transform.parent.name);
+    if (!selfAttach && transform.parent != null && transform.parent.parent != null)
+      toGroup.AddValue("parent.parent", transform.parent.parent.name);
     
-    toGroup.AddValue("localX", base.transform.localPosition.x);
-    toGroup.AddValue("localY", base.transform.localPosition.y);
-    toGroup.AddValue("localZ", base.transform.localPosition.z);
-    toGroup.AddValue("localXRot", base.transform.localEulerAngles.x);
-    toGroup.AddValue("localYRot", base.transform.localEulerAngles.y);
-    toGroup.AddValue("localZRot", base.transform.localEulerAngles.z);
+    toGroup.AddValue("localX", transform.localPosition.x);
+    toGroup.AddValue("localY", transform.localPosition.y);
+    toGroup.AddValue("localZ", transform.localPosition.z);
+    toGroup.AddValue("localXRot", transform.localEulerAngles.x);
+    toGroup.AddValue("localYRot", transform.localEulerAngles.y);
+    toGroup.AddValue("localZRot", transform.localEulerAngles.z);
     
     return true;
   }
