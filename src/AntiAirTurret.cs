@@ -109,7 +109,7 @@ public class AntiAirTurret : BaseTurret
      public override void FillOutStatusPanel( UnitUpgradePanel upgradePanel )
      {
         base.FillOutStatusPanel(upgradePanel);
-        upgradePanel.damageBar.sliderValue = Mathf.Clamp(FIRE_DAMAGE/100,0f,1f);
+        upgradePanel.damageBar.sliderValue = Mathf.Clamp(FIRE_DAMAGE/DAMAGE_INDICATOR_MAX,0f,1f);
         upgradePanel.rateBar.sliderValue = Mathf.Clamp((1 / FIRE_PERIOD /5)* launcherRoot.childCount, 0f, 1f);
      }
 

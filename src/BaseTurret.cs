@@ -466,7 +466,7 @@ public class BaseTurret : MonoBehaviour, IPersistent
 
 	public virtual void FillOutStatusPanel(UnitUpgradePanel upgradePanel)
 	{
-		upgradePanel.rangeBar.sliderValue = Mathf.Clamp01( FIRE_RANGE / 100f);
+		upgradePanel.rangeBar.sliderValue = Mathf.Clamp01( FIRE_RANGE / RANGE_INDICATOR_MAX);
 
 		Character turretCharacter = this.GetComponent<Character>();
 		upgradePanel.titleLabel.text = turretCharacter.unitDisplayName;

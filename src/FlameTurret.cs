@@ -200,7 +200,7 @@ public class FlameTurret : BaseTurret
 	{
 		base.FillOutStatusPanel(upgradePanel);
 		
-		upgradePanel.damageBar.sliderValue = Mathf.Clamp(FIRE_DAMAGE / 100f, 0f, 1f);
+		upgradePanel.damageBar.sliderValue = Mathf.Clamp(FIRE_DAMAGE / DAMAGE_INDICATOR_MAX, 0f, 1f);
 		upgradePanel.rateBar.sliderValue = Mathf.Clamp(1f / FIRE_PERIOD / 5f, 0f, 1f);
 	}
 	

@@ -118,7 +118,7 @@ public class MissileTurret : BaseTurret
 	public override void FillOutStatusPanel(UnitUpgradePanel upgradePanel) {
 		base.FillOutStatusPanel(upgradePanel);
 
-		upgradePanel.damageBar.sliderValue = Mathf.Clamp(FIRE_DAMAGE/100.0f,0,1);
+		upgradePanel.damageBar.sliderValue = Mathf.Clamp(FIRE_DAMAGE/DAMAGE_INDICATOR_MAX,0,1);
 		upgradePanel.rateBar.sliderValue = Mathf.Clamp((1.0f/FIRE_PERIOD)/5.0f*launcherRoot.childCount,0,1);
 	}
 

@@ -140,7 +140,7 @@ public class MortarTurret : BaseTurret
 		base.FillOutStatusPanel(upgradePanel);
 
 			
-		upgradePanel.damageBar.sliderValue = Mathf.Clamp(AREA_DAMAGE/100.0f,0,1);
+		upgradePanel.damageBar.sliderValue = Mathf.Clamp(AREA_DAMAGE/DAMAGE_INDICATOR_MAX,0,1);
 		upgradePanel.rateBar.sliderValue = Mathf.Clamp((1.0f/FIRE_PERIOD)/5.0f*PROJECTILES_PER_FIRE,0,1);
 	}
 

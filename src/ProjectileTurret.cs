@@ -267,7 +267,7 @@ public class ProjectileTurret : BaseTurret {
 	{
 		base.FillOutStatusPanel(upgradePanel);
 		// normalize over all towers
-		upgradePanel.damageBar.sliderValue = Mathf.Clamp((FIRE_DAMAGE / 100f), 0, 1f);
+		upgradePanel.damageBar.sliderValue = Mathf.Clamp((FIRE_DAMAGE / DAMAGE_INDICATOR_MAX), 0, 1f);
 		upgradePanel.rateBar.sliderValue = Mathf.Clamp(((1/FIRE_PERIOD) / 5f), 0, 1f);
 	}
 	

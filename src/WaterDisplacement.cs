@@ -38,9 +38,9 @@ public class WaterDisplacement : MonoBehaviour
 		{
 			vertices = new Vector3[2401];
 			normals = new Vector3[2401];
-			for (int i = 0; i <= 48; i++)
+			for (int i = 0; i <= patchCells; i++)
 			{
-				for (int j = 0; j <= 48; j++)
+				for (int j = 0; j <= patchCells; j++)
 				{
 					int index = i * 49 + j;
 					float corner = -1008f;
@@ -54,9 +54,9 @@ public class WaterDisplacement : MonoBehaviour
 			if (uvs == null)
 			{
 				uvs = new Vector2[2401];
-				for (int k = 0; k <= 48; k++)
+				for (int k = 0; k <= patchCells; k++)
 				{
-					for (int l = 0; l <= 48; l++)
+					for (int l = 0; l <= patchCells; l++)
 					{
 						int index = k * 49 + l;
 						uvs[index] = new Vector2((float)l / patchCells, (float)k / patchCells);
@@ -66,9 +66,9 @@ public class WaterDisplacement : MonoBehaviour
 			if (tangents == null)
 			{
 				tangents = new Vector4[2401];
-				for (int m = 0; m <= 48; m++)
+				for (int m = 0; m <= patchCells; m++)
 				{
-					for (int n = 0; n <= 48; n++)
+					for (int n = 0; n <= patchCells; n++)
 					{
 						int index = m * 49 + n;
 						tangents[index] = new Vector4(1f, 0f, 0f, 1f);
