@@ -70,12 +70,12 @@ public class PlugIns : IDisposable
 	/// </summary>
 	public void ShowSDMarketPage()
 	{
-		Application.OpenURL("market://details?id=com.elnebex.tr3sd");
+		Application.OpenURL("market://details?id="+sku.SdVersionAndroidPackage);
 	}
 	
 	public void ShowHDMarketPage()
 	{
-		Application.OpenURL("market://details?id=com.elnebex.tr3");
+		Application.OpenURL("market://details?id="+sku.HdVersionAndroidPackage);
 	}
 	
 	public void UpdateMe()
@@ -129,9 +129,9 @@ public class PlugIns : IDisposable
 		{
 			string devId = null;
 		
-			using(AndroidJavaClass persistantData = new AndroidJavaClass(sku.AndroidPackage+".PersistentData"))
+			using(AndroidJavaClass persistentData = new AndroidJavaClass(sku.AndroidPackage+".PersistentData"))
 			{
-				devId = persistantData.CallStatic<string>("getAndroidID");
+				devId = persistentData.CallStatic<string>("getAndroidID");
 			}
 			
 			return devId;
@@ -145,56 +145,56 @@ public class PlugIns : IDisposable
 	/// </summary>
 	public bool SaveEncryptedTextFile(string filename, string passPhrase, string fileText, bool isExternalFile)
 	{
-		using(AndroidJavaClass androidFlurry = new AndroidJavaClass(sku.AndroidPackage+".PersistentData"))
+		using(AndroidJavaClass persistentData = new AndroidJavaClass(sku.AndroidPackage+".PersistentData"))
 		{
 			if(isExternalFile)
 			{
-				return androidFlurry.CallStatic<bool>("saveEncryptedTextFileExternal", new string[]{filename+".bin", passPhrase, fileText});
+				return persistentData.CallStatic<bool>("saveEncryptedTextFileExternal", new string[]{filename+".bin", passPhrase, fileText});
 			}
 			
-			return androidFlurry.CallStatic<bool>("saveEncryptedTextFileInternal", new string[]{filename+".bin", passPhrase, fileText});
+			return persistentData.CallStatic<bool>("saveEncryptedTextFileInternal", new string[]{filename+".bin", passPhrase, fileText});
 		}
 	}
 	
 	public string GetEncryptedTextFile(string filename, string passPhrase, bool isExternalFile)
 	{
-		using(AndroidJavaClass androidFlurry = new AndroidJavaClass(sku.AndroidPackage+".PersistentData"))
+		using(AndroidJavaClass persistentData = new AndroidJavaClass(sku.AndroidPackage+".PersistentData"))
 		{
 			if(isExternalFile)
 			{
 				// Only the external read also passes Unity's persistentDataPath, as a third
 				// argument.
-				return androidFlurry.CallStatic<string>("getEncryptedTextFileExternal", new string[]{filename+".bin", passPhrase, UnityEngine.Application.persistentDataPath});
+				return persistentData.CallStatic<string>("getEncryptedTextFileExternal", new string[]{filename+".bin", passPhrase, UnityEngine.Application.persistentDataPath});
 			}
 			
-			return androidFlurry.CallStatic<string>("getEncryptedTextFileInternal", new string[]{filename+".bin", passPhrase});
+			return persistentData.CallStatic<string>("getEncryptedTextFileInternal", new string[]{filename+".bin", passPhrase});
 		}
 	}
 	
 	public bool EncryptedTextFileExists(string filename, bool isExternalFile)
 	{
-		using(AndroidJavaClass androidFlurry = new AndroidJavaClass(sku.AndroidPackage+".PersistentData"))
+		using(AndroidJavaClass persistentData = new AndroidJavaClass(sku.AndroidPackage+".PersistentData"))
 		{
 			if(isExternalFile)
 			{
-				return androidFlurry.CallStatic<bool>("encryptedTextFileExistsExternal", new string[]{filename+".bin"});
+				return persistentData.CallStatic<bool>("encryptedTextFileExistsExternal", new string[]{filename+".bin"});
 			}
 			
-			return androidFlurry.CallStatic<bool>("encryptedTextFileExistsInternal", new string[]{filename+".bin"});
+			return persistentData.CallStatic<bool>("encryptedTextFileExistsInternal", new string[]{filename+".bin"});
 		}
 	}
 	
 	public void EncryptedTextFileDelete(string filename, bool isExternalFile)
 	{
-		using(AndroidJavaClass androidFlurry = new AndroidJavaClass(sku.AndroidPackage+".PersistentData"))
+		using(AndroidJavaClass persistentData = new AndroidJavaClass(sku.AndroidPackage+".PersistentData"))
 		{
 			if(isExternalFile)
 			{
-				androidFlurry.CallStatic("encryptedTextFileDeleteExternal", new string[]{filename+".bin"});
+				persistentData.CallStatic("encryptedTextFileDeleteExternal", new string[]{filename+".bin"});
 			}
 			else
 			{
-				androidFlurry.CallStatic("encryptedTextFileDeleteInternal", new string[]{filename+".bin"});
+				persistentData.CallStatic("encryptedTextFileDeleteInternal", new string[]{filename+".bin"});
 			}
 		}
 	}
