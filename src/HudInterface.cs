@@ -700,7 +700,7 @@ public class HudInterface : MonoBehaviour
     }
     #endregion
 
-    #region Strike Team Button
+    #region Scoreboard text
     /// <summary>
     /// Writes the same "Wave N" text as WaveChanged, but without the flash.
     /// </summary>
@@ -1579,7 +1579,7 @@ public class HudInterface : MonoBehaviour
 
         // After the dialog is placed, the chosen index is written onto the StrikeTeamLocate
         // component of the prefab's "StrikeTeamLocator" child.
-        StrikeTeamLocate strikeTeamLocateScript = (StrikeTeamLocate) strikeTeamLocate.transform.FindChild("StrikeTeamLocator").GetComponent<StrikeTeamLocate>();
+        StrikeTeamLocate strikeTeamLocateScript = strikeTeamLocate.transform.FindChild("StrikeTeamLocator").GetComponent<StrikeTeamLocate>();
         strikeTeamLocateScript.strikeTeamIndex = strikeTeamIndex;
     }
 

@@ -62,7 +62,7 @@ public class TutorialLevel14 : MonoBehaviour, IPersistent
 		GameState.Instance.PurchasePlayerUnitNotification += 
             delegate(GameObject whom, Transform at)
         {
-				ObjectSerializer o = (ObjectSerializer)whom.GetComponent<ObjectSerializer>();
+				ObjectSerializer o = whom.GetComponent<ObjectSerializer>();
 				if(o != null && o.basePrefab.ToLower().CompareTo("minigun1") == 0)
 				{
 					minigun1Built = true;
