@@ -111,7 +111,7 @@ public class MapMenuPanel : MainMenuPanel {
 		}
 		enableAllWidgets(this.transform, false);
 		
-		GameObject newPanel = ((GameObject)Instantiate(panel)) as GameObject;
+		GameObject newPanel = Instantiate(panel) as GameObject;
 		newPanel.transform.parent = attachPanel;
 		newPanel.transform.localPosition = Vector3.zero;
 		newPanel.transform.localRotation = Quaternion.identity;
@@ -146,8 +146,7 @@ public class MapMenuPanel : MainMenuPanel {
 			if (cell.levelKey.ToLower().CompareTo(level) == 0) {
 				cell.Select();
 				
-				Vector3 mapPos = scrollingMap.transform.localPosition;
-				mapPos = centerMapDot.localPosition - cell.transform.localPosition;
+				Vector3 mapPos = centerMapDot.localPosition - cell.transform.localPosition;
 				mapPos.z = scrollingMap.transform.localPosition.z;
 				
 				scrollingMap.transform.localPosition = mapPos;
