@@ -69,7 +69,7 @@ public class ToastRadialMenu : RadialMenuBase
 	}
 	
 	public static GameObject Create(HudToast _toast, Transform attachTo) {
-		GameObject dialog = ((GameObject)GameObject.Instantiate(Resources.Load("MainMenuToast")) as GameObject);
+		GameObject dialog = GameObject.Instantiate(Resources.Load("MainMenuToast")) as GameObject;
 		dialog.GetComponent<ToastRadialMenu>().radius = 0;
 		dialog.GetComponent<ToastRadialMenu>().toast = _toast;
 		dialog.transform.parent = attachTo;
