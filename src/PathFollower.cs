@@ -207,8 +207,7 @@ public class PathFollower : MonoBehaviour, IPersistent {
         Vector3 currentPosition = transform.position;
         while (distanceToTravel > 0 && currentWaypoint < wayPoints.Length) {
             Vector3 ourDirection = wayPoints[currentWaypoint] - currentPosition;
-            float distanceFromWp = 0f;
-            distanceFromWp = ourDirection.magnitude;
+            float distanceFromWp = ourDirection.magnitude;
 
             // Near a waypoint that is not the last, the index moves on without spending distance,
             // which rounds corners. On the last one, the callback fires once and the unit keeps
