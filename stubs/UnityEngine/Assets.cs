@@ -62,8 +62,8 @@ namespace UnityEngine
 
         static GameObject Build(JsonElement e, Transform parent, List<Action> refs)
         {
-            GameObject go = new GameObject(Str(e, "name", "GameObject"), false);
-            go.tag = Str(e, "tag", "Untagged");
+            GameObject go = new GameObject(StringOr(e, "name", "GameObject"), false);
+            go.tag = StringOr(e, "tag", "Untagged");
             if (e.TryGetProperty("layer", out JsonElement layer)) go.layer = layer.GetInt32();
             if (e.TryGetProperty("active", out JsonElement active)) go.selfActive = active.GetBoolean();
             Transform t = go.transform;
@@ -85,7 +85,7 @@ namespace UnityEngine
             return go;
         }
 
-        static string Str(JsonElement e, string prop, string fallback)
+        static string StringOr(JsonElement e, string prop, string fallback)
         {
             return e.TryGetProperty(prop, out JsonElement v) ? v.GetString() : fallback;
         }
@@ -107,7 +107,7 @@ namespace UnityEngine
             }
         }
 
-        static float F(JsonElement a, int i) { return a.GetArrayLength() > i ? a[i].GetSingle() : 0f; }
+        static float FloatAt(JsonElement a, int i) { return a.GetArrayLength() > i ? a[i].GetSingle() : 0f; }
 
         static object Value(JsonElement e, Type type, GameObject context, List<Action> refs, Action<object> assignLater)
         {
@@ -120,12 +120,12 @@ namespace UnityEngine
             if (type == typeof(long)) return e.GetInt64();
             if (type.IsEnum)
                 return e.ValueKind == JsonValueKind.Number ? Enum.ToObject(type, e.GetInt32()) : Enum.Parse(type, e.GetString());
-            if (type == typeof(Vector3)) return e.ValueKind == JsonValueKind.Array ? new Vector3(F(e, 0), F(e, 1), F(e, 2)) : new Vector3(e.GetProperty("x").GetSingle(), e.GetProperty("y").GetSingle(), e.GetProperty("z").GetSingle());
-            if (type == typeof(Vector2)) return new Vector2(F(e, 0), F(e, 1));
-            if (type == typeof(Vector4)) return new Vector4(F(e, 0), F(e, 1), F(e, 2), F(e, 3));
-            if (type == typeof(Quaternion)) return e.GetArrayLength() == 4 ? new Quaternion(F(e, 0), F(e, 1), F(e, 2), F(e, 3)) : Quaternion.Euler(F(e, 0), F(e, 1), F(e, 2));
-            if (type == typeof(Color)) return new Color(F(e, 0), F(e, 1), F(e, 2), e.GetArrayLength() > 3 ? F(e, 3) : 1f);
-            if (type == typeof(Rect)) return new Rect(F(e, 0), F(e, 1), F(e, 2), F(e, 3));
+            if (type == typeof(Vector3)) return e.ValueKind == JsonValueKind.Array ? new Vector3(FloatAt(e, 0), FloatAt(e, 1), FloatAt(e, 2)) : new Vector3(e.GetProperty("x").GetSingle(), e.GetProperty("y").GetSingle(), e.GetProperty("z").GetSingle());
+            if (type == typeof(Vector2)) return new Vector2(FloatAt(e, 0), FloatAt(e, 1));
+            if (type == typeof(Vector4)) return new Vector4(FloatAt(e, 0), FloatAt(e, 1), FloatAt(e, 2), FloatAt(e, 3));
+            if (type == typeof(Quaternion)) return e.GetArrayLength() == 4 ? new Quaternion(FloatAt(e, 0), FloatAt(e, 1), FloatAt(e, 2), FloatAt(e, 3)) : Quaternion.Euler(FloatAt(e, 0), FloatAt(e, 1), FloatAt(e, 2));
+            if (type == typeof(Color)) return new Color(FloatAt(e, 0), FloatAt(e, 1), FloatAt(e, 2), e.GetArrayLength() > 3 ? FloatAt(e, 3) : 1f);
+            if (type == typeof(Rect)) return new Rect(FloatAt(e, 0), FloatAt(e, 1), FloatAt(e, 2), FloatAt(e, 3));
             if (type == typeof(LayerMask)) return (LayerMask)e.GetInt32();
             if (type.IsArray)
             {
