@@ -38,19 +38,19 @@ public class UIButtonUpgradeCharacter : MonoBehaviour
 					int bailout = 0;
 					while (oldTurret.attach_pod.childCount > 0 && bailout++ < 3)
 					{
-						Transform laserPod = oldTurret.attach_pod.GetChild(0);
+						Transform pod = oldTurret.attach_pod.GetChild(0);
 					
-						if (laserPod.GetComponent<MissilePod>() != null)
-							laserPod.GetComponent<MissilePod>().AttachMeTo(newTurret);
+						if (pod.GetComponent<MissilePod>() != null)
+							pod.GetComponent<MissilePod>().AttachMeTo(newTurret);
 						
-						if (laserPod.GetComponent<RadarPod>() != null)
+						if (pod.GetComponent<RadarPod>() != null)
 						{
-							laserPod.GetComponent<RadarPod>().AttachMeTo(newTurret);
-							laserPod.GetComponent<RadarPod>().Apply();
+							pod.GetComponent<RadarPod>().AttachMeTo(newTurret);
+							pod.GetComponent<RadarPod>().Apply();
 						}
 						
-						if (laserPod.GetComponent<LaserPod>() != null)
-							laserPod.GetComponent<LaserPod>().AttachMeTo(newTurret);
+						if (pod.GetComponent<LaserPod>() != null)
+							pod.GetComponent<LaserPod>().AttachMeTo(newTurret);
 					}
 				}
 			}
