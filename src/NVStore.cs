@@ -280,15 +280,13 @@ public class NVStore
   private string UTF8ByteArrayToString(byte[] characters)
   {
     UTF8Encoding encoding = new UTF8Encoding();
-    string constructedString = encoding.GetString(characters);
-    return (constructedString);
+    return encoding.GetString(characters);
   }
 
   private byte[] StringToUTF8ByteArray(string pXmlString)
   {
     UTF8Encoding encoding = new UTF8Encoding();
-    byte[] byteArray = encoding.GetBytes(pXmlString);
-    return byteArray;
+    return encoding.GetBytes(pXmlString);
   }
   
   // Write the xml-fied stuff to a file
