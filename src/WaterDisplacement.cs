@@ -43,11 +43,11 @@ public class WaterDisplacement : MonoBehaviour
 				for (int j = 0; j <= patchCells; j++)
 				{
 					int index = i * 49 + j;
-					float corner = -1008f;
+					float gridOrigin = -1008f;
 					// Height is the sine of 100 degrees per column plus the frame's phase, so
 					// ripples run along x only; frame i of 60 is shifted by i * 6 degrees, and
 					// with no table the grid stays flat.
-					vertices[index] = new Vector3(corner + j * cellSize, (sinCosTable != null) ? sinCosTable.Sin(100f * j + normalizedTime * 360f) : 0f, corner + i * cellSize);
+					vertices[index] = new Vector3(gridOrigin + j * cellSize, (sinCosTable != null) ? sinCosTable.Sin(100f * j + normalizedTime * 360f) : 0f, gridOrigin + i * cellSize);
 					normals[index] = new Vector3((sinCosTable != null) ? (0.02f * sinCosTable.Cos(100f * j + normalizedTime * 360f)) : 0f, 1f, 0f);
 				}
 			}
